@@ -151,7 +151,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         private void cdUpdateTimer_Tick(object sender, EventArgs e)
         {
-            if (_currentScreen == DisplayScreen.PlayCD && _pane.PlayerState == EntertainmentApplication.PlayerState.CDPlaying)
+            if (_currentScreen == DisplayScreen.PlayCD && _pane.PlayerState == Common.PlayerMode.Play)
             {
                 _pane.UpdateProgressionTimer();
             }

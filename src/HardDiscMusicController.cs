@@ -21,6 +21,7 @@ using Torrimex.Obdatra.EventMediator;
 using Torrimex.Obdatra.EventMediatorInterface;
 using Torrimex.Obdatra.EventMediatorPublishableEvents;
 using Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors;
+using ButtonState = Torrimex.Obdatra.Common.UI.ButtonState;
 
 namespace Torrimex.Obdatra.Applications.Entertainment
 {

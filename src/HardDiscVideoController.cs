@@ -20,6 +20,7 @@ using Torrimex.Obdatra.UI;
 using Torrimex.Toolkit.ExceptionManagement;
 using Torrimex.Toolkit.LanguageTranslation;
 using Torrimex.Toolkit.ThreadHelpers;
+using ButtonState = Torrimex.Obdatra.Common.UI.ButtonState;
 
 namespace Torrimex.Obdatra.Applications.Entertainment
 {

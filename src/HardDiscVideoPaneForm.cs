@@ -12,6 +12,7 @@ using Torrimex.Toolkit.LanguageTranslation;
 using Torrimex.Obdatra.EventMediatorInterface;
 using Torrimex.Obdatra.EventMediatorPublishableEvents;
 using Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls;
+using ButtonState = Torrimex.Obdatra.Common.UI.ButtonState;
 
 namespace Torrimex.Obdatra.Applications.Entertainment
 {

@@ -239,8 +239,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment{    //PortableDriveControl
 		/// <summary>
 		/// Walks upward from the folder of a deleted track, deleting each folder that holds only
 		/// .jpg or .gif files, thumbs.db or desktop.ini, and stops at the first folder that still
-		/// has other files or is named "Music" or "Video". Subfolders are not counted, and
-		/// Delete(true) removes them too.
+		/// has other files or subfolders or is named "Music" or "Video".
 		/// </summary>
 		private void DeleteAnyEmptyDirectories(DirectoryInfo theDirectory)
 		{
@@ -261,7 +260,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment{    //PortableDriveControl
 			}
 
 			// Only contains cover-art or nothing: delete
-			if ( (theDirectory.GetFiles().Length == numberOfCoverArtsExist) &&
+			if ( (theDirectory.GetFiles().Length == numberOfCoverArtsExist) && theDirectory.GetDirectories().Length == 0 &&
 				(theDirectory.Name != "Music" && theDirectory.Name != "Video"))
 			{
 				// Get parent first, as deleting it will mean losing it for future reference

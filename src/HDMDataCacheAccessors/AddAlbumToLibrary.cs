@@ -36,8 +36,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors
             _rootURL = rootURL;
             _Label = label;
             _ReleaseDate = releaseDate;
-            // This data set name differs from the "GlobalData" name used by the other accessors.
-            _RequiredDataSetName = "Torrimex.Obdatra.Data.Global.MusicLibrary";
+            _RequiredDataSetName = "Torrimex.Obdatra.Data.GlobalData.MusicLibrary";
         }
 
         public override System.Object AccessCache(DataSet dataSet)

@@ -24,7 +24,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Mode
         /// <summary>
         /// Panes without a case are ignored and change nothing.
         /// </summary>
-        public void ChangeMode( Commands.SetMode commandSetNewMode)
+        public void ChangeMode( Command.SetMode commandSetNewMode)
         {
             switch(commandSetNewMode.PaneRequestingChange)
             {

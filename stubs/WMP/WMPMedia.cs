@@ -1,0 +1,289 @@
+// Stands in for Windows Media Player's media items, playlists and lists (WMPLib): in-memory objects
+// for a player with no sound or picture output.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using Torrimex.Obdatra.StandIns;
+
+namespace WMPLib
+{
+    /// <summary>
+    /// A media item: its URL, its attributes, the local file behind it (none for a stream or a disc
+    /// menu) and its length.
+    /// </summary>
+    internal sealed class WMPMedia : IWMPMedia2
+    {
+        #region Fields
+
+        private readonly string _sourceURL;
+        private readonly string _localPath;
+        private readonly double _duration;
+        private readonly Dictionary<string, string> _attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private IWMPErrorItem _error;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// An item for a URL, backed by a local file (null for none) of the given length.
+        /// </summary>
+        public WMPMedia(string sourceURL, string localPath, double duration, string name)
+        {
+            _sourceURL = sourceURL;
+            _localPath = localPath;
+            _duration = duration;
+            _attributes["SourceURL"] = sourceURL;
+            _attributes["Title"] = name;
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// The item for a URL. A local file (a path, mapped when it starts with a drive letter of a drive
+        /// setting) gives its length, tags and media type; a URL with a scheme (a stream, a camera) has
+        /// no file and no end.
+        /// </summary>
+        public static WMPMedia FromURL(string url)
+        {
+            if (url.IndexOf("://", StringComparison.Ordinal) > 0)
+            {
+                return new WMPMedia(url, null, 0, url);
+            }
+
+            string localPath = MediaFileFacts.LocalPath(url);
+            if (!File.Exists(localPath))
+            {
+                // Opening it will fail with a media error; until then it is known by name only.
+                return new WMPMedia(url, localPath, 0, Path.GetFileNameWithoutExtension(localPath));
+            }
+
+            MediaFileFacts facts = MediaFileFacts.Read(localPath);
+            string title = facts.Title.Length > 0 ? facts.Title : Path.GetFileNameWithoutExtension(localPath);
+            WMPMedia media = new WMPMedia(url, localPath, facts.Duration, title);
+            media.SetTags(facts);
+            media.setItemInfo("MediaType", facts.HasVideo ? "video" : "audio");
+            return media;
+        }
+
+        /// <summary>
+        /// Sets the attributes that come from a file's tags.
+        /// </summary>
+        public void SetTags(MediaFileFacts facts)
+        {
+            setItemInfo("WM/AlbumTitle", facts.Album);
+            setItemInfo("WM/AlbumArtist", facts.AlbumArtist);
+            setItemInfo("WM/Genre", facts.Genre);
+            setItemInfo("WM/Publisher", facts.Publisher);
+            setItemInfo("ReleaseDate", facts.Year > 0 ? facts.Year.ToString(CultureInfo.InvariantCulture) : string.Empty);
+            setItemInfo("WM/TrackNumber", facts.Track > 0 ? facts.Track.ToString(CultureInfo.InvariantCulture) : string.Empty);
+            // An album is known by its artist and title together.
+            setItemInfo("AlbumID", facts.Album.Length > 0 ? facts.AlbumArtist + " - " + facts.Album : string.Empty);
+        }
+
+        /// <summary>
+        /// The local file behind the item; null for a stream or a disc menu.
+        /// </summary>
+        public string LocalPath
+        {
+            get { return _localPath; }
+        }
+
+        /// <summary>
+        /// Records the error met opening the item.
+        /// </summary>
+        public void SetError(string description)
+        {
+            _error = new WMPErrorItem(description);
+        }
+
+        #endregion
+
+        #region IWMPMedia2 Members
+
+        public string sourceURL
+        {
+            get { return _sourceURL; }
+        }
+
+        public string name
+        {
+            get { return getItemInfo("Title"); }
+        }
+
+        public double duration
+        {
+            get { return _duration; }
+        }
+
+        public string durationString
+        {
+            get
+            {
+                TimeSpan length = TimeSpan.FromSeconds(Math.Round(_duration));
+                return length.TotalHours >= 1
+                    ? string.Format(CultureInfo.InvariantCulture, "{0}:{1:00}:{2:00}", (int)length.TotalHours, length.Minutes, length.Seconds)
+                    : string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}", length.Minutes, length.Seconds);
+            }
+        }
+
+        public string getItemInfo(string attribute)
+        {
+            string value;
+            return _attributes.TryGetValue(attribute, out value) ? value : string.Empty;
+        }
+
+        public void setItemInfo(string attribute, string value)
+        {
+            _attributes[attribute] = value ?? string.Empty;
+        }
+
+        public IWMPErrorItem Error
+        {
+            get { return _error; }
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// The error met opening a media item.
+    /// </summary>
+    internal sealed class WMPErrorItem : IWMPErrorItem
+    {
+        private readonly string _errorDescription;
+
+        public WMPErrorItem(string errorDescription)
+        {
+            _errorDescription = errorDescription;
+        }
+
+        public string errorDescription
+        {
+            get { return _errorDescription; }
+        }
+    }
+
+    /// <summary>
+    /// A named, ordered list of media items.
+    /// </summary>
+    internal sealed class WMPPlaylist : IWMPPlaylist
+    {
+        #region Fields
+
+        private readonly string _name;
+        private readonly List<IWMPMedia> _items;
+
+        #endregion
+
+        #region Constructors
+
+        public WMPPlaylist(string name)
+            : this(name, new List<IWMPMedia>())
+        {
+        }
+
+        public WMPPlaylist(string name, List<IWMPMedia> items)
+        {
+            _name = name;
+            _items = items;
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// The position of an item in the list; -1 when it is not in it.
+        /// </summary>
+        public int IndexOf(IWMPMedia item)
+        {
+            return _items.IndexOf(item);
+        }
+
+        #endregion
+
+        #region IWMPPlaylist Members
+
+        public string name
+        {
+            get { return _name; }
+        }
+
+        public int count
+        {
+            get { return _items.Count; }
+        }
+
+        public IWMPMedia this[int index]
+        {
+            get { return _items[index]; }
+        }
+
+        public void appendItem(IWMPMedia item)
+        {
+            _items.Add(item);
+        }
+
+        public void insertItem(int index, IWMPMedia item)
+        {
+            _items.Insert(index, item);
+        }
+
+        public void clear()
+        {
+            _items.Clear();
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// A list of playlists.
+    /// </summary>
+    internal sealed class WMPPlaylistArray : IWMPPlaylistArray
+    {
+        private readonly List<IWMPPlaylist> _playlists;
+
+        public WMPPlaylistArray(List<IWMPPlaylist> playlists)
+        {
+            _playlists = playlists;
+        }
+
+        public int count
+        {
+            get { return _playlists.Count; }
+        }
+
+        public IWMPPlaylist Item(int index)
+        {
+            return _playlists[index];
+        }
+    }
+
+    /// <summary>
+    /// A list of strings.
+    /// </summary>
+    internal sealed class WMPStringCollection : IWMPStringCollection
+    {
+        private readonly List<string> _strings;
+
+        public WMPStringCollection(List<string> strings)
+        {
+            _strings = strings;
+        }
+
+        public int count
+        {
+            get { return _strings.Count; }
+        }
+
+        public string Item(int index)
+        {
+            return _strings[index];
+        }
+    }
+}

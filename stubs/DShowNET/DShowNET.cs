@@ -74,18 +74,15 @@ namespace DShowNET
             {
                 return;
             }
-            lock (table)
+            Dictionary<Guid, Type> types = (Dictionary<Guid, Type>)table.GetValue(null);
+            if (types == null)
             {
-                Dictionary<Guid, Type> types = (Dictionary<Guid, Type>)table.GetValue(null);
-                if (types == null)
-                {
-                    types = new Dictionary<Guid, Type>();
-                    table.SetValue(null, types);
-                }
-                lock (types)
-                {
-                    types[FilterGraph] = typeof(FilterGraph);
-                }
+                types = new Dictionary<Guid, Type>();
+                table.SetValue(null, types);
+            }
+            lock (types)
+            {
+                types[FilterGraph] = typeof(FilterGraph);
             }
         }
     }

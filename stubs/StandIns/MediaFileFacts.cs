@@ -83,7 +83,7 @@ namespace Torrimex.Obdatra.StandIns
         /// <summary>
         /// True when the name ends like a video file.
         /// </summary>
-        public static bool IsVideoName(string path)
+        private static bool IsVideoName(string path)
         {
             string extension = Path.GetExtension(path).ToLowerInvariant();
             return Array.IndexOf(_videoExtensions, extension) >= 0;

@@ -58,6 +58,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Host
             window.Controls.Add(reason);
 
             PaneBaseControl2D pane = application.DeliverPane(paneArgs) as PaneBaseControl2D;
+            if (pane != null)
+            {
+                MenuController menuController = new MenuController();
+                pane.Controller.SetUpApplicationMenu(menuController);
+                pane.Controller.SetUpDialogs(menuController);
+                // The shell asks for the DVD pane with autoplay when the user asks to watch a DVD.
+                pane.DVDAutoPlay = paneType == ApplicationType.ApplicationMediaDVD;
+            }
             if (pane == null || !pane.Available)
             {
                 // The shell shows no pane that can't be given or isn't available: its notice and the reason instead.
@@ -67,15 +75,19 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Host
                 reason.Visible = true;
                 return window;
             }
-            MenuController menuController = new MenuController();
-            pane.Controller.SetUpApplicationMenu(menuController);
-            pane.Controller.SetUpDialogs(menuController);
-            // The shell asks for the DVD pane with autoplay when the user asks to watch a DVD.
-            pane.DVDAutoPlay = paneType == ApplicationType.ApplicationMediaDVD;
             pane.Dock = DockStyle.Fill;
             window.Controls.Add(pane);
             pane.BringToFront();
             window.Text = pane.PageTitle;
+            // The shell hands the zoom keys (-/+) to the pane shown.
+            window.KeyPreview = true;
+            window.KeyDown += delegate(object sender, KeyEventArgs e)
+            {
+                if (e.KeyCode == Keys.Add || e.KeyCode == Keys.Subtract)
+                {
+                    e.Handled = pane.ZoomEvent(e.KeyCode);
+                }
+            };
             return window;
         }
     }

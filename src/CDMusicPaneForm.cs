@@ -246,8 +246,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             pnlPane.Controls.Add(this._scrollButtons);
 
             // Subscribes to the drive monitor singleton so disc insert and removal reach this
-            // pane. The handlers are never unsubscribed in Dispose, so the singleton keeps a
-            // reference to this form.
+            // pane; Dispose unsubscribes the handlers.
             Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeMonitorForm.Instance.OnOpticalInserted+=new Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeAction(OpticalInserted);
             Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeMonitorForm.Instance.OnOpticalRemoved+=new Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeAction(OpticalRemoved);
 
@@ -277,9 +276,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             if (Torrimex.Obdatra.LogicalDiskHelpers.RemovableDriveHelper.Instance.OpticalDrivesAsArray.Length == 0)
             {
                 // remove CD Player functionality
-                this.Controls.Remove(this.WinMediaPlayerMain);
-                // Remove the objects from memory
+                this.pnlPane.Controls.Remove(this.WinMediaPlayerMain);
+                // Remove the objects from memory; null lets OpticalInserted rebuild the player
                 this.WinMediaPlayerMain.Dispose();
+                this.WinMediaPlayerMain = null;
                 // report such
                 Available = false;
                 Notices = new string[] { "CD Player Unavailable", "[No CD drive available]" };
@@ -330,8 +330,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             ((System.ComponentModel.ISupportInitialize)(this.winMediaPlayerMain)).EndInit();
 
             // Rebuilds the controller around the new player control so commands never reach the
-            // disposed one. It is created in DVDVideo mode, while the lazy getter above uses
-            // CDMusic; which mode takes effect first depends on whether this method has run.
+            // disposed one. It is created in DVDVideo mode (the same mode as DVD), so, as with
+            // the lazy getter's CDMusic, disc changes reach the pane.
             _mediaPlayerControllerMain = new MediaPlayerController(winMediaPlayerMain, mediaPaths, Modes.DVDVideo, _appSettings);
             _mediaPlayerControllerMain.MediaPlayerPlaylistChanged += new System.EventHandler(HandlesMediaPlayerPlaylistChanged);
             _mediaPlayerControllerMain.MediaPlayerUserErrorMessageSent += new ErrorMessageEventHandler(HandlesEntertainmentUserErrorMessageSent);
@@ -359,6 +359,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 MediaPlayerControllerMain.Dispose();
                 MediaPlayerControllerMain = null;
                 WinMediaPlayerMain = null;
+                Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeMonitorForm.Instance.OnOpticalInserted-=new Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeAction(OpticalInserted);
+                Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeMonitorForm.Instance.OnOpticalRemoved-=new Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeAction(OpticalRemoved);
 
                 if(components != null)
                     components.Dispose();					
@@ -489,6 +491,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             if(winMediaPlayerMain != null && MediaPlayerControllerMain.IsPlayCDROMAvailable())
             {
                 _autoPlay = false;                
+                winMediaPlayerMain.Visible = false;
                 _CDGrid.Visible = true;                
                 trackProgressionMarker1.Visible = true;
                 labelInsertCD.Visible = false;
@@ -1415,6 +1418,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 }
                 SetTrackProgressionMarker(0, 0);
                 _CDGrid.Visible = false;
+                // Emptied, so the playlist handler lists the next disc's tracks.
+                _CDGrid.DeleteAllRows();
                 trackProgressionMarker1.Visible = false;
 
                 MediaPlayerControllerMain.ReturnEntertainmentDataForCurrentPlaylist(PaneData);

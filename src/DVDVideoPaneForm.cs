@@ -377,8 +377,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 		protected override void Dispose( bool disposing )
 		{
 			// The player is stopped before it is disposed, and the COM wrappers for media and
-			// playlist are fully released. Both fields are then cleared so a second Dispose does
-			// nothing.
+			// playlist are fully released and cleared so a second Dispose does nothing. Items that
+			// are not COM objects have nothing to release. A disposed pane no longer answers drive
+			// notifications (it would ask for a restart when its drive is removed).
+			DeviceVolumeMonitorForm.Instance.OnOpticalInserted -= new DeviceVolumeAction(OpticalInserted);
+			DeviceVolumeMonitorForm.Instance.OnOpticalRemoved -= new DeviceVolumeAction(OpticalRemoved);
 			GC.Collect();
 			if (_WinMediaPlayerMain != null)
 			{
@@ -390,12 +393,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
 				_WinMediaPlayerMain = null;
 			}
-			if (_Media != null)
+			if (_Media != null && Marshal.IsComObject(_Media))
 			{
 				Marshal.FinalReleaseComObject(_Media);
 				_Media= null;
 			}
-			if (_MediaPlaylist != null)
+			if (_MediaPlaylist != null && Marshal.IsComObject(_MediaPlaylist))
 			{
 				Marshal.FinalReleaseComObject(_MediaPlaylist);
 				_MediaPlaylist = null;
@@ -557,6 +560,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 			// The state is recorded before anything else. DVDAutoPlay and DetectDisc read
 			// _currentState to skip work while paused or playing.
 			_currentState = newState;
+			// A scan also ends when the player itself plays at normal speed or stops (a reverse
+			// scan reaching the start, a scan reaching the end of the disc).
+			if (_scanning && (newState == WMPPlayState.wmppsPlaying || newState == WMPPlayState.wmppsStopped))
+			{
+				_scanning = false;
+				_WinMediaPlayerMain.settings.rate = 1.0;
+				ResetForwardRewindButtons();
+			}
             if (_CDDrive != -1)
             {
                 // _PlayingDrive is what OpticalRemoved compares against, to decide whether the
@@ -587,6 +598,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
 			if (IsDiscInDrive())
 			{
+				// The DVD menu and transport-menu buttons, switched off while no disc is in or the
+				// player is between states, come back with a disc.
+				btnMenu.State = ButtonState.Active;
+				btnTransMenu.State = ButtonState.Active;
 				switch (newState)
 				{
 					case WMPPlayState.wmppsStopped:								
@@ -1092,10 +1107,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
 		private void WinMediaPlayerMain_CurrentItemChange(object sender, AxWMPLib._WMPOCXEvents_CurrentItemChangeEvent e)
 		{
-			if (_cdGrid.Visible)
+			if (_cdGrid.Visible && _WinMediaPlayerMain.currentMedia != null)
 			{
 				// The grid row is found by matching the track name, so with duplicate names the
-				// first match is selected.
+				// first match is selected. With no item (the disc taken out) there is none to match.
 				string songName = _WinMediaPlayerMain.currentMedia.name;
 
 				for (int index = 0; index < _WinMediaPlayerMain.currentPlaylist.count; index++)
@@ -1240,7 +1255,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
 		public void RunPlayPause()
 		{
-			// While scanning, play only returns to normal rate and does not toggle pause.
+			// While scanning, play only returns to normal rate and does not toggle pause: playing
+			// on, the buttons come back as when RunFForward/RunRWind return to normal speed.
 			if (_scanning)
 			{
 				_scanning = false;
@@ -1249,12 +1265,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 				MultiButton btnForward = ApplicationMenu.GetButton("DVDTransportPanel","btnForward");
 				MultiButton btnRewind = ApplicationMenu.GetButton("DVDTransportPanel","btnRewind");
 				_WinMediaPlayerMain.settings.rate = 1.0;
-				btnNextDVD.State = ButtonState.Inactive;
-				btnPrevDVD.State = ButtonState.Inactive;
-				btnForward.State = ButtonState.Inactive;
-				btnRewind.State = ButtonState.Inactive;
-				ApplicationMenu.GetButton("DVDTransportPanel","btnPlay").Text = _TextPlay;
-				ApplicationMenu.GetButton("MainPanel","btnPlay").Text = _TextPlay;
+				btnNextDVD.State = ButtonState.Active;
+				btnPrevDVD.State = ButtonState.Active;
+				btnForward.State = ButtonState.Active;
+				btnRewind.State = ButtonState.Active;
+				ApplicationMenu.GetButton("DVDTransportPanel","btnPlay").Text = LT.Get("Pause");
+				ApplicationMenu.GetButton("MainPanel","btnPlay").Text = LT.Get("Pause");
 				btnForward.AdditionalButtonText = String.Empty;
 				btnRewind.AdditionalButtonText = String.Empty;
 			}

@@ -203,6 +203,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             Height = height;
             Width = width;
             Location = new Point(4, 4);    //we must move it by two to the right otherwise we don't see it
+            // Listeners place their video surface at the new size and place.
+            OnChangeVideoWindowSize();
 
             // The video window is only refitted once a clip file has been set, and InitVideoWindow
             // does nothing until a graph with video exists.

@@ -550,8 +550,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         public void CreateNewPlaylist()
         {
-            LeavePlaylist();
-
             MusicLibrary library = Library;
             List<int> existing = new List<int>();
             lock (library)
@@ -730,7 +728,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
         private void DoReturnFromMaintainPlaylist(object sender, MultiChangedEventArgs e)
         {
-            LeavePlaylist();
             SwitchDialog(string.Empty);
         }
 
@@ -768,27 +765,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             _playlistTracksGrid.Invalidate();
         }
 
-        /// <summary>
-        /// A playlist left without tracks is deleted when the user moves away from it.
-        /// </summary>
-        private void LeavePlaylist()
-        {
-            if (_currentPlaylistID >= 0 && _playlistTrackIDs.Count == 0)
-            {
-                MusicLibrary library = Library;
-                bool exists;
-                lock (library)
-                {
-                    exists = library.PlayList.FindByPlayListID(_currentPlaylistID) != null;
-                }
-                if (exists)
-                {
-                    DataCache.Instance.AccessDataCache(new DeletePlayListFromLibrary(_currentPlaylistID));
-                }
-            }
-            _currentPlaylistID = -1;
-        }
-
         #endregion
 
         #region Select playlist
@@ -805,7 +781,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             }
             else
             {
-                LeavePlaylist();
                 SwitchDialog(string.Empty);
             }
             _maintainPlayListShowSelectDialog = false;
@@ -834,12 +809,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 return;
             }
 
-            int playlistID = Convert.ToInt32(playlistIDs[0]);
-            if (playlistID != _currentPlaylistID)
-            {
-                LeavePlaylist();
-            }
-            _currentPlaylistID = playlistID;
+            _currentPlaylistID = Convert.ToInt32(playlistIDs[0]);
 
             DisplayLibraryMaintainPlayList();
             DisplayPlaylist();
@@ -970,7 +940,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
-        /// Takes the track out of the playlists holding it (renumbering them), then out of the library.
+        /// Takes the track out of the playlists holding it, then out of the library.
         /// </summary>
         private void DeleteMusicFileAnswered(object sender, NavMessageResponseEventArgs e)
         {
@@ -980,19 +950,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 return;
             }
 
-            List<int> playlistTrackIDs = new List<int>();
-            MusicLibrary library = Library;
-            lock (library)
-            {
-                foreach (MusicLibrary.PlayListTrackRow playListTrackRow in library.PlayListTrack.Select("TrackID=" + trackID))
-                {
-                    playlistTrackIDs.Add(playListTrackRow.PlayListTrackID);
-                }
-            }
-            foreach (int playlistTrackID in playlistTrackIDs)
-            {
-                DataCache.Instance.AccessDataCache(new DeleteTrackFromPlaylist(playlistTrackID));
-            }
+            DeleteFromPlaylists(delegate(MusicLibrary.TrackRow trackRow) { return trackRow.TrackID == trackID; });
             DataCache.Instance.AccessDataCache(new DeleteTrack(trackID));
 
             RefreshMusicFileGrid(-1);
@@ -1357,25 +1315,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             {
                 _drivesInUse.RemoveAll(delegate(string root) { return !Directory.Exists(root); });
 
-                // Portable tracks leave the playlists first, so that the playlists stay numbered and counted.
-                List<int> playlistTrackIDs = new List<int>();
-                MusicLibrary library = Library;
-                lock (library)
-                {
-                    foreach (MusicLibrary.PlayListTrackRow playListTrackRow in library.PlayListTrack.Select())
-                    {
-                        MusicLibrary.TrackRow trackRow = playListTrackRow.TrackRow;
-                        if (trackRow != null && trackRow.AlbumRow != null && trackRow.AlbumRow.PortableDrive)
-                        {
-                            playlistTrackIDs.Add(playListTrackRow.PlayListTrackID);
-                        }
-                    }
-                }
-                foreach (int playlistTrackID in playlistTrackIDs)
-                {
-                    DataCache.Instance.AccessDataCache(new DeleteTrackFromPlaylist(playlistTrackID));
-                }
-
+                DeleteFromPlaylists(delegate(MusicLibrary.TrackRow trackRow) { return trackRow.AlbumRow.PortableDrive; });
                 DataCache.Instance.AccessDataCache(new DeleteTemporaryMedia());
                 foreach (string root in _drivesInUse)
                 {
@@ -1840,6 +1780,30 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         private static void PublishVideoLibraryChanged()
         {
             EventMediatorFacade.Publish(new EntertainmentLibraryChangedEventArgs(EntertainmentLib.Video));
+        }
+
+        /// <summary>
+        /// Takes the tracks that leave the library out of the playlists first (renumbering them): deleting a
+        /// track or album row would drop its playlist entries with it but leave the playlists' track counts.
+        /// </summary>
+        private static void DeleteFromPlaylists(Predicate<MusicLibrary.TrackRow> leaving)
+        {
+            List<int> playlistTrackIDs = new List<int>();
+            MusicLibrary library = Library;
+            lock (library)
+            {
+                foreach (MusicLibrary.PlayListTrackRow playListTrackRow in library.PlayListTrack.Select())
+                {
+                    if (leaving(playListTrackRow.TrackRow))
+                    {
+                        playlistTrackIDs.Add(playListTrackRow.PlayListTrackID);
+                    }
+                }
+            }
+            foreach (int playlistTrackID in playlistTrackIDs)
+            {
+                DataCache.Instance.AccessDataCache(new DeleteTrackFromPlaylist(playlistTrackID));
+            }
         }
 
         /// <summary>

@@ -247,28 +247,28 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 			{
 				_pane.ApplicationMenu.GetButton("MainPanel","btnPlay").State = ButtonState.Normal;
 
-				// Only the Classic product touches the scroll button: it is disabled when the grid
-				// reports it can scroll, and enabled otherwise.
+				// Only the Classic product touches the scroll button: it is enabled when the grid
+				// reports it can scroll, and disabled otherwise.
 				if (AppSettingsHelper.Product == ProductCode.Classic)
 				{
 					if (_pane._videoGrid.GridIsScrollable())
 					{
-						_pane.ApplicationMenu.GetButton("MainPanel","btnScroll").State = ButtonState.Disabled;
+						_pane.ApplicationMenu.GetButton("MainPanel","btnScroll").State = ButtonState.Normal;
 					}
 					else
 					{
-						_pane.ApplicationMenu.GetButton("MainPanel","btnScroll").State = ButtonState.Normal;
+						_pane.ApplicationMenu.GetButton("MainPanel","btnScroll").State = ButtonState.Disabled;
 					}
 				}
 
-				// A non-empty library disables the edit library button.
+				// A non-empty library enables the edit library button; an empty one has nothing to edit.
 				if (_pane._videoGrid.RowCount > 0)
 				{
-                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnEditLibrary").State = ButtonState.Disabled;
+                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnEditLibrary").State = ButtonState.Normal;
 				}
 				else
 				{
-                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnEditLibrary").State = ButtonState.Normal;
+                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnEditLibrary").State = ButtonState.Disabled;
 				}
 			}
 		}
@@ -281,7 +281,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 			_pane.CurrentPanelName = "MainPanel";
 
 			_pane.ApplicationMenu.GetButton("MainPanel","btnPlay").State = ButtonState.Normal;
-			_pane.ApplicationMenu.GetButton("MainPanel","btnBack").State = ButtonState.Normal;
+			// Nothing plays yet, so there is no video to go back to.
+			_pane.ApplicationMenu.GetButton("MainPanel","btnBack").State = ButtonState.Disabled;
 
 			// A missing saved state is treated as "Off".
 			string hdvRepeat = GetStateSetting("HDVRepeat");
@@ -306,49 +307,49 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 			{
 				if (_pane._videoGrid.GridIsScrollable())
 				{
-					_pane.ApplicationMenu.GetButton("MainPanel","btnScroll").State = ButtonState.Disabled;
+					_pane.ApplicationMenu.GetButton("MainPanel","btnScroll").State = ButtonState.Normal;
 				}
 				else
 				{
-					_pane.ApplicationMenu.GetButton("MainPanel","btnScroll").State = ButtonState.Normal;
+					_pane.ApplicationMenu.GetButton("MainPanel","btnScroll").State = ButtonState.Disabled;
 				}
 			}
 
 			if (_pane._videoGrid.RowCount > 0)
 			{
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnEditLibrary").State = ButtonState.Disabled;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnEditLibrary").State = ButtonState.Normal;
 			}
 			else
 			{
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnEditLibrary").State = ButtonState.Normal;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnEditLibrary").State = ButtonState.Disabled;
 			}
 
-            // Transfer and use-portable buttons are disabled when drives or media directories are
-            // available, and left enabled when there is no edit controller.
+            // Transfer and use-portable buttons are enabled when drives or media directories are
+            // available, and disabled when there is no edit controller.
             if (_editLibrary != null)
             {
                 if (_editLibrary.DrivesAvailable > 0)
                 {
-                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Disabled;
+                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Normal;
                 }
                 else
                 {
-                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Normal;
+                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Disabled;
                 }
 
                 if (_editLibrary.MediaDirectoriesAvailable > 0)
                 {
-                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Disabled;
+                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Normal;
                 }
                 else
                 {
-                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Normal;
+                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Disabled;
                 }
             }
             else
             {
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Normal;
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Normal;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Disabled;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Disabled;
             }
 
             // The menu is hidden when the pane is not available.
@@ -446,7 +447,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             _pane.ApplicationMenu.SetCurrentPanel("MainPanel");
 			_pane.CurrentPanelName = "MainPanel";
 
-			_pane.ApplicationMenu.GetButton("btnBack").State = ButtonState.Disabled;
+			// The paused video can be gone back to.
+			_pane.ApplicationMenu.GetButton("btnBack").State = ButtonState.Normal;
 
 			_pane.DoSelectVideos();
 		}
@@ -562,15 +564,15 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
 		private void _videoGrid_RowSelected(object sender, GridRowSelectedEventArgs e)
 		{
-			// The play button is disabled when one or more rows are selected, and enabled when
+			// The play button is enabled when one or more rows are selected, and disabled when
 			// none are.
 			if ( e.NumRowsSelected > 0 )
 			{
-				_pane.ApplicationMenu.GetButton("MainPanel","btnPlay").State = ButtonState.Disabled;
+				_pane.ApplicationMenu.GetButton("MainPanel","btnPlay").State = ButtonState.Normal;
 			}
 			else
 			{
-				_pane.ApplicationMenu.GetButton("MainPanel","btnPlay").State = ButtonState.Normal;
+				_pane.ApplicationMenu.GetButton("MainPanel","btnPlay").State = ButtonState.Disabled;
 			}
 		}
     
@@ -634,39 +636,39 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             // present.
             if (e.DrivesAvailable > 0)
             {
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Disabled;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Normal;
 
                 if (e.HasMediaDirectories)
                 {
-                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Disabled;
+                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Normal;
                 }
                 else
                 {
-                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Normal;
+                    _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Disabled;
                 }
             }
             else
             {
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Normal;
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Normal;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Disabled;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Disabled;
             }
         }
 
         /// <summary>
-        /// An insert always disables transfer; use-portable depends on whether media directories
+        /// An insert always enables transfer; use-portable depends on whether media directories
         /// exist.
         /// </summary>
         void _editLibrary_DriveInserted(object sender, DriveInsertedEventArgs e)
         {
-            _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Disabled;
+            _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnTransfer").State = ButtonState.Normal;
 
             if (e.HasMediaDirectories)
             {
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Disabled;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Normal;
             }
             else
             {
-                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Normal;
+                _pane.ApplicationMenu.GetButton("EditLibraryPanel", "btnUsePortable").State = ButtonState.Disabled;
             }
         }
     }

@@ -208,10 +208,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
                 this.ShowTitle = false;
 
-                // The player sits at (4,4), so 8 removes a 4-pixel margin on each side. The
-                // progress bar height is also taken off the bottom.
-                hdvPlay1.SetWindowSize(this.Width - 8, this.Height - 8 - trackProgressionMarker1.Height);
-                _dsController.SetWindowSize(this.Width - 8, this.Height - 8 - trackProgressionMarker1.Height);
+                // The player fills the region the pane leaves free (inside its border and beside
+                // its menu), as OnResize sizes it. The progress bar height is taken off the bottom.
+                hdvPlay1.SetWindowSize(this.AvailableRegion.Width, this.AvailableRegion.Height - trackProgressionMarker1.Height);
+                _dsController.SetWindowSize(this.AvailableRegion.Width, this.AvailableRegion.Height - trackProgressionMarker1.Height);
                 // The window size is set before playback starts, so the clip opens at the pane's
                 // size.
                 _dsController.DoPlayClip(this.Handle);
@@ -261,8 +261,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
                 this.ShowTitle = false;
 
-                hdvPlay1.SetWindowSize(this.Width - 8, this.Height - 8 - trackProgressionMarker1.Height);
-                _dsController.SetWindowSize(this.Width - 8, this.Height - 8 - trackProgressionMarker1.Height);
+                hdvPlay1.SetWindowSize(this.AvailableRegion.Width, this.AvailableRegion.Height - trackProgressionMarker1.Height);
+                _dsController.SetWindowSize(this.AvailableRegion.Width, this.AvailableRegion.Height - trackProgressionMarker1.Height);
                 _dsController.DoPlayClip(this.Handle);
 
                 trackProgressionMarker1.Value = 0;

@@ -512,21 +512,21 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
-        /// Only the first name in playLists is used. The Select command carries trackNumber both as
-        /// IncrementNumber and as NewPosition; which one applies depends on the Select command's
-        /// IsIncrement.
+        /// Only the first name in playLists is used. The Select command steps forward from the
+        /// first item to track trackNumber (FastForward makes it an increment, so NewPosition is
+        /// not used).
         /// </summary>
         public void PlayPlaylists(string[] playLists, int trackNumber)
         {
             try
             {
-                // getByName returns a playlist of matches, and that result becomes the current
-                // playlist.
-                _mediaPlayer.currentPlaylist = _mediaPlayer.mediaCollection.getByName(playLists.GetValue(0).ToString());
+                // The library playlist of that name becomes the current playlist.
+                _mediaPlayer.currentPlaylist = _mediaPlayer.playlistCollection.getByName(playLists.GetValue(0).ToString()).Item(0);
 
                 Command.Select selectCommand = new Select();
 
-                selectCommand.IncrementNumber = trackNumber;
+                // Track 1 is the first item, so it takes no step forward.
+                selectCommand.IncrementNumber = trackNumber - 1;
                 selectCommand.FastForward = true;
                 selectCommand.NewPosition = trackNumber;
 
@@ -1940,7 +1940,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
-        /// True when every backslash-separated segment of PortableDrivePath equals the segment at
+        /// True when every segment (separated by a backslash or this machine's separator) of
+        /// PortableDrivePath equals the segment at
         /// the same index of the media's full path. For example, "E:\Music" matches
         /// "E:\Music\a.mp3". Returns false when no portable path is set. A media path with fewer
         /// segments than the portable path throws inside the try, which also yields false. The
@@ -1954,8 +1955,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 if (PortableDrivePath == null) return false;
                 isPortable = true;
 
-                string[] hddDirs = (Path.GetFullPath(currentMedia.sourceURL)).Split(Convert.ToChar(@"\"));
-                string[] portDirs = PortableDrivePath.Split(Convert.ToChar(@"\"));
+                string[] hddDirs = (Path.GetFullPath(currentMedia.sourceURL)).Split(Convert.ToChar(@"\"), Path.DirectorySeparatorChar);
+                string[] portDirs = PortableDrivePath.Split(Convert.ToChar(@"\"), Path.DirectorySeparatorChar);
 
                 for (int count = 0; count < portDirs.Length; count++)
                 {

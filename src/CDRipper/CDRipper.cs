@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
+using Torrimex.Obdatra.EventMediatorPublishableEvents;
+using Torrimex.Obdatra.SetupProperties;
 using Torrimex.Obdatra.StandIns;
 using Torrimex.Toolkit.ExceptionManagement;
 
@@ -9,9 +12,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
     /// <summary>
     /// Rips tracks of the audio CD in a drive into the music library. The disc in a drive is the
     /// folder its letter is mapped to (StandInSettings.MapPath), and the audio files of that
-    /// folder, in name order, are its tracks 1, 2, 3 ... as the player lists them. Ripping a track
-    /// copies its file to the track's Destination. RipTracks works on the caller's thread and raises every event there before it
-    /// returns.
+    /// folder, in name order, are its tracks 1, 2, 3 ... as the player lists them; a track's audio
+    /// is PCM in a WAV file, as on a CD. Ripping a track encodes it to MP3 at the recording bit
+    /// rate (LAME, libmp3lame) into the track's Destination. RipTracks works on the caller's thread
+    /// and raises every event there before it returns.
     /// </summary>
     public class CDRipper
     {
@@ -24,16 +28,18 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
 
         private string _discFolder;
         private volatile bool _stopRequested;
+        private int _bitRate = (int)RecordCDBitRateSetting.Kbps128;
 
         public event RipperProgressChangedDelegate RipperProgressChanged;
 
         #region Public methods
 
         /// <summary>
-        /// The tracks are copied as they are, with no encoder, so there is no bit rate to set.
+        /// Reads the recording bit rate (kbit/s) from the setup properties; the next rip uses it.
         /// </summary>
         public void SetBitRate()
         {
+            _bitRate = (int)GlobalProperties.Instance.EntertainmentRecordCDBitRate;
         }
 
         /// <summary>
@@ -71,8 +77,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
 
         /// <summary>
         /// Takes the disc of the last rip out of its drive: the folder that stands for the disc is
-        /// moved aside to "folder.ejected" (numbered when that name is taken), which leaves the
-        /// drive empty. Nothing happens when the drive holds no disc.
+        /// moved aside to "folder.ejected" (numbered when that name is taken) and an empty folder
+        /// takes its place, which leaves the drive there and empty. Nothing happens when the drive
+        /// holds no disc.
         /// </summary>
         public void EjectCD()
         {
@@ -86,19 +93,21 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
                 ejected = _discFolder + ".ejected" + n;
             }
             Directory.Move(_discFolder, ejected);
+            Directory.CreateDirectory(_discFolder);
         }
         #endregion
 
         #region Private methods
 
         /// <summary>
-        /// Copies the disc track to track.Destination block by block. False when stopped or on an
-        /// error (published); a destination file begun here is then deleted.
+        /// Encodes the disc track to track.Destination, block by block as it is read. False when
+        /// stopped or on an error (published); a destination file begun here is then deleted.
         /// </summary>
         private bool RipTrack(ConverterInfo track, CDProgressChangedDelegate progress)
         {
             bool ripped = false;
             FileStream destination = null;
+            IntPtr encoder = IntPtr.Zero;
             try
             {
                 List<string> discTracks = new List<string>();
@@ -113,17 +122,48 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
 
                 using (FileStream source = File.OpenRead(discTracks[track.TrackNumber - 1]))
                 {
-                    destination = new FileStream(track.Destination, FileMode.Create, FileAccess.Write);
-                    byte[] block = new byte[ReadBlockSize];
-                    long bytesRead = 0;
-                    int count;
-                    while (!_stopRequested && (count = source.Read(block, 0, block.Length)) > 0)
+                    BinaryReader reader = new BinaryReader(source);
+                    int channels, sampleRate, bitsPerSample;
+                    long dataLength = ReadWaveHeader(reader, out channels, out sampleRate, out bitsPerSample);
+
+                    encoder = Lame.lame_init();
+                    Lame.lame_set_num_channels(encoder, channels);
+                    Lame.lame_set_in_samplerate(encoder, sampleRate);
+                    Lame.lame_set_brate(encoder, _bitRate);
+                    Lame.lame_set_bWriteVbrTag(encoder, 0);
+                    if (Lame.lame_init_params(encoder) < 0)
                     {
-                        destination.Write(block, 0, count);
-                        bytesRead += count;
-                        progress(this, new ReadProgressEventArgs(bytesRead, source.Length));
+                        throw new InvalidOperationException("The MP3 encoder does not take " + channels + " channels at " + sampleRate + " Hz and " + _bitRate + " kbit/s.");
                     }
-                    ripped = !_stopRequested;
+
+                    destination = new FileStream(track.Destination, FileMode.Create, FileAccess.Write);
+                    int bytesPerFrame = channels * bitsPerSample / 8;
+                    byte[] block = new byte[ReadBlockSize - ReadBlockSize % bytesPerFrame];
+                    short[] samples = new short[block.Length / (bitsPerSample / 8)];
+                    byte[] mp3 = new byte[samples.Length * 5 / 4 + 7200];
+                    long dataRead = 0;
+                    int count;
+                    while (!_stopRequested && dataRead < dataLength && (count = source.Read(block, 0, (int)Math.Min(block.Length, dataLength - dataRead))) > 0)
+                    {
+                        count -= count % bytesPerFrame;
+                        dataRead += count;
+                        int sampleCount = count / (bitsPerSample / 8);
+                        for (int i = 0; i < sampleCount; i++)
+                        {
+                            // 8-bit samples are unsigned, 16-bit ones signed little-endian.
+                            samples[i] = bitsPerSample == 8 ? (short)((block[i] - 128) << 8) : BitConverter.ToInt16(block, i * 2);
+                        }
+                        int written = channels == 2
+                            ? Lame.lame_encode_buffer_interleaved(encoder, samples, sampleCount / 2, mp3, mp3.Length)
+                            : Lame.lame_encode_buffer(encoder, samples, samples, sampleCount, mp3, mp3.Length);
+                        destination.Write(mp3, 0, written);
+                        progress(this, new ReadProgressEventArgs(source.Position, source.Length));
+                    }
+                    if (!_stopRequested)
+                    {
+                        destination.Write(mp3, 0, Lame.lame_encode_flush(encoder, mp3, mp3.Length));
+                        ripped = true;
+                    }
                 }
             }
             catch (Exception ex)
@@ -132,6 +172,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
             }
             finally
             {
+                if (encoder != IntPtr.Zero)
+                {
+                    Lame.lame_close(encoder);
+                }
                 if (destination != null)
                 {
                     destination.Close();
@@ -144,12 +188,95 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
             return ripped;
         }
 
+        /// <summary>
+        /// Reads a WAV file's header up to its audio: the PCM format (1 or 2 channels of 8 or
+        /// 16-bit samples) and the length of the audio in bytes.
+        /// </summary>
+        private static long ReadWaveHeader(BinaryReader reader, out int channels, out int sampleRate, out int bitsPerSample)
+        {
+            channels = sampleRate = bitsPerSample = 0;
+            if (new string(reader.ReadChars(4)) != "RIFF")
+            {
+                throw new InvalidDataException("The disc track is not a WAV file.");
+            }
+            reader.ReadInt32();
+            reader.ReadChars(4);
+            while (true)
+            {
+                string chunk = new string(reader.ReadChars(4));
+                long length = reader.ReadUInt32();
+                if (chunk == "data")
+                {
+                    if (channels < 1 || channels > 2 || (bitsPerSample != 8 && bitsPerSample != 16))
+                    {
+                        throw new InvalidDataException("The disc track is not 8 or 16-bit PCM audio of 1 or 2 channels.");
+                    }
+                    return length;
+                }
+                if (chunk == "fmt ")
+                {
+                    if (reader.ReadInt16() != 1)
+                    {
+                        throw new InvalidDataException("The disc track is not PCM audio.");
+                    }
+                    channels = reader.ReadInt16();
+                    sampleRate = reader.ReadInt32();
+                    reader.ReadInt32();
+                    reader.ReadInt16();
+                    bitsPerSample = reader.ReadInt16();
+                    length -= 16;
+                }
+                reader.BaseStream.Seek(length + (length & 1), SeekOrigin.Current);
+            }
+        }
+
         private void OnRipperProgressChanged(RipperProgressChangedEventArgs e)
         {
             if (RipperProgressChanged != null)
             {
                 RipperProgressChanged(this, e);
             }
+        }
+        #endregion
+
+        #region Nested types
+
+        /// <summary>
+        /// The LAME MP3 encoder library (Debian package libmp3lame0).
+        /// </summary>
+        private static class Lame
+        {
+            private const string Library = "libmp3lame.so.0";
+
+            [DllImport(Library)]
+            public static extern IntPtr lame_init();
+
+            [DllImport(Library)]
+            public static extern int lame_set_num_channels(IntPtr flags, int channels);
+
+            [DllImport(Library)]
+            public static extern int lame_set_in_samplerate(IntPtr flags, int sampleRate);
+
+            [DllImport(Library)]
+            public static extern int lame_set_brate(IntPtr flags, int bitRate);
+
+            [DllImport(Library)]
+            public static extern int lame_set_bWriteVbrTag(IntPtr flags, int write);
+
+            [DllImport(Library)]
+            public static extern int lame_init_params(IntPtr flags);
+
+            [DllImport(Library)]
+            public static extern int lame_encode_buffer(IntPtr flags, short[] left, short[] right, int samples, byte[] mp3, int mp3Size);
+
+            [DllImport(Library)]
+            public static extern int lame_encode_buffer_interleaved(IntPtr flags, short[] pcm, int samples, byte[] mp3, int mp3Size);
+
+            [DllImport(Library)]
+            public static extern int lame_encode_flush(IntPtr flags, byte[] mp3, int mp3Size);
+
+            [DllImport(Library)]
+            public static extern int lame_close(IntPtr flags);
         }
         #endregion
     }

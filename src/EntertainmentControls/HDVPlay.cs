@@ -21,6 +21,19 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
         }
 
         /// <summary>
+        /// The pane takes this handle before it is shown; the window is made a child of its parent's
+        /// window (the parent's is made first), so that it shows inside the pane once made visible.
+        /// </summary>
+        protected override void CreateHandle()
+        {
+            if (Parent != null && !Parent.IsHandleCreated)
+            {
+                IntPtr parentHandle = Parent.Handle;
+            }
+            base.CreateHandle();
+        }
+
+        /// <summary>
         /// Sizes the surface to the video window; the pane gives DirectShow the same size.
         /// </summary>
         public void SetWindowSize(int width, int height)

@@ -118,7 +118,6 @@ namespace Torrimex.Obdatra.DataCaching
 
         /// <summary>
         /// Runs the accessor on the data set it names, with the set locked, then saves the set.
-        /// If the accessor throws, its changes are rolled back and the exception is passed on.
         /// </summary>
         /// <returns>What the accessor returned.</returns>
         public object AccessDataCache(BaseCacheAccessor accessor)
@@ -126,16 +125,7 @@ namespace Torrimex.Obdatra.DataCaching
             DataSet dataSet = GetDataSet(FindDataSetType(accessor._RequiredDataSetName));
             lock (dataSet)
             {
-                object result;
-                try
-                {
-                    result = accessor.AccessCache(dataSet);
-                }
-                catch
-                {
-                    dataSet.RejectChanges();
-                    throw;
-                }
+                object result = accessor.AccessCache(dataSet);
                 dataSet.AcceptChanges();
                 Save(dataSet);
                 return result;

@@ -1,6 +1,6 @@
 // Stand-in for the platform's setup properties (Torrimex.Obdatra.SetupProperties.GlobalProperties): the
 // entertainment settings made in the platform's setup, from the MusicLibraryFolder, VideoLibraryFolder,
-// MusicVolume, VideoVolume, CDVolume and DVDVolume settings. Changing a setting publishes its change event
+// MusicVolume, VideoVolume, CDVolume, DVDVolume and RecordCDBitRate settings. Changing a setting publishes its change event
 // through the event mediator, as the platform's setup does.
 using System;
 using Torrimex.Obdatra.EventMediator;
@@ -22,6 +22,7 @@ namespace Torrimex.Obdatra.SetupProperties
         private const string VideoVolumeKey = "VideoVolume";
         private const string CDVolumeKey = "CDVolume";
         private const string DVDVolumeKey = "DVDVolume";
+        private const string RecordCDBitRateKey = "RecordCDBitRate";
 
         /// <summary>
         /// The volume (0-100) of a volume setting that is not set.
@@ -145,6 +146,23 @@ namespace Torrimex.Obdatra.SetupProperties
             {
                 StandInSettings.Set(DVDVolumeKey, value.ToString());
                 EventMediatorFacade.Publish(new EntertainmentDVDVolumeChangedEventArgs(value));
+            }
+        }
+
+        /// <summary>
+        /// The bit rate CD tracks are recorded at, in kbit/s (setting RecordCDBitRate, 128 when not set).
+        /// Setting it publishes EntertainmentWMABitrateChangedEventArgs.
+        /// </summary>
+        public RecordCDBitRateSetting EntertainmentRecordCDBitRate
+        {
+            get
+            {
+                return (RecordCDBitRateSetting)int.Parse(StandInSettings.Get(RecordCDBitRateKey, ((int)RecordCDBitRateSetting.Kbps128).ToString()));
+            }
+            set
+            {
+                StandInSettings.Set(RecordCDBitRateKey, ((int)value).ToString());
+                EventMediatorFacade.Publish(new EntertainmentWMABitrateChangedEventArgs(value));
             }
         }
 

@@ -66,6 +66,10 @@ namespace AxWMPLib
         private string _uiMode = "full";
         private ContainerControl _containingControl;
         private AxHost.State _ocxState;
+        private Form _fullScreenForm;
+        private Control _windowedParent;
+        private int _windowedIndex;
+        private Rectangle _windowedBounds;
 
         #endregion
 
@@ -176,12 +180,20 @@ namespace AxWMPLib
         }
 
         /// <summary>
-        /// Whether the picture fills the screen (a flag only: this player shows no picture).
+        /// Whether the picture fills the screen: the control moves to a borderless window over the
+        /// whole screen, and back to its place.
         /// </summary>
         public bool fullScreen
         {
             get { return _fullScreen; }
-            set { _fullScreen = value; }
+            set
+            {
+                if (value != _fullScreen)
+                {
+                    _fullScreen = value;
+                    ShowFullScreen(value);
+                }
+            }
         }
 
         /// <summary>
@@ -289,6 +301,22 @@ namespace AxWMPLib
             }
         }
 
+        /// <summary>
+        /// The picture: this player decodes none, so it shows what it plays (name, position and
+        /// length, rate while scanning).
+        /// </summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (_currentItem != null)
+            {
+                string text = _currentItem.name + Environment.NewLine + TimeText(CurrentPosition)
+                    + (CurrentDuration > 0 ? " / " + TimeText(CurrentDuration) : string.Empty)
+                    + (IsRunning && _rate != 1.0 ? "  x" + _rate : string.Empty);
+                TextRenderer.DrawText(e.Graphics, text, Font, ClientRectangle, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
@@ -296,8 +324,56 @@ namespace AxWMPLib
                 _timer.Stop();
                 _timer.Dispose();
                 _clock.Stop();
+                if (_fullScreenForm != null)
+                {
+                    _fullScreenForm.Controls.Remove(this);
+                    _fullScreenForm.Dispose();
+                    _fullScreenForm = null;
+                }
             }
             base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Seconds as m:ss.
+        /// </summary>
+        private static string TimeText(double seconds)
+        {
+            int whole = (int)seconds;
+            return string.Format("{0}:{1:00}", whole / 60, whole % 60);
+        }
+
+        /// <summary>
+        /// Moves the control to a window over the whole screen, or back to where it was.
+        /// </summary>
+        private void ShowFullScreen(bool full)
+        {
+            if (full)
+            {
+                _windowedParent = Parent;
+                _windowedIndex = Parent == null ? 0 : Parent.Controls.GetChildIndex(this);
+                _windowedBounds = Bounds;
+                _fullScreenForm = new Form();
+                _fullScreenForm.FormBorderStyle = FormBorderStyle.None;
+                _fullScreenForm.StartPosition = FormStartPosition.Manual;
+                _fullScreenForm.Bounds = Screen.PrimaryScreen.Bounds;
+                _fullScreenForm.BackColor = Color.Black;
+                _fullScreenForm.Controls.Add(this);
+                Bounds = _fullScreenForm.ClientRectangle;
+                _fullScreenForm.Show();
+            }
+            else if (_fullScreenForm != null)
+            {
+                _fullScreenForm.Controls.Remove(this);
+                if (_windowedParent != null && !_windowedParent.IsDisposed)
+                {
+                    _windowedParent.Controls.Add(this);
+                    _windowedParent.Controls.SetChildIndex(this, _windowedIndex);
+                }
+                Bounds = _windowedBounds;
+                _fullScreenForm.Dispose();
+                _fullScreenForm = null;
+            }
         }
 
         /// <summary>
@@ -644,7 +720,8 @@ namespace AxWMPLib
         /// At the end of an item the next one in play order plays (after the last, the first when loop is
         /// on); at the end of the playlist the player stops at its first item. Scanning backward to the
         /// start plays on at normal speed. Once a second the drives are looked at: a changed disc raises
-        /// CdromMediaChange and stops its own playback.
+        /// CdromMediaChange and stops its own playback, and its playlist goes with it (the player is
+        /// left with an empty one).
         /// </summary>
         private void OnTick()
         {
@@ -687,6 +764,8 @@ namespace AxWMPLib
                         if (_currentItem != null && (_currentItem.sourceURL.StartsWith("wmpcd" + discPrefix, StringComparison.Ordinal) || _currentItem.sourceURL.StartsWith("wmpdvd" + discPrefix, StringComparison.Ordinal)))
                         {
                             Stop();
+                            _currentPlaylist = new WMPPlaylist(string.Empty);
+                            ChangeCurrentItem(null);
                         }
                         int cdromNum = drive.Index;
                         _pendingEvents.Enqueue(() =>
@@ -704,6 +783,10 @@ namespace AxWMPLib
         private void Timer_Tick(object sender, EventArgs e)
         {
             Operate(OnTick);
+            if (Visible)
+            {
+                Invalidate();
+            }
         }
 
         #endregion

@@ -2,8 +2,11 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Torrimex.Obdatra.Data.GlobalData;
 using Torrimex.Obdatra.DataCaching;
+using Torrimex.Obdatra.LogicalDiskHelpers;
 using Xunit;
 
 // The tests share the data cache and the stand-in settings, so they run one at a time.
@@ -24,6 +27,24 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             DataCache.Instance.VideoLibraryFolder = Folder("VideoLibrary");
             DataCache.Instance.DataFolder = Folder("Data");
             DataCache.Instance.Reset();
+            ResetDriveMonitor();
+        }
+
+        /// <summary>
+        /// The drive monitor is one for the process: the handlers of the panes that earlier tests closed are
+        /// dropped, and its timer, which ticks only on the thread that started it, is started again on this
+        /// test's thread.
+        /// </summary>
+        private static void ResetDriveMonitor()
+        {
+            DeviceVolumeMonitorForm monitor = DeviceVolumeMonitorForm.Instance;
+            foreach (string name in new[] { "OnOpticalInserted", "OnOpticalRemoved", "OnRemovableInserted", "OnRemovableRemoved" })
+            {
+                typeof(DeviceVolumeMonitorForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(monitor, null);
+            }
+            Timer timer = (Timer)typeof(DeviceVolumeMonitorForm).GetField("_timer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(monitor);
+            timer.Stop();
+            timer.Start();
         }
 
         /// <summary>
@@ -60,6 +81,32 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         public static int Id(DataTable table, string filter)
         {
             return (int)table.Select(filter)[0][0];
+        }
+
+        /// <summary>
+        /// Writes a silent WAV file (8 kHz, 8 bit, mono) of the given length and returns its path.
+        /// </summary>
+        public static string Wav(string folder, string name, int seconds)
+        {
+            string path = Path.Combine(folder, name);
+            using (BinaryWriter writer = new BinaryWriter(File.Create(path)))
+            {
+                int size = 8000 * seconds;
+                writer.Write(System.Text.Encoding.ASCII.GetBytes("RIFF"));
+                writer.Write(36 + size);
+                writer.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)1);
+                writer.Write(8000);
+                writer.Write(8000);
+                writer.Write((short)1);
+                writer.Write((short)8);
+                writer.Write(System.Text.Encoding.ASCII.GetBytes("data"));
+                writer.Write(size);
+                writer.Write(Enumerable.Repeat((byte)128, size).ToArray());
+            }
+            return path;
         }
 
         public void Dispose()

@@ -39,6 +39,36 @@ namespace Torrimex.Obdatra.UI
             Controls.Add(item);
             Controls.SetChildIndex(item, 0);
         }
+
+        /// <summary>
+        /// Buttons keep their height (56) while they all fit; else they share the panel's height, so that
+        /// every button of the panel is shown.
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            List<MultiButton> buttons = new List<MultiButton>();
+            int otherHeight = 0;
+            foreach (Control item in Controls)
+            {
+                if (item is MultiButton)
+                {
+                    buttons.Add((MultiButton)item);
+                }
+                else if (!(item is NavScroller))
+                {
+                    otherHeight += item.Height;
+                }
+            }
+            int height = (buttons.Count == 0) ? 0 : Math.Min(56, (ClientSize.Height - otherHeight) / buttons.Count);
+            foreach (MultiButton button in buttons)
+            {
+                if (height > 0 && button.Height != height)
+                {
+                    button.Height = height;
+                }
+            }
+            base.OnLayout(levent);
+        }
     }
 
     /// <summary>

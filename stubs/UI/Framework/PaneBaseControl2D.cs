@@ -78,6 +78,8 @@ namespace Torrimex.Obdatra.Applications.Common
             pnlPane.Name = "pnlPane";
             pnlPane.Dock = DockStyle.Fill;
             pnlPane.BackColor = Color.White;
+            pnlPane.Paint += new PaintEventHandler(PnlPane_Paint);
+            pnlPane.Layout += new LayoutEventHandler(PnlPane_Layout);
             Controls.Add(pnlPane);
             pnlPane.BringToFront();
 
@@ -473,6 +475,26 @@ namespace Torrimex.Obdatra.Applications.Common
         private void MessageBottomButton_Click(object sender, EventArgs e)
         {
             CloseMessage(false);
+        }
+
+        /// <summary>
+        /// The pane's backdrop is dark (the application's transparent notices are white); its controls
+        /// keep the white they take from pnlPane.
+        /// </summary>
+        private void PnlPane_Paint(object sender, PaintEventArgs e)
+        {
+            e.Graphics.Clear(Color.FromArgb(20, 30, 40));
+        }
+
+        /// <summary>
+        /// The menu stays over the content, which a pane may size to the whole of pnlPane (a video).
+        /// </summary>
+        private void PnlPane_Layout(object sender, LayoutEventArgs e)
+        {
+            if (pnlMenus.Parent == pnlPane && pnlPane.Controls.GetChildIndex(pnlMenus) != 0)
+            {
+                pnlMenus.BringToFront();
+            }
         }
 
         /// <summary>

@@ -88,7 +88,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         private NavGrid _playlistTracksGrid;
         private TextBox _playlistName;
         private Displaying _playlistLibraryView = Displaying.DoNotDisplay;
-        private List<LibraryTrack> _playlistLibraryTracks = new List<LibraryTrack>();
         private List<int> _playlistTrackIDs = new List<int>();
         private List<int> _playlistPositions = new List<int>();
         private int _currentPlaylistID = -1;
@@ -541,8 +540,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         public void DisplayLibraryMaintainPlayList()
         {
             _currentDialog = dialogMaintainPlaylist.Key;
-            _playlistLibraryTracks = ReadLibraryTracks(_playlistLibraryView);
-            FillTrackGrid(_playlistLibraryGrid, _playlistLibraryTracks);
+            FillTrackGrid(_playlistLibraryGrid, ReadLibraryTracks(_playlistLibraryView));
         }
 
         /// <summary>
@@ -582,8 +580,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             _playlistLibraryView = ViewFromDomainData(viewBy);
             ((MultiButton)sender).AdditionalButtonText = LT.Get(viewBy);
 
-            _playlistLibraryTracks = ReadLibraryTracks(_playlistLibraryView);
-            FillTrackGrid(_playlistLibraryGrid, _playlistLibraryTracks);
+            FillTrackGrid(_playlistLibraryGrid, ReadLibraryTracks(_playlistLibraryView));
 
             DialogViewByChangedDelegate handler = DialogViewByChanged;
             if (handler != null)
@@ -1341,8 +1338,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         {
             if (_playlistLibraryGrid != null)
             {
-                _playlistLibraryTracks = ReadLibraryTracks(_playlistLibraryView);
-                FillTrackGrid(_playlistLibraryGrid, _playlistLibraryTracks);
+                FillTrackGrid(_playlistLibraryGrid, ReadLibraryTracks(_playlistLibraryView));
                 DisplayPlaylist();
             }
             if (_musicFileGrid != null)
@@ -1404,7 +1400,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 string trackArtist = (tags.Artist.Length > 0) ? tags.Artist : album.Artist;
                 int number = (tags.Number > 0) ? tags.Number : i + 1;
 
-                AddTrackToMusicLibrary(album.Name, album.Artist, genre, albumTags.Publisher, albumTags.Year, album.Folder,
+                AddTrackToMusicLibrary(album.Name, album.Artist, genre, albumTags.Publisher, albumTags.Year, trackURLs[i],
                     album.Name + "(" + album.Artist + ")", imageURL, imageURL, tags.Title, trackArtist, trackGenre, trackURLs[i],
                     FormatLength(tags.Seconds), string.Empty, string.Empty, number, tags.Seconds, portableDrive, false);
             }
@@ -1463,7 +1459,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                     List<string> tracks = MediaFiles(albumFolder, AudioExtensions);
                     if (tracks.Count > 0)
                     {
-                        albums.Add(new PortableAlbum(Path.GetFileName(artistFolder), Path.GetFileName(albumFolder), albumFolder, tracks,
+                        albums.Add(new PortableAlbum(Path.GetFileName(artistFolder), Path.GetFileName(albumFolder), tracks,
                             CoverArt(albumFolder)));
                     }
                 }
@@ -2103,15 +2099,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         {
             public readonly string Artist;
             public readonly string Name;
-            public readonly string Folder;
             public readonly List<string> Tracks;
             public readonly string CoverArt;
 
-            public PortableAlbum(string artist, string name, string folder, List<string> tracks, string coverArt)
+            public PortableAlbum(string artist, string name, List<string> tracks, string coverArt)
             {
                 Artist = artist;
                 Name = name;
-                Folder = folder;
                 Tracks = tracks;
                 CoverArt = coverArt;
             }

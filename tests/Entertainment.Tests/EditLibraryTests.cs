@@ -391,9 +391,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             // The monitor looks at the drives each second: it sees the drive missing, then inserted.
             Pump(() => false, 1.2);
             Drive("E", "Artist C", "Album Three", "01 Drive Song");
-            bool seen = Pump(() => PaneButton("btnUsePortable").Enabled, 5);
-            if (!seen) { var m = Torrimex.Obdatra.LogicalDiskHelpers.DeviceVolumeMonitorForm.Instance; var t = m.GetType(); var tm = (Timer)t.GetField("_timer", BindingFlags.NonPublic|BindingFlags.Instance).GetValue(m); Console.Error.WriteLine("DIAG thread=" + System.Threading.Thread.CurrentThread.ManagedThreadId + " timerThread=" + ((System.Threading.Thread)typeof(Timer).GetField("thread", BindingFlags.NonPublic|BindingFlags.Instance).GetValue(tm)).ManagedThreadId + " mask=" + t.GetField("_removableMask", BindingFlags.NonPublic|BindingFlags.Instance).GetValue(m) + " handlers=" + ((Delegate)t.GetField("OnRemovableInserted", BindingFlags.NonPublic|BindingFlags.Instance).GetValue(m))?.GetInvocationList().Length + " enabled=" + tm.Enabled + " drives=" + Controller().DrivesAvailable + " media=" + Controller().MediaDirectoriesAvailable + " setting=" + StandInSettings.Get("RemovableDrives", "")); }
-            Assert.True(seen);
+            Assert.True(Pump(() => PaneButton("btnUsePortable").Enabled, 5));
             Assert.True(PaneButton("btnTransfer").Enabled);
             Press("btnUsePortable");
             MusicLibrary library = TempFolders.Library(true);

@@ -39,6 +39,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         private const string ViewPlaylistByState = "HDMViewPlaylistBy";
 
+        /// <summary>
+        /// The choices (DomainData) of the maintain-playlist dialog's view-by button, in its order.
+        /// </summary>
+        private static readonly string[] ViewByChoices = { "Album", "Artist", "Genre" };
+
         private const int ListRowHeight = 40;
         private const int ScrollButtonsWidth = 40;
         private const int FieldHeight = 32;
@@ -87,7 +92,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         private NavGrid _playlistLibraryGrid;
         private NavGrid _playlistTracksGrid;
         private TextBox _playlistName;
-        private Displaying _playlistLibraryView = Displaying.DoNotDisplay;
+        private string _playlistLibraryView;
         private List<int> _playlistTrackIDs = new List<int>();
         private List<int> _playlistPositions = new List<int>();
         private int _currentPlaylistID = -1;
@@ -281,7 +286,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         public string CurrentDialog
         {
-            set { _currentDialog = value ?? string.Empty; }
+            set { _currentDialog = value; }
         }
 
         /// <summary>
@@ -307,7 +312,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             menuDelegates.Add(new MultiChangedEventHandler(DoSelectDrive));
 
             //btnReturn
-            menuDelegates.Add(new MultiChangedEventHandler(DoReturnFromSelectDrive));
+            menuDelegates.Add(new MultiChangedEventHandler(DoCloseDialog));
 
             return menuDelegates;
         }
@@ -345,7 +350,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             menuDelegates.Add(new MultiChangedEventHandler(DoChooseExistingPlaylist));
 
             //btnDone
-            menuDelegates.Add(new MultiChangedEventHandler(DoReturnFromMaintainPlaylist));
+            menuDelegates.Add(new MultiChangedEventHandler(DoCloseDialog));
 
             return menuDelegates;
         }
@@ -386,7 +391,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             menuDelegates.Add(new MultiChangedEventHandler(DoChooseImage));
 
             //btnReturn
-            menuDelegates.Add(new MultiChangedEventHandler(DoReturnFromEditMusicFile));
+            menuDelegates.Add(new MultiChangedEventHandler(DoCloseDialog));
 
             return menuDelegates;
         }
@@ -418,7 +423,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             menuDelegates.Add(new MultiChangedEventHandler(DoCopyFromPortable));
 
             //btnReturn
-            menuDelegates.Add(new MultiChangedEventHandler(DoReturnFromCopyFromPortable));
+            menuDelegates.Add(new MultiChangedEventHandler(DoCloseDialog));
 
             return menuDelegates;
         }
@@ -437,7 +442,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             menuDelegates.Add(new MultiChangedEventHandler(DoDeleteVideo));
 
             //btnReturn
-            menuDelegates.Add(new MultiChangedEventHandler(DoReturnFromEditVideo));
+            menuDelegates.Add(new MultiChangedEventHandler(DoCloseDialog));
 
             return menuDelegates;
         }
@@ -446,12 +451,19 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
         #region Dialog initialisers
 
+        /// <summary>
+        /// The select-drive dialog: its list of drives.
+        /// </summary>
         public void InitialiseSelectDriveDialog()
         {
             dialogSelectDrive.DialogTitle = LT.Get("Select Portable Drive");
-            _driveGrid = AddList(dialogSelectDrive, 1, new float[] { 1f }, false, out _);
+            _driveGrid = AddList(dialogSelectDrive, ListRowHeight, new float[] { 1f }, false, out _);
         }
 
+        /// <summary>
+        /// The maintain-playlist dialog: the library and playlist lists, the name field, and the view-by
+        /// button as last saved.
+        /// </summary>
         public void InitialiseMaintainPlaylistDialog()
         {
             dialogMaintainPlaylist.DialogTitle = LT.Get("Maintain Playlist");
@@ -466,13 +478,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
             Panel libraryPanel = new Panel();
             libraryPanel.Dock = DockStyle.Fill;
-            _playlistLibraryGrid = AddList(libraryPanel, 2, new float[] { 0.45f, 0.55f }, true, out _);
+            _playlistLibraryGrid = AddList(libraryPanel, ListRowHeight, new float[] { 0.45f, 0.55f }, true, out _);
             AddCaption(libraryPanel, LT.Get("Library"));
             lists.Controls.Add(libraryPanel, 0, 0);
 
             Panel playlistPanel = new Panel();
             playlistPanel.Dock = DockStyle.Fill;
-            _playlistTracksGrid = AddList(playlistPanel, 2, new float[] { 0.15f, 0.85f }, false, out _);
+            _playlistTracksGrid = AddList(playlistPanel, ListRowHeight, new float[] { 0.15f, 0.85f }, false, out _);
             AddCaption(playlistPanel, LT.Get("Playlist"));
             lists.Controls.Add(playlistPanel, 1, 0);
 
@@ -480,23 +492,30 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             Panel fields = AddFieldsPanel(dialogMaintainPlaylist, 1);
             _playlistName = AddTextField(fields, LT.Get("Name"));
 
-            // The library view starts as it was last saved.
-            _playlistLibraryView = ViewFromDomainData(GetStateSetting(ViewPlaylistByState));
+            // The library view starts as it was last saved (never saved: by album).
+            int viewIndex = Math.Max(0, Array.IndexOf(ViewByChoices, GetStateSetting(ViewPlaylistByState)));
+            _playlistLibraryView = ViewByChoices[viewIndex];
             MultiButton viewBy = dialogMaintainPlaylist.DialogMenu.GetButton(MainPanel, "btnViewBy");
-            viewBy.AdditionalButtonText = LT.Get(DomainDataFromView(_playlistLibraryView));
-            viewBy.CurrentSelectedChildIndex = ViewIndex(_playlistLibraryView);
+            viewBy.AdditionalButtonText = LT.Get(_playlistLibraryView);
+            viewBy.CurrentSelectedChildIndex = viewIndex;
         }
 
+        /// <summary>
+        /// The select-playlist dialog: its list of playlists.
+        /// </summary>
         public void InitialiseSelectPlayListDialog()
         {
             dialogSelectPlayList.DialogTitle = LT.Get("Select Playlist");
-            _selectPlaylistGrid = AddList(dialogSelectPlayList, 2, new float[] { 0.75f, 0.25f }, false, out _);
+            _selectPlaylistGrid = AddList(dialogSelectPlayList, ListRowHeight, new float[] { 0.75f, 0.25f }, false, out _);
         }
 
+        /// <summary>
+        /// The edit-music dialog: the library's tracks and the chosen track's title, artist and genre.
+        /// </summary>
         public void InitialiseEditMusicFileDialog()
         {
             dialogEditMusicLibrary.DialogTitle = LT.Get("Edit Music Library");
-            _musicFileGrid = AddList(dialogEditMusicLibrary, 2, new float[] { 0.45f, 0.55f }, false, out _musicFileScrollButtons);
+            _musicFileGrid = AddList(dialogEditMusicLibrary, ListRowHeight, new float[] { 0.45f, 0.55f }, false, out _musicFileScrollButtons);
             _musicFileGrid.RowSelected += new GridRowClickedEventHandler(_musicFileGrid_RowSelected);
 
             Panel fields = AddFieldsPanel(dialogEditMusicLibrary, 3);
@@ -505,23 +524,31 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             _trackGenre = AddTextField(fields, LT.Get("Genre"));
         }
 
+        /// <summary>
+        /// The choose-image dialog: the album folder's images.
+        /// </summary>
         public void InitialiseChooseImageDialog()
         {
             dialogChooseImage.DialogTitle = LT.Get("Choose Album Image");
-            _imageGrid = AddList(dialogChooseImage, 2, new float[] { 0.25f, 0.75f }, false, out _);
-            _imageGrid.Initialise(2, ListRowHeight * 2, new float[] { 0.25f, 0.75f });
+            _imageGrid = AddList(dialogChooseImage, ListRowHeight * 2, new float[] { 0.25f, 0.75f }, false, out _);
         }
 
+        /// <summary>
+        /// The copy-from-portable dialog: the drive's albums or videos.
+        /// </summary>
         public void InitialisePortableDriveDialog()
         {
             dialogCopyFromPortable.DialogTitle = LT.Get("Transfer from Portable Drive");
-            _portableGrid = AddList(dialogCopyFromPortable, 1, new float[] { 1f }, true, out _);
+            _portableGrid = AddList(dialogCopyFromPortable, ListRowHeight, new float[] { 1f }, true, out _);
         }
 
+        /// <summary>
+        /// The edit-video dialog: the video library and the chosen video's title, author and date.
+        /// </summary>
         public void InitialiseVideoDialog()
         {
             dialogEditVideoLibrary.DialogTitle = LT.Get("Edit Video Library");
-            _videoGrid = AddList(dialogEditVideoLibrary, 3, new float[] { 0.5f, 0.3f, 0.2f }, false, out _);
+            _videoGrid = AddList(dialogEditVideoLibrary, ListRowHeight, new float[] { 0.5f, 0.3f, 0.2f }, false, out _);
             _videoGrid.RowSelected += new GridRowClickedEventHandler(_videoGrid_RowSelected);
 
             Panel fields = AddFieldsPanel(dialogEditVideoLibrary, 3);
@@ -548,27 +575,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         public void CreateNewPlaylist()
         {
-            MusicLibrary library = Library;
-            List<int> existing = new List<int>();
-            lock (library)
-            {
-                foreach (MusicLibrary.PlayListRow playListRow in library.PlayList.Select())
-                {
-                    existing.Add(playListRow.PlayListID);
-                }
-            }
-
             DataCache.Instance.AccessDataCache(new AddPlayListToLibrary());
 
+            MusicLibrary library = Library;
             lock (library)
             {
-                foreach (MusicLibrary.PlayListRow playListRow in library.PlayList.Select())
-                {
-                    if (!existing.Contains(playListRow.PlayListID))
-                    {
-                        _currentPlaylistID = playListRow.PlayListID;
-                    }
-                }
+                // The accessor adds the new playlist as the table's last row.
+                _currentPlaylistID = library.PlayList[library.PlayList.Count - 1].PlayListID;
             }
 
             DisplayPlaylist();
@@ -576,16 +589,15 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
         private void DoMaintainPlaylistViewBy(object sender, MultiChangedEventArgs e)
         {
-            string viewBy = e.EventTemplate.DomainData;
-            _playlistLibraryView = ViewFromDomainData(viewBy);
-            ((MultiButton)sender).AdditionalButtonText = LT.Get(viewBy);
+            _playlistLibraryView = e.EventTemplate.DomainData;
+            ((MultiButton)sender).AdditionalButtonText = LT.Get(_playlistLibraryView);
 
             FillTrackGrid(_playlistLibraryGrid, ReadLibraryTracks(_playlistLibraryView));
 
             DialogViewByChangedDelegate handler = DialogViewByChanged;
             if (handler != null)
             {
-                handler(this, new DialogViewByEventArgs(ViewPlaylistByState, viewBy));
+                handler(this, new DialogViewByEventArgs(ViewPlaylistByState, _playlistLibraryView));
             }
         }
 
@@ -695,8 +707,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 name = library.PlayList.FindByPlayListID(_currentPlaylistID).Name;
             }
 
-            RaiseShowMessage(string.Format(LT.Get("Delete the playlist {0}?"), name), dialogMaintainPlaylist.DialogTitle,
-                LT.Get("Yes"), LT.Get("No"), new NavMessageResponseDelegate(DeletePlaylistAnswered));
+            Confirm(string.Format(LT.Get("Delete the playlist {0}?"), name), dialogMaintainPlaylist.DialogTitle,
+                new NavMessageResponseDelegate(DeletePlaylistAnswered));
         }
 
         private void DeletePlaylistAnswered(object sender, NavMessageResponseEventArgs e)
@@ -711,21 +723,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             PublishMusicLibraryChanged();
 
             // Another playlist is chosen, or a new one made, in the select-playlist dialog.
-            _maintainPlayListShowSelectDialog = true;
-            PopulateSelectPlaylistGrid();
-            SwitchDialog(dialogSelectPlayList.Key);
+            OpenSelectPlaylist();
         }
 
         private void DoChooseExistingPlaylist(object sender, MultiChangedEventArgs e)
         {
-            _maintainPlayListShowSelectDialog = true;
-            PopulateSelectPlaylistGrid();
-            SwitchDialog(dialogSelectPlayList.Key);
-        }
-
-        private void DoReturnFromMaintainPlaylist(object sender, MultiChangedEventArgs e)
-        {
-            SwitchDialog(string.Empty);
+            OpenSelectPlaylist();
         }
 
         /// <summary>
@@ -815,10 +818,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
-        /// Lists every playlist by name with its number of tracks.
+        /// Opens the select-playlist dialog from the maintain-playlist dialog, listing every playlist by
+        /// name with its number of tracks.
         /// </summary>
-        private void PopulateSelectPlaylistGrid()
+        private void OpenSelectPlaylist()
         {
+            _maintainPlayListShowSelectDialog = true;
             _selectPlaylistGrid.DeleteAllRows();
 
             MusicLibrary library = Library;
@@ -831,6 +836,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 }
             }
             _selectPlaylistGrid.Invalidate();
+            SwitchDialog(dialogSelectPlayList.Key);
         }
 
         #endregion
@@ -843,9 +849,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         public void ModifyFileDialogPopulateLibrary()
         {
             _currentDialog = dialogEditMusicLibrary.Key;
-            _musicFileTracks = ReadLibraryTracks(Displaying.Albums);
-            FillTrackGrid(_musicFileGrid, _musicFileTracks);
-            ShowTrackDetails(-1);
+            RefreshMusicFileGrid(-1);
         }
 
         /// <summary>
@@ -877,47 +881,33 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             string title = _trackTitle.Text.Trim();
             string artist = _trackArtist.Text.Trim();
             string genre = _trackGenre.Text.Trim();
-            bool changed = false;
 
+            List<BaseCacheAccessor> changes = new List<BaseCacheAccessor>();
             MusicLibrary library = Library;
-            string oldTitle;
-            string oldArtist;
-            string oldGenre;
-            int artistID = -1;
-            int genreID = -1;
             lock (library)
             {
                 MusicLibrary.TrackRow trackRow = library.Track.FindByTrackID(trackID);
-                oldTitle = trackRow.Name;
-                oldArtist = TrackArtistName(trackRow);
-                oldGenre = TrackGenreName(trackRow);
-                if (trackRow.TrackAlbumArtistRow != null && trackRow.TrackAlbumArtistRow.ArtistRow != null)
+                MusicLibrary.TrackAlbumArtistRow artistLink = trackRow.TrackAlbumArtistRow;
+                MusicLibrary.TrackAlbumGenreRow genreLink = trackRow.TrackAlbumGenreRow;
+                if (title.Length > 0 && title != trackRow.Name)
                 {
-                    artistID = trackRow.TrackAlbumArtistRow.ArtistRow.ArtistID;
+                    changes.Add(new UpdateTrack(trackID, title));
                 }
-                if (trackRow.TrackAlbumGenreRow != null && trackRow.TrackAlbumGenreRow.GenreRow != null)
+                if (artist.Length > 0 && artistLink != null && artistLink.ArtistRow != null && artist != artistLink.ArtistRow.ArtistName)
                 {
-                    genreID = trackRow.TrackAlbumGenreRow.GenreRow.GenreID;
+                    changes.Add(new UpdateArtist(artistLink.ArtistRow.ArtistID, artist));
+                }
+                if (genre.Length > 0 && genreLink != null && genreLink.GenreRow != null && genre != genreLink.GenreRow.Genre)
+                {
+                    changes.Add(new UpdateGenre(genreLink.GenreRow.GenreID, genre));
                 }
             }
 
-            if (title.Length > 0 && title != oldTitle)
+            foreach (BaseCacheAccessor change in changes)
             {
-                DataCache.Instance.AccessDataCache(new UpdateTrack(trackID, title));
-                changed = true;
+                DataCache.Instance.AccessDataCache(change);
             }
-            if (artist.Length > 0 && artist != oldArtist && artistID >= 0)
-            {
-                DataCache.Instance.AccessDataCache(new UpdateArtist(artistID, artist));
-                changed = true;
-            }
-            if (genre.Length > 0 && genre != oldGenre && genreID >= 0)
-            {
-                DataCache.Instance.AccessDataCache(new UpdateGenre(genreID, genre));
-                changed = true;
-            }
-
-            if (changed)
+            if (changes.Count > 0)
             {
                 RefreshMusicFileGrid(trackID);
                 PublishMusicLibraryChanged();
@@ -932,8 +922,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 return;
             }
 
-            RaiseShowMessage(string.Format(LT.Get("Delete {0} from the library?"), _trackTitle.Text), dialogEditMusicLibrary.DialogTitle,
-                LT.Get("Yes"), LT.Get("No"), new NavMessageResponseDelegate(DeleteMusicFileAnswered));
+            Confirm(string.Format(LT.Get("Delete {0} from the library?"), _trackTitle.Text), dialogEditMusicLibrary.DialogTitle,
+                new NavMessageResponseDelegate(DeleteMusicFileAnswered));
         }
 
         /// <summary>
@@ -991,24 +981,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             for (int i = 0; i < _imageFiles.Count; i++)
             {
                 _imageGrid.AddRow(i.ToString(), new string[] { string.Empty, Path.GetFileName(_imageFiles[i]) }, false);
-                try
-                {
-                    _imageGrid.SetCellImage(i, 0, _imageFiles[i], false);
-                }
-                catch (ArgumentException)
-                {
-                    // Not a picture the grid can draw: the row shows the file name only.
-                }
+                _imageGrid.SetCellImage(i, 0, _imageFiles[i], false);
             }
             _imageGrid.Invalidate();
 
             _editMusicShowChooseImage = true;
             SwitchDialog(dialogChooseImage.Key);
-        }
-
-        private void DoReturnFromEditMusicFile(object sender, MultiChangedEventArgs e)
-        {
-            SwitchDialog(string.Empty);
         }
 
         /// <summary>
@@ -1088,7 +1066,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         private void RefreshMusicFileGrid(int trackID)
         {
             int topRow = _musicFileGrid.CurrentTopRowIndex;
-            _musicFileTracks = ReadLibraryTracks(Displaying.Albums);
+            _musicFileTracks = ReadLibraryTracks("Album");
             FillTrackGrid(_musicFileGrid, _musicFileTracks);
             _musicFileGrid.ScrollToRowIndex(topRow);
 
@@ -1110,7 +1088,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         public void PopulateSelectDrivesDialog(bool forTransfer)
         {
-            _selectedDrive = null;
             _driveGrid.DeleteAllRows();
             foreach (string root in forTransfer ? ConnectedDrives() : MediaDrives())
             {
@@ -1176,14 +1153,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 return;
             }
 
-            StartBusy();
+            SetBusy(true);
             AddDriveMedia(drive);
             if (!_drivesInUse.Contains(drive))
             {
                 _drivesInUse.Add(drive);
             }
             PublishLibraryChanged();
-            EndBusy();
+            SetBusy(false);
         }
 
         private void DoSelectDrive(object sender, MultiChangedEventArgs e)
@@ -1206,11 +1183,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             }
         }
 
-        private void DoReturnFromSelectDrive(object sender, MultiChangedEventArgs e)
-        {
-            SwitchDialog(string.Empty);
-        }
-
         /// <summary>
         /// Copies the chosen albums (or videos) from the drive into the library and adds them to it.
         /// </summary>
@@ -1224,7 +1196,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 return;
             }
 
-            StartBusy();
+            SetBusy(true);
 
             DataTable media = new DataTable("Media");
             foreach (string column in new string[] { "MediaType", "URL", "ImageURL", "Artist", "AlbumName", "FileName" })
@@ -1247,11 +1219,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
                 for (int i = 0; i < media.Rows.Count; i++)
                 {
-                    string copied = (string)media.Rows[i]["FileName"];
-                    if (copied.StartsWith(videoLibrary) && File.Exists(copied))
+                    string copied = CopiedPath((string)media.Rows[i]["FileName"], videoLibrary);
+                    if (copied != null)
                     {
-                        DataCache.Instance.AccessDataCache(new AddVideoToLibrary(videoTags[i].Title, videoTags[i].Artist, videoTags[i].Year,
-                            copied.Substring(videoLibrary.Length)));
+                        DataCache.Instance.AccessDataCache(new AddVideoToLibrary(videoTags[i].Title, videoTags[i].Artist, videoTags[i].Year, copied));
                     }
                 }
                 PublishVideoLibraryChanged();
@@ -1273,23 +1244,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                     List<string> trackURLs = new List<string>();
                     foreach (DataRow row in media.Rows)
                     {
-                        string copied = (string)row["URL"];
-                        trackURLs.Add((copied.StartsWith(musicLibrary) && File.Exists(copied)) ? copied.Substring(musicLibrary.Length) : null);
+                        trackURLs.Add(CopiedPath((string)row["URL"], musicLibrary));
                     }
-                    string copiedImage = (string)media.Rows[0]["ImageURL"];
-                    string imageURL = (album.CoverArt.Length > 0 && copiedImage.StartsWith(musicLibrary)) ? copiedImage.Substring(musicLibrary.Length) : string.Empty;
-
-                    AddAlbumTracks(album, trackURLs, imageURL, false);
+                    AddAlbumTracks(album, trackURLs, CopiedPath((string)media.Rows[0]["ImageURL"], musicLibrary) ?? string.Empty, false);
                 }
                 PublishMusicLibraryChanged();
             }
 
-            EndBusy();
-        }
-
-        private void DoReturnFromCopyFromPortable(object sender, MultiChangedEventArgs e)
-        {
-            SwitchDialog(string.Empty);
+            SetBusy(false);
         }
 
         private void RemovableDriveInserted(int unitMask)
@@ -1407,17 +1369,22 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
+        /// The path, relative to the library, of a file that PortableDriveController copied into the library
+        /// (it gives the copy's full path); null when the file was not copied.
+        /// </summary>
+        private static string CopiedPath(string path, string library)
+        {
+            return (path.StartsWith(library) && File.Exists(path)) ? path.Substring(library.Length) : null;
+        }
+
+        /// <summary>
         /// The drive chosen in the select-drive dialog (once), else the first of the candidates, else null.
         /// </summary>
         private string TakeChosenDrive(List<string> candidates)
         {
-            string drive = _selectedDrive;
+            string drive = _selectedDrive ?? ((candidates.Count > 0) ? candidates[0] : null);
             _selectedDrive = null;
-            if (drive != null)
-            {
-                return candidates.Contains(drive) ? drive : null;
-            }
-            return (candidates.Count > 0) ? candidates[0] : null;
+            return drive;
         }
 
         private static List<string> ConnectedDrives()
@@ -1582,8 +1549,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 return;
             }
 
-            RaiseShowMessage(string.Format(LT.Get("Delete {0} from the library?"), _videoTitle.Text), dialogEditVideoLibrary.DialogTitle,
-                LT.Get("Yes"), LT.Get("No"), new NavMessageResponseDelegate(DeleteVideoAnswered));
+            Confirm(string.Format(LT.Get("Delete {0} from the library?"), _videoTitle.Text), dialogEditVideoLibrary.DialogTitle,
+                new NavMessageResponseDelegate(DeleteVideoAnswered));
         }
 
         private void DeleteVideoAnswered(object sender, NavMessageResponseEventArgs e)
@@ -1599,11 +1566,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             FillVideoGrid();
             ResetDialogText();
             PublishVideoLibraryChanged();
-        }
-
-        private void DoReturnFromEditVideo(object sender, MultiChangedEventArgs e)
-        {
-            SwitchDialog(string.Empty);
         }
 
         private int SelectedVideoID()
@@ -1699,6 +1661,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
         #region Private methods
 
+        /// <summary>
+        /// Return (or Done): closes the dialog, back to the pane.
+        /// </summary>
+        private void DoCloseDialog(object sender, MultiChangedEventArgs e)
+        {
+            SwitchDialog(string.Empty);
+        }
+
         private void RaiseShowMessage(string message, string title, string topButtonText, string bottomButtonText, NavMessageResponseDelegate method)
         {
             ShowMessageDelegate handler = ShowMessage;
@@ -1717,6 +1687,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
+        /// A Yes/No question; answered calls back with the answer.
+        /// </summary>
+        private void Confirm(string message, string title, NavMessageResponseDelegate answered)
+        {
+            RaiseShowMessage(message, title, LT.Get("Yes"), LT.Get("No"), answered);
+        }
+
+        /// <summary>
         /// Closes the dialog open (if any) and opens the given one (empty: none).
         /// </summary>
         private void SwitchDialog(string showDialogKey)
@@ -1732,27 +1710,17 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
-        /// Shows the busy dialog and the pane as unavailable while the work runs.
+        /// Shows the busy dialog and the pane as unavailable while the work runs (busy), or closes it
+        /// when the work is done.
         /// </summary>
-        private void StartBusy()
+        private void SetBusy(bool busy)
         {
-            SwitchDialog(dialogBusy.Key);
+            SwitchDialog(busy ? dialogBusy.Key : string.Empty);
 
             SystemBusyDelegate handler = SystemBusy;
             if (handler != null)
             {
-                handler(this, new SystemBusyEventArgs(true));
-            }
-        }
-
-        private void EndBusy()
-        {
-            SwitchDialog(string.Empty);
-
-            SystemBusyDelegate handler = SystemBusy;
-            if (handler != null)
-            {
-                handler(this, new SystemBusyEventArgs(false));
+                handler(this, new SystemBusyEventArgs(busy));
             }
         }
 
@@ -1816,9 +1784,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
-        /// The library's tracks grouped by album, artist or genre, each group in album and track order.
+        /// The library's tracks grouped by album, artist or genre (viewBy "Album", "Artist" or "Genre"),
+        /// each group in album and track order.
         /// </summary>
-        private static List<LibraryTrack> ReadLibraryTracks(Displaying view)
+        private static List<LibraryTrack> ReadLibraryTracks(string viewBy)
         {
             List<LibraryTrack> tracks = new List<LibraryTrack>();
             MusicLibrary library = Library;
@@ -1829,12 +1798,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                     MusicLibrary.AlbumRow albumRow = trackRow.AlbumRow;
                     string albumName = (albumRow == null) ? string.Empty : albumRow.Name;
                     string group;
-                    switch (view)
+                    switch (viewBy)
                     {
-                        case Displaying.Artists:
+                        case "Artist":
                             group = TrackArtistName(trackRow);
                             break;
-                        case Displaying.Genres:
+                        case "Genre":
                             group = TrackGenreName(trackRow);
                             break;
                         default:
@@ -1889,48 +1858,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             return (link == null || link.GenreRow == null) ? string.Empty : link.GenreRow.Genre;
         }
 
-        private static Displaying ViewFromDomainData(string viewBy)
-        {
-            switch (viewBy)
-            {
-                case "Artist":
-                    return Displaying.Artists;
-                case "Genre":
-                    return Displaying.Genres;
-                default:
-                    return Displaying.Albums;
-            }
-        }
-
-        private static string DomainDataFromView(Displaying view)
-        {
-            switch (view)
-            {
-                case Displaying.Artists:
-                    return "Artist";
-                case Displaying.Genres:
-                    return "Genre";
-                default:
-                    return "Album";
-            }
-        }
-
-        /// <summary>
-        /// The view-by button's choice index: Album 0, Artist 1, Genre 2.
-        /// </summary>
-        private static int ViewIndex(Displaying view)
-        {
-            switch (view)
-            {
-                case Displaying.Artists:
-                    return 1;
-                case Displaying.Genres:
-                    return 2;
-                default:
-                    return 0;
-            }
-        }
-
         /// <summary>
         /// "m:ss" for a length in seconds.
         /// </summary>
@@ -1969,13 +1896,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
-        /// Adds a list (grid filling the parent, its scroll buttons on the right) to a dialog or panel.
+        /// Adds a list (grid filling the parent, a column for each width, its scroll buttons on the right)
+        /// to a dialog or panel.
         /// </summary>
-        private NavGrid AddList(Control parent, int columns, float[] widths, bool multiSelect, out NavScrollButtons scrollButtons)
+        private NavGrid AddList(Control parent, int rowHeight, float[] widths, bool multiSelect, out NavScrollButtons scrollButtons)
         {
             NavGrid grid = new NavGrid();
             grid.Dock = DockStyle.Fill;
-            grid.Initialise(columns, ListRowHeight, widths);
+            grid.Initialise(widths.Length, rowHeight, widths);
             grid.MultiSelect = multiSelect;
             parent.Controls.Add(grid);
 

@@ -131,10 +131,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
                     Lame.lame_set_in_samplerate(encoder, sampleRate);
                     Lame.lame_set_brate(encoder, _bitRate);
                     Lame.lame_set_bWriteVbrTag(encoder, 0);
-                    if (Lame.lame_init_params(encoder) < 0)
-                    {
-                        throw new InvalidOperationException("The MP3 encoder does not take " + channels + " channels at " + sampleRate + " Hz and " + _bitRate + " kbit/s.");
-                    }
+                    Lame.lame_init_params(encoder);
 
                     destination = new FileStream(track.Destination, FileMode.Create, FileAccess.Write);
                     int bytesPerFrame = channels * bitsPerSample / 8;
@@ -195,12 +192,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
         private static long ReadWaveHeader(BinaryReader reader, out int channels, out int sampleRate, out int bitsPerSample)
         {
             channels = sampleRate = bitsPerSample = 0;
-            if (new string(reader.ReadChars(4)) != "RIFF")
-            {
-                throw new InvalidDataException("The disc track is not a WAV file.");
-            }
-            reader.ReadInt32();
-            reader.ReadChars(4);
+            // "RIFF", its length, "WAVE"
+            reader.ReadBytes(12);
             while (true)
             {
                 string chunk = new string(reader.ReadChars(4));
@@ -215,10 +208,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
                 }
                 if (chunk == "fmt ")
                 {
-                    if (reader.ReadInt16() != 1)
-                    {
-                        throw new InvalidDataException("The disc track is not PCM audio.");
-                    }
+                    // Format tag, channels, sample rate, byte rate, block align, bits per sample.
+                    reader.ReadInt16();
                     channels = reader.ReadInt16();
                     sampleRate = reader.ReadInt32();
                     reader.ReadInt32();

@@ -16,12 +16,18 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
     {
         #region Member Variables
 
-        /// <summary>Height of each album detail field and of the progress marker.</summary>
+        /// <summary>
+        /// Height of each album detail field and of the progress marker.
+        /// </summary>
         private const int RowHeight = 40;
 
-        /// <summary>The disc's tracks: number, name and length.</summary>
+        /// <summary>
+        /// The disc's tracks: number, name and length.
+        /// </summary>
         public NavGrid _recordGrid = new NavGrid();
-        /// <summary>How much of the track being ripped is done, in percent.</summary>
+        /// <summary>
+        /// How much of the track being ripped is done, in percent.
+        /// </summary>
         public TrackProgressionMarker trackProgressionMarker1 = new TrackProgressionMarker();
 
         private TextBox _album = new TextBox();

@@ -54,15 +54,23 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
     {
         #region Member Variables
 
-        /// <summary>Height of the progress marker under the queue.</summary>
+        /// <summary>
+        /// Height of the progress marker under the queue.
+        /// </summary>
         private const int MarkerHeight = 40;
 
-        /// <summary>The queue: track number, "Track (Artist)" and length, coded by TrackID.</summary>
+        /// <summary>
+        /// The queue: track number, "Track (Artist)" and length, coded by TrackID.
+        /// </summary>
         public NavGrid _tracksGrid = new NavGrid();
         public TrackProgressionMarker trackProgressionMarker1 = new TrackProgressionMarker();
-        /// <summary>Ticks while a track plays; the pane polls the player's position on each tick.</summary>
+        /// <summary>
+        /// Ticks while a track plays; the pane polls the player's position on each tick.
+        /// </summary>
         public Timer _trackTimer = new Timer();
-        /// <summary>True while tracks play in shuffled order.</summary>
+        /// <summary>
+        /// True while tracks play in shuffled order.
+        /// </summary>
         public bool _shuffle;
 
         private PictureBox _cover = new PictureBox();
@@ -156,8 +164,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
         #region Header and progress marker
 
         /// <summary>
-        /// Shows the playing track's album details. A cover image that cannot be read leaves the
-        /// cover blank. The duration is in seconds.
+        /// Shows the playing track's album details. A missing cover image leaves the cover blank.
+        /// The duration is in seconds.
         /// </summary>
         public void DisplayHeaderInformation(string artist, string album, string genre, string largeImagePath, string publisher, string releaseDate, double duration)
         {
@@ -171,28 +179,24 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
             Image oldCover = _cover.Image;
             _cover.Image = LoadImage(largeImagePath);
             if (oldCover != null)
+            {
                 oldCover.Dispose();
+            }
         }
 
         /// <summary>
-        /// A copy of the image file, so the file is not held open; null when it is missing or
-        /// not an image.
+        /// A copy of the image file, so the file is not held open; null when it is missing.
         /// </summary>
         private static Image LoadImage(string path)
         {
             if (!File.Exists(path))
-                return null;
-            try
             {
-                using (MemoryStream stream = new MemoryStream(File.ReadAllBytes(path)))
-                using (Image image = Image.FromStream(stream))
-                {
-                    return new Bitmap(image);
-                }
+                return null;
             }
-            catch (ArgumentException)
+            using (MemoryStream stream = new MemoryStream(File.ReadAllBytes(path)))
+            using (Image image = Image.FromStream(stream))
             {
-                return null;
+                return new Bitmap(image);
             }
         }
 
@@ -220,7 +224,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
         public void SetTrackProgressionMarker(int percent)
         {
             if (percent >= 0)
+            {
                 trackProgressionMarker1.Value = percent;
+            }
         }
 
         #endregion
@@ -235,11 +241,17 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
             _order.Clear();
             _position = -1;
             for (int row = 0; row < _tracksGrid.RowCount; row++)
+            {
                 _order.Add(row);
+            }
             if (_shuffle)
+            {
                 Shuffle(_order, 0);
+            }
             if (_order.Count > 0)
+            {
                 PlayAt(0);
+            }
         }
 
         /// <summary>
@@ -257,7 +269,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
         public void PlayNext(bool trackEndedByItself)
         {
             if (_position < 0)
+            {
                 return;
+            }
             AddNewRowsToOrder();
             if (_position + 1 < _order.Count)
             {
@@ -276,7 +290,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
         public void PlayPrevious()
         {
             if (_position >= 0)
+            {
                 PlayAt(Math.Max(0, _position - 1));
+            }
         }
 
         /// <summary>
@@ -290,7 +306,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
         {
             _shuffle = shuffle;
             if (_position < 0)
+            {
                 return;
+            }
             AddNewRowsToOrder();
             if (shuffle)
             {
@@ -309,7 +327,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
         private void AddNewRowsToOrder()
         {
             for (int row = _order.Count; row < _tracksGrid.RowCount; row++)
+            {
                 _order.Add(row);
+            }
         }
 
         /// <summary>
@@ -342,7 +362,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
             _tracksGrid.ScrollToRowIndex(row);
 
             if (TrackSelected != null)
+            {
                 TrackSelected(this, new TrackSelectedEventArgs(Convert.ToInt32(trackID)));
+            }
         }
 
         /// <summary>
@@ -355,7 +377,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls
         {
             _tracksGrid.SetRowSelectedAll(!Visible, false);
             if (_position >= 0)
+            {
                 _tracksGrid.SetRowSelected(_order[_position], true, false);
+            }
         }
 
         #endregion

@@ -4,7 +4,6 @@
 // the end.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using Torrimex.Obdatra.StandIns;
@@ -12,8 +11,9 @@ using Torrimex.Obdatra.StandIns;
 namespace DShowNET
 {
     /// <summary>
-    /// The filter graph, with all of its interfaces. A file TagLibSharp cannot read gets a length from
-    /// its size (see MediaFileFacts); a video file always has a picture of at least 16x16.
+    /// The filter graph, with all of its interfaces. Its position is kept in seconds (PlayClock) and
+    /// handed out in 100-nanosecond units. The video window's calls fail when the file has no video,
+    /// the volume's when it has no sound.
     /// </summary>
     [Guid("D2F9E07C-AD7E-4B3A-B2E0-B7D74D6CA996")]
     internal sealed class FilterGraph : IGraphBuilder, IMediaControl, IMediaEventEx, IMediaSeeking, IMediaPosition, IVideoWindow, IBasicVideo2, IVideoFrameStep, IBasicAudio
@@ -31,7 +31,7 @@ namespace DShowNET
 
         #region Fields
 
-        private readonly Stopwatch _clock = new Stopwatch();
+        private readonly PlayClock _clock = new PlayClock();
         private readonly Queue<DsEvCode> _events = new Queue<DsEvCode>();
 
         private bool _rendered;
@@ -39,18 +39,6 @@ namespace DShowNET
         private bool _hasAudio;
         private int _videoWidth;
         private int _videoHeight;
-
-        /// <summary>
-        /// The length, in 100-nanosecond units.
-        /// </summary>
-        private long _duration;
-        private GraphState _state = GraphState.Stopped;
-
-        /// <summary>
-        /// The position when the clock was last started (or where it stands while not running).
-        /// </summary>
-        private long _position;
-        private double _rate = 1.0;
 
         /// <summary>
         /// Set once Complete is queued for the end reached; cleared by a seek back or a new run.
@@ -63,52 +51,39 @@ namespace DShowNET
 
         #endregion
 
-        #region Nested Types
-
-        private enum GraphState
-        {
-            Stopped,
-            Paused,
-            Running
-        }
-
-        #endregion
-
         #region Properties
 
         /// <summary>
-        /// The position: it advances at the rate while running and stays within the stream.
+        /// The result of the graph's calls that need it to have been rendered.
         /// </summary>
-        private long CurrentPosition
+        private int RenderedResult
         {
-            get
-            {
-                double position = _position;
-                if (_state == GraphState.Running)
-                {
-                    position += _clock.Elapsed.Ticks * _rate;
-                }
-                return Clamp((long)position);
-            }
+            get { return _rendered ? S_OK : E_UNEXPECTED; }
+        }
+
+        /// <summary>
+        /// The result of the video window's calls.
+        /// </summary>
+        private int VideoResult
+        {
+            get { return _hasVideo ? S_OK : E_NOINTERFACE; }
+        }
+
+        /// <summary>
+        /// The result of the volume's calls.
+        /// </summary>
+        private int AudioResult
+        {
+            get { return _hasAudio ? S_OK : E_NOTIMPL; }
         }
 
         #endregion
 
         #region Methods
 
-        private long Clamp(long position)
+        private static long ToTicks(double seconds)
         {
-            if (position > _duration)
-            {
-                return _duration;
-            }
-            return position < 0 ? 0 : position;
-        }
-
-        private void FreezePosition()
-        {
-            _position = CurrentPosition;
-            _clock.Reset();
+            return (long)(seconds * TimeSpan.TicksPerSecond);
         }
 
         /// <summary>
@@ -116,7 +91,7 @@ namespace DShowNET
         /// </summary>
         private void CheckComplete()
         {
-            if (_state == GraphState.Running && !_completeQueued && CurrentPosition >= _duration)
+            if (_clock.Running && !_completeQueued && _clock.Position >= _clock.Duration)
             {
                 _completeQueued = true;
                 _events.Enqueue(DsEvCode.Complete);
@@ -133,13 +108,13 @@ namespace DShowNET
         /// </summary>
         public int RenderFile(string file, string playList)
         {
-            string localPath = string.IsNullOrEmpty(file) ? null : MediaFileFacts.LocalPath(file);
+            string localPath = string.IsNullOrEmpty(file) ? null : StandInSettings.MapPath(file);
             if (localPath == null || !File.Exists(localPath))
             {
                 return E_FILENOTFOUND;
             }
             MediaFileFacts facts = MediaFileFacts.Read(localPath);
-            _duration = (long)(facts.Duration * TimeSpan.TicksPerSecond);
+            _clock.Duration = facts.Duration;
             _hasVideo = facts.HasVideo;
             _hasAudio = facts.HasAudio;
             _videoWidth = facts.VideoWidth;
@@ -154,28 +129,18 @@ namespace DShowNET
 
         public int Run()
         {
-            if (!_rendered)
+            if (_rendered && !_clock.Running)
             {
-                return E_UNEXPECTED;
-            }
-            if (_state != GraphState.Running)
-            {
-                _state = GraphState.Running;
                 _completeQueued = false;
-                _clock.Restart();
+                _clock.Start();
             }
-            return S_OK;
+            return RenderedResult;
         }
 
         public int Pause()
         {
-            if (!_rendered)
-            {
-                return E_UNEXPECTED;
-            }
-            FreezePosition();
-            _state = GraphState.Paused;
-            return S_OK;
+            _clock.Stop();
+            return RenderedResult;
         }
 
         /// <summary>
@@ -183,8 +148,7 @@ namespace DShowNET
         /// </summary>
         public int Stop()
         {
-            FreezePosition();
-            _state = GraphState.Stopped;
+            _clock.Stop();
             return S_OK;
         }
 
@@ -237,36 +201,28 @@ namespace DShowNET
         /// </summary>
         public int SetPositions(DsOptInt64 current, SeekingFlags currentFlags, DsOptInt64 stop, SeekingFlags stopFlags)
         {
-            if (!_rendered)
+            if (_rendered && (currentFlags & SeekingFlags.AbsolutePositioning) == SeekingFlags.AbsolutePositioning && current != null)
             {
-                return E_UNEXPECTED;
-            }
-            if ((currentFlags & SeekingFlags.AbsolutePositioning) == SeekingFlags.AbsolutePositioning && current != null)
-            {
-                _position = Clamp(current.Value);
-                if (_state == GraphState.Running)
-                {
-                    _clock.Restart();
-                }
-                if (_position < _duration)
+                _clock.Position = (double)current.Value / TimeSpan.TicksPerSecond;
+                if (_clock.Position < _clock.Duration)
                 {
                     _completeQueued = false;
                 }
             }
-            return S_OK;
+            return RenderedResult;
         }
 
         public int GetDuration(out long duration)
         {
-            duration = _duration;
-            return _rendered ? S_OK : E_UNEXPECTED;
+            duration = ToTicks(_clock.Duration);
+            return RenderedResult;
         }
 
         public int GetCurrentPosition(out long position)
         {
             CheckComplete();
-            position = CurrentPosition;
-            return _rendered ? S_OK : E_UNEXPECTED;
+            position = ToTicks(_clock.Position);
+            return RenderedResult;
         }
 
         #endregion
@@ -275,12 +231,7 @@ namespace DShowNET
 
         public int put_Rate(double rate)
         {
-            FreezePosition();
-            _rate = rate;
-            if (_state == GraphState.Running)
-            {
-                _clock.Restart();
-            }
+            _clock.Rate = rate;
             return S_OK;
         }
 
@@ -290,65 +241,53 @@ namespace DShowNET
 
         public int put_Owner(IntPtr owner)
         {
-            return _hasVideo ? S_OK : E_NOINTERFACE;
+            return VideoResult;
         }
 
         public int put_WindowStyle(int windowStyle)
         {
-            return _hasVideo ? S_OK : E_NOINTERFACE;
+            return VideoResult;
         }
 
         public int put_Visible(int visible)
         {
-            if (!_hasVideo)
-            {
-                return E_NOINTERFACE;
-            }
             _visible = visible;
-            return S_OK;
+            return VideoResult;
         }
 
         public int get_Visible(out int visible)
         {
             visible = _visible;
-            return _hasVideo ? S_OK : E_NOINTERFACE;
+            return VideoResult;
         }
 
         public int put_MessageDrain(IntPtr drain)
         {
-            if (!_hasVideo)
-            {
-                return E_NOINTERFACE;
-            }
             _messageDrain = drain;
-            return S_OK;
+            return VideoResult;
         }
 
         public int get_MessageDrain(out IntPtr drain)
         {
             drain = _messageDrain;
-            return _hasVideo ? S_OK : E_NOINTERFACE;
+            return VideoResult;
         }
 
         public int get_FullScreenMode(out int fullScreenMode)
         {
             fullScreenMode = _fullScreenMode;
-            return _hasVideo ? S_OK : E_NOINTERFACE;
+            return VideoResult;
         }
 
         public int put_FullScreenMode(int fullScreenMode)
         {
-            if (!_hasVideo)
-            {
-                return E_NOINTERFACE;
-            }
             _fullScreenMode = fullScreenMode;
-            return S_OK;
+            return VideoResult;
         }
 
         public int SetWindowPosition(int left, int top, int width, int height)
         {
-            return _hasVideo ? S_OK : E_NOINTERFACE;
+            return VideoResult;
         }
 
         #endregion
@@ -359,7 +298,7 @@ namespace DShowNET
         {
             width = _videoWidth;
             height = _videoHeight;
-            return _hasVideo ? S_OK : E_NOINTERFACE;
+            return VideoResult;
         }
 
         #endregion
@@ -368,7 +307,7 @@ namespace DShowNET
 
         public int CanStep(int multiple, object stepObject)
         {
-            return _hasVideo ? S_OK : E_NOINTERFACE;
+            return VideoResult;
         }
 
         #endregion
@@ -378,17 +317,13 @@ namespace DShowNET
         public int get_Volume(out int volume)
         {
             volume = _volume;
-            return _hasAudio ? S_OK : E_NOTIMPL;
+            return AudioResult;
         }
 
         public int put_Volume(int volume)
         {
-            if (!_hasAudio)
-            {
-                return E_NOTIMPL;
-            }
             _volume = volume;
-            return S_OK;
+            return AudioResult;
         }
 
         #endregion

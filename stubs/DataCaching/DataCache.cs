@@ -103,17 +103,14 @@ namespace Torrimex.Obdatra.DataCaching
         /// </summary>
         public DataSet GetDataSet(Type dataSetType)
         {
-            lock (_dataSets)
+            DataSet dataSet;
+            if (!_dataSets.TryGetValue(dataSetType.FullName, out dataSet))
             {
-                DataSet dataSet;
-                if (!_dataSets.TryGetValue(dataSetType.FullName, out dataSet))
-                {
-                    dataSet = (DataSet)Activator.CreateInstance(dataSetType);
-                    Load(dataSet);
-                    _dataSets.Add(dataSetType.FullName, dataSet);
-                }
-                return dataSet;
+                dataSet = (DataSet)Activator.CreateInstance(dataSetType);
+                Load(dataSet);
+                _dataSets.Add(dataSetType.FullName, dataSet);
             }
+            return dataSet;
         }
 
         /// <summary>
@@ -138,10 +135,7 @@ namespace Torrimex.Obdatra.DataCaching
         /// </summary>
         public void Reset()
         {
-            lock (_dataSets)
-            {
-                _dataSets.Clear();
-            }
+            _dataSets.Clear();
         }
 
         #endregion

@@ -12,7 +12,6 @@ namespace Torrimex.Obdatra.EventMediatorPublishableEvents
     /// </summary>
     public enum EntertainmentLib
     {
-        Music,
         Video
     }
 

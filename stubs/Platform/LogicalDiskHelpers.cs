@@ -189,7 +189,6 @@ namespace Torrimex.Obdatra.LogicalDiskHelpers
         private const int PollInterval = 1000;
 
         private static DeviceVolumeMonitorForm _instance;
-        private static readonly object _instanceLock = new object();
 
         private readonly Timer _timer;
         private int _opticalMask;
@@ -241,14 +240,11 @@ namespace Torrimex.Obdatra.LogicalDiskHelpers
         {
             get
             {
-                lock (_instanceLock)
+                if (_instance == null)
                 {
-                    if (_instance == null)
-                    {
-                        _instance = new DeviceVolumeMonitorForm();
-                    }
-                    return _instance;
+                    _instance = new DeviceVolumeMonitorForm();
                 }
+                return _instance;
             }
         }
 

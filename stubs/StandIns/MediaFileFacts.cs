@@ -8,7 +8,7 @@ namespace Torrimex.Obdatra.StandIns
     /// <summary>
     /// The length, picture size and tags of one media file. A file that TagLibSharp cannot read gets a
     /// length worked out from its size at a nominal bit rate (audio 128 kbit/s, video 1 Mbit/s, DVD
-    /// video objects 5 Mbit/s, at least one second), and a video file a 640x480 picture.
+    /// video objects 5 Mbit/s, at least one second), and no picture size.
     /// </summary>
     internal sealed class MediaFileFacts
     {
@@ -17,8 +17,6 @@ namespace Torrimex.Obdatra.StandIns
         private const double AudioBytesPerSecond = 16000;
         private const double VideoBytesPerSecond = 125000;
         private const double DvdBytesPerSecond = 625000;
-        private const int DefaultVideoWidth = 640;
-        private const int DefaultVideoHeight = 480;
 
         private static readonly string[] _videoExtensions = { ".avi", ".wmv", ".asf", ".mpg", ".mpeg", ".mp4", ".m4v", ".mov", ".mkv", ".webm", ".ogv", ".divx", ".vob" };
 
@@ -67,30 +65,7 @@ namespace Torrimex.Obdatra.StandIns
         #region Methods
 
         /// <summary>
-        /// A path as this machine names it: a drive letter of a drive setting is mapped to its folder and
-        /// backslashes become the local separator.
-        /// </summary>
-        public static string LocalPath(string path)
-        {
-            string mapped = StandInSettings.MapPath(path);
-            if (mapped != null && Path.DirectorySeparatorChar != '\\')
-            {
-                mapped = mapped.Replace('\\', Path.DirectorySeparatorChar);
-            }
-            return mapped;
-        }
-
-        /// <summary>
-        /// True when the name ends like a video file.
-        /// </summary>
-        private static bool IsVideoName(string path)
-        {
-            string extension = Path.GetExtension(path).ToLowerInvariant();
-            return Array.IndexOf(_videoExtensions, extension) >= 0;
-        }
-
-        /// <summary>
-        /// Reads the facts of an existing local file (a path already made local with LocalPath).
+        /// Reads the facts of an existing local file (a path already made local with StandInSettings.MapPath).
         /// </summary>
         public static MediaFileFacts Read(string localPath)
         {
@@ -124,18 +99,14 @@ namespace Torrimex.Obdatra.StandIns
 
             if (!facts.HasAudio && !facts.HasVideo)
             {
-                facts.HasVideo = IsVideoName(localPath);
+                // Known by its name.
+                facts.HasVideo = Array.IndexOf(_videoExtensions, Path.GetExtension(localPath).ToLowerInvariant()) >= 0;
                 facts.HasAudio = true;
             }
             if (facts.Duration <= 0)
             {
                 double bytesPerSecond = dvdObject ? DvdBytesPerSecond : (facts.HasVideo ? VideoBytesPerSecond : AudioBytesPerSecond);
                 facts.Duration = Math.Max(1.0, new FileInfo(localPath).Length / bytesPerSecond);
-            }
-            if (facts.HasVideo && (facts.VideoWidth < 16 || facts.VideoHeight < 16))
-            {
-                facts.VideoWidth = DefaultVideoWidth;
-                facts.VideoHeight = DefaultVideoHeight;
             }
             return facts;
         }

@@ -1,5 +1,6 @@
 // Stand-in support: the settings that the platform stand-ins read, from the running program's appSettings
-// (example/App.config). A test sets a value with Set. Drive letters ("D:") are mapped to folders here.
+// (example/App.config). A test sets a value with Set. Paths are made local here: drive letters ("D:") mapped to
+// folders, backslashes turned into the local separator.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -19,24 +20,17 @@ namespace Torrimex.Obdatra.StandIns
         /// </summary>
         public static string Get(string key, string defaultValue = "")
         {
-            lock (_values)
+            string value;
+            if (_values.TryGetValue(key, out value))
             {
-                string value;
-                if (_values.TryGetValue(key, out value))
-                {
-                    return value;
-                }
+                return value;
             }
-            string configured = ConfigurationManager.AppSettings[key];
-            return configured ?? defaultValue;
+            return ConfigurationManager.AppSettings[key] ?? defaultValue;
         }
 
         public static void Set(string key, string value)
         {
-            lock (_values)
-            {
-                _values[key] = value;
-            }
+            _values[key] = value;
         }
 
         /// <summary>
@@ -45,11 +39,7 @@ namespace Torrimex.Obdatra.StandIns
         public static string GetFolder(string key)
         {
             string folder = Get(key);
-            if (folder.Length == 0)
-            {
-                return string.Empty;
-            }
-            return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder));
+            return folder.Length == 0 ? string.Empty : FullPath(folder);
         }
 
         /// <summary>
@@ -66,33 +56,40 @@ namespace Torrimex.Obdatra.StandIns
                     continue;
                 }
                 string letter = entry.Substring(0, split).Trim().TrimEnd('\\');
-                string folder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, entry.Substring(split + 1).Trim()));
-                drives[letter.EndsWith(":") ? letter : letter + ":"] = folder;
+                drives[letter.EndsWith(":") ? letter : letter + ":"] = FullPath(entry.Substring(split + 1).Trim());
             }
             return drives;
         }
 
         /// <summary>
-        /// Maps a path that starts with a drive letter of one of the drive settings to the folder that stands for it.
-        /// Other paths are returned as they are.
+        /// A path as this machine names it: one that starts with a drive letter of one of the drive settings
+        /// is mapped to the folder that stands for that drive, and backslashes become the local separator.
         /// </summary>
         public static string MapPath(string path)
         {
-            if (string.IsNullOrEmpty(path) || path.Length < 2 || path[1] != ':')
+            path = path.Replace('\\', Path.DirectorySeparatorChar);
+            if (path.Length < 2 || path[1] != ':')
             {
                 return path;
             }
-            string letter = path.Substring(0, 2);
             foreach (string key in new string[] { "OpticalDrives", "RemovableDrives", "FixedDrives" })
             {
                 string folder;
-                if (GetDrives(key).TryGetValue(letter, out folder))
+                if (GetDrives(key).TryGetValue(path.Substring(0, 2), out folder))
                 {
-                    string rest = path.Substring(2).Replace('\\', Path.DirectorySeparatorChar).TrimStart(Path.DirectorySeparatorChar);
+                    string rest = path.Substring(2).TrimStart(Path.DirectorySeparatorChar);
                     return rest.Length == 0 ? folder : Path.Combine(folder, rest);
                 }
             }
             return path;
+        }
+
+        /// <summary>
+        /// A folder as a full path (relative to the program's folder).
+        /// </summary>
+        private static string FullPath(string folder)
+        {
+            return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder));
         }
     }
 }

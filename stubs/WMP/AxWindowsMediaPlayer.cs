@@ -2,14 +2,14 @@
 // (no COM/ActiveX): a plain control holding a player with no sound or picture output. It keeps the play
 // state, the current playlist and item, a position that advances with time while playing, volume, mute,
 // shuffle and loop, rate and full screen, plays the playlist through, watches the optical drives' disc
-// folders and raises the player's events.
+// folders and raises the player's events. As its picture it shows the item's name and position.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Torrimex.Obdatra.StandIns;
 using WMPLib;
 
 namespace AxWMPLib
@@ -18,7 +18,7 @@ namespace AxWMPLib
     /// The media player control. Its events are raised on the control's thread, each once the call
     /// (or timer tick) that caused it has finished its work, in the order the changes happened.
     /// </summary>
-    public class AxWindowsMediaPlayer : Control, ISupportInitialize
+    public class AxWindowsMediaPlayer : Control, ISupportInitialize, IWMPControls, IWMPSettings, IWMPDVD
     {
         #region Constants
 
@@ -36,12 +36,15 @@ namespace AxWMPLib
 
         #region Fields
 
+        /// <summary>
+        /// The machine's one media library and its playlists, shared by every player.
+        /// </summary>
+        private static readonly WMPMediaCollection _mediaCollection = new WMPMediaCollection();
+        private static readonly WMPPlaylistCollection _playlistCollection = new WMPPlaylistCollection();
+
         private readonly WMPCdromCollection _cdromCollection = new WMPCdromCollection();
-        private readonly PlayerControls _controls;
-        private readonly PlayerSettings _settings;
-        private readonly PlayerDvd _dvd;
         private readonly Timer _timer = new Timer();
-        private readonly Stopwatch _clock = new Stopwatch();
+        private readonly PlayClock _clock = new PlayClock();
         private readonly Queue<Action> _pendingEvents = new Queue<Action>();
         private readonly Dictionary<string, bool> _modes = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
         private readonly Random _random = new Random();
@@ -54,18 +57,8 @@ namespace AxWMPLib
         private IWMPPlaylist _currentPlaylist = new WMPPlaylist(string.Empty);
         private IWMPMedia _currentItem;
         private List<int> _shuffleOrder = new List<int>();
-
-        /// <summary>
-        /// The position in seconds when the clock was last started (or where it stands while not playing).
-        /// </summary>
-        private double _position;
-        private double _rate = 1.0;
         private int _volume = 50;
         private bool _mute;
-        private bool _fullScreen;
-        private string _uiMode = "full";
-        private ContainerControl _containingControl;
-        private AxHost.State _ocxState;
         private Form _fullScreenForm;
         private Control _windowedParent;
         private int _windowedIndex;
@@ -77,9 +70,6 @@ namespace AxWMPLib
 
         public AxWindowsMediaPlayer()
         {
-            _controls = new PlayerControls(this);
-            _settings = new PlayerSettings(this);
-            _dvd = new PlayerDvd(this);
             BackColor = Color.Black;
             _timer.Interval = TickInterval;
             _timer.Tick += new EventHandler(Timer_Tick);
@@ -98,6 +88,9 @@ namespace AxWMPLib
 
         public event _WMPOCXEvents_MediaErrorEventHandler MediaError;
 
+        /// <summary>
+        /// Not raised: the application's handler does nothing.
+        /// </summary>
         public event _WMPOCXEvents_OpenStateChangeEventHandler OpenStateChange;
 
         public event _WMPOCXEvents_ClickEventHandler ClickEvent;
@@ -111,20 +104,12 @@ namespace AxWMPLib
         /// <summary>
         /// The control that contains this one (kept; nothing is drawn from it).
         /// </summary>
-        public ContainerControl ContainingControl
-        {
-            get { return _containingControl; }
-            set { _containingControl = value; }
-        }
+        public ContainerControl ContainingControl { get; set; }
 
         /// <summary>
         /// The saved control state from the form's resources (kept, not read).
         /// </summary>
-        public AxHost.State OcxState
-        {
-            get { return _ocxState; }
-            set { _ocxState = value; }
-        }
+        public AxHost.State OcxState { get; set; }
 
         public WMPPlayState playState
         {
@@ -138,12 +123,12 @@ namespace AxWMPLib
 
         public IWMPMediaCollection mediaCollection
         {
-            get { return WMPMediaCollection.Instance; }
+            get { return _mediaCollection; }
         }
 
         public IWMPPlaylistCollection playlistCollection
         {
-            get { return WMPPlaylistCollection.Instance; }
+            get { return _playlistCollection; }
         }
 
         /// <summary>
@@ -166,17 +151,17 @@ namespace AxWMPLib
 
         public IWMPDVD dvd
         {
-            get { return _dvd; }
+            get { return this; }
         }
 
         public IWMPSettings settings
         {
-            get { return _settings; }
+            get { return this; }
         }
 
         public IWMPControls Ctlcontrols
         {
-            get { return _controls; }
+            get { return this; }
         }
 
         /// <summary>
@@ -185,12 +170,11 @@ namespace AxWMPLib
         /// </summary>
         public bool fullScreen
         {
-            get { return _fullScreen; }
+            get { return _fullScreenForm != null; }
             set
             {
-                if (value != _fullScreen)
+                if (value != fullScreen)
                 {
-                    _fullScreen = value;
                     ShowFullScreen(value);
                 }
             }
@@ -199,11 +183,7 @@ namespace AxWMPLib
         /// <summary>
         /// Which of the player's own controls show ("none", "mini", "full"); this player shows none.
         /// </summary>
-        public string uiMode
-        {
-            get { return _uiMode; }
-            set { _uiMode = value; }
-        }
+        public string uiMode { get; set; }
 
         private bool IsRunning
         {
@@ -217,40 +197,11 @@ namespace AxWMPLib
         {
             get
             {
-                if (_rate > 1)
+                if (_clock.Rate > 1)
                 {
                     return WMPPlayState.wmppsScanForward;
                 }
-                return _rate < 0 ? WMPPlayState.wmppsScanReverse : WMPPlayState.wmppsPlaying;
-            }
-        }
-
-        private double CurrentDuration
-        {
-            get { return _currentItem == null ? 0 : _currentItem.duration; }
-        }
-
-        /// <summary>
-        /// The position in seconds: it advances at the rate while playing and stays within the item.
-        /// </summary>
-        private double CurrentPosition
-        {
-            get
-            {
-                double position = _position;
-                if (IsRunning)
-                {
-                    position += _clock.Elapsed.TotalSeconds * _rate;
-                }
-                return ClampPosition(position);
-            }
-            set
-            {
-                _position = ClampPosition(value);
-                if (IsRunning)
-                {
-                    _clock.Restart();
-                }
+                return _clock.Rate < 0 ? WMPPlayState.wmppsScanReverse : WMPPlayState.wmppsPlaying;
             }
         }
 
@@ -302,17 +253,15 @@ namespace AxWMPLib
         }
 
         /// <summary>
-        /// The picture: this player decodes none, so it shows what it plays (name, position and
-        /// length, rate while scanning).
+        /// The picture: this player decodes none, so it shows the item's name and position (m:ss).
         /// </summary>
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
             if (_currentItem != null)
             {
-                string text = _currentItem.name + Environment.NewLine + TimeText(CurrentPosition)
-                    + (CurrentDuration > 0 ? " / " + TimeText(CurrentDuration) : string.Empty)
-                    + (IsRunning && _rate != 1.0 ? "  x" + _rate : string.Empty);
+                int seconds = (int)_clock.Position;
+                string text = string.Format("{0}{1}{2}:{3:00}", _currentItem.name, Environment.NewLine, seconds / 60, seconds % 60);
                 TextRenderer.DrawText(e.Graphics, text, Font, ClientRectangle, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
         }
@@ -321,9 +270,7 @@ namespace AxWMPLib
         {
             if (disposing)
             {
-                _timer.Stop();
                 _timer.Dispose();
-                _clock.Stop();
                 if (_fullScreenForm != null)
                 {
                     _fullScreenForm.Controls.Remove(this);
@@ -332,15 +279,6 @@ namespace AxWMPLib
                 }
             }
             base.Dispose(disposing);
-        }
-
-        /// <summary>
-        /// Seconds as m:ss.
-        /// </summary>
-        private static string TimeText(double seconds)
-        {
-            int whole = (int)seconds;
-            return string.Format("{0}:{1:00}", whole / 60, whole % 60);
         }
 
         /// <summary>
@@ -357,15 +295,14 @@ namespace AxWMPLib
                 _fullScreenForm.FormBorderStyle = FormBorderStyle.None;
                 _fullScreenForm.StartPosition = FormStartPosition.Manual;
                 _fullScreenForm.Bounds = Screen.PrimaryScreen.Bounds;
-                _fullScreenForm.BackColor = Color.Black;
                 _fullScreenForm.Controls.Add(this);
                 Bounds = _fullScreenForm.ClientRectangle;
                 _fullScreenForm.Show();
             }
-            else if (_fullScreenForm != null)
+            else
             {
                 _fullScreenForm.Controls.Remove(this);
-                if (_windowedParent != null && !_windowedParent.IsDisposed)
+                if (_windowedParent != null)
                 {
                     _windowedParent.Controls.Add(this);
                     _windowedParent.Controls.SetChildIndex(this, _windowedIndex);
@@ -426,7 +363,8 @@ namespace AxWMPLib
 
         private void ChangeCurrentItem(IWMPMedia item)
         {
-            _position = 0;
+            _clock.Duration = item == null ? 0 : item.duration;
+            _clock.Position = 0;
             if (_currentItem == item)
             {
                 return;
@@ -441,28 +379,9 @@ namespace AxWMPLib
             });
         }
 
-        private double ClampPosition(double position)
-        {
-            double duration = CurrentDuration;
-            if (duration > 0 && position > duration)
-            {
-                return duration;
-            }
-            return position < 0 ? 0 : position;
-        }
-
-        /// <summary>
-        /// Stops the clock, keeping the position reached.
-        /// </summary>
-        private void FreezePosition()
-        {
-            _position = CurrentPosition;
-            _clock.Reset();
-        }
-
         private void OpenPlaylist(IWMPPlaylist playlist)
         {
-            FreezePosition();
+            _clock.Stop();
             _currentPlaylist = playlist;
             _shuffleOrder.Clear();
             if (playlist.count == 0)
@@ -474,11 +393,14 @@ namespace AxWMPLib
             PlayItemAt(NextIndex(-1, false), false);
         }
 
-        private int IndexOfCurrentItem()
+        /// <summary>
+        /// The item's place in the current playlist; -1 when it is not in it.
+        /// </summary>
+        private int IndexOf(IWMPMedia item)
         {
             for (int index = 0; index < _currentPlaylist.count; index++)
             {
-                if (_currentPlaylist[index] == _currentItem)
+                if (_currentPlaylist[index] == item)
                 {
                     return index;
                 }
@@ -502,25 +424,18 @@ namespace AxWMPLib
             }
             if (_shuffleOrder.Count != _currentPlaylist.count)
             {
-                List<int> remaining = new List<int>();
-                int current = IndexOfCurrentItem();
+                _shuffleOrder = new List<int>();
+                int current = IndexOf(_currentItem);
                 for (int index = 0; index < _currentPlaylist.count; index++)
                 {
                     if (index != current)
                     {
-                        remaining.Add(index);
+                        _shuffleOrder.Insert(_random.Next(_shuffleOrder.Count + 1), index);
                     }
                 }
-                _shuffleOrder = new List<int>();
                 if (current >= 0)
                 {
-                    _shuffleOrder.Add(current);
-                }
-                while (remaining.Count > 0)
-                {
-                    int pick = _random.Next(remaining.Count);
-                    _shuffleOrder.Add(remaining[pick]);
-                    remaining.RemoveAt(pick);
+                    _shuffleOrder.Insert(0, current);
                 }
             }
             return _shuffleOrder;
@@ -532,16 +447,12 @@ namespace AxWMPLib
         private int NextIndex(int index, bool wrap)
         {
             List<int> order = PlayOrder();
-            if (order.Count == 0)
-            {
-                return -1;
-            }
             int place = order.IndexOf(index);
             if (place + 1 < order.Count)
             {
                 return order[place + 1];
             }
-            return wrap ? order[0] : -1;
+            return wrap && order.Count > 0 ? order[0] : -1;
         }
 
         /// <summary>
@@ -569,22 +480,15 @@ namespace AxWMPLib
             while (index >= 0 && tried < _currentPlaylist.count)
             {
                 IWMPMedia item = _currentPlaylist[index];
-                double position = keepPosition && item == _currentItem ? _position : 0;
+                double position = keepPosition && item == _currentItem ? _clock.Position : 0;
                 ChangeCurrentItem(item);
                 ChangeState(WMPPlayState.wmppsTransitioning);
 
                 WMPMedia media = item as WMPMedia;
                 if (media == null || media.LocalPath == null || File.Exists(media.LocalPath))
                 {
-                    _pendingEvents.Enqueue(() =>
-                    {
-                        if (OpenStateChange != null)
-                        {
-                            OpenStateChange(this, new _WMPOCXEvents_OpenStateChangeEvent());
-                        }
-                    });
-                    _position = position;
-                    _clock.Restart();
+                    _clock.Position = position;
+                    _clock.Start();
                     ChangeState(RunningState);
                     return;
                 }
@@ -600,9 +504,7 @@ namespace AxWMPLib
                 index = NextIndex(index, false);
                 tried++;
             }
-            _clock.Reset();
-            _position = 0;
-            ChangeState(WMPPlayState.wmppsStopped);
+            Stop();
         }
 
         private void Play()
@@ -613,11 +515,11 @@ namespace AxWMPLib
             }
             if (_playState == WMPPlayState.wmppsPaused)
             {
-                _clock.Restart();
+                _clock.Start();
                 ChangeState(RunningState);
                 return;
             }
-            int index = IndexOfCurrentItem();
+            int index = IndexOf(_currentItem);
             if (index >= 0)
             {
                 PlayItemAt(index, true);
@@ -632,15 +534,15 @@ namespace AxWMPLib
         {
             if (IsRunning)
             {
-                FreezePosition();
+                _clock.Stop();
                 ChangeState(WMPPlayState.wmppsPaused);
             }
         }
 
         private void Stop()
         {
-            _clock.Reset();
-            _position = 0;
+            _clock.Stop();
+            _clock.Position = 0;
             if (_currentItem != null)
             {
                 ChangeState(WMPPlayState.wmppsStopped);
@@ -666,54 +568,10 @@ namespace AxWMPLib
             }
         }
 
-        private void SelectItem(IWMPMedia item)
-        {
-            for (int index = 0; index < _currentPlaylist.count; index++)
-            {
-                if (_currentPlaylist[index] == item)
-                {
-                    PlayItemAt(index, false);
-                    return;
-                }
-            }
-        }
-
-        private void SetRate(double rate)
-        {
-            bool running = IsRunning;
-            if (running)
-            {
-                FreezePosition();
-            }
-            _rate = rate;
-            if (running)
-            {
-                _clock.Restart();
-                ChangeState(RunningState);
-            }
-        }
-
         private bool GetMode(string mode)
         {
             bool on;
             return _modes.TryGetValue(mode, out on) && on;
-        }
-
-        private void SetMode(string mode, bool on)
-        {
-            _modes[mode] = on;
-            _shuffleOrder.Clear();
-        }
-
-        /// <summary>
-        /// Goes to the DVD's top menu (the first item of a DVD playlist).
-        /// </summary>
-        private void TopMenu()
-        {
-            if (_currentPlaylist.count > 0 && _currentPlaylist[0].sourceURL.StartsWith("wmpdvd://", StringComparison.Ordinal))
-            {
-                PlayItemAt(0, false);
-            }
         }
 
         /// <summary>
@@ -727,13 +585,11 @@ namespace AxWMPLib
         {
             if (IsRunning)
             {
-                double duration = CurrentDuration;
-                double position = CurrentPosition;
-                if (_rate > 0 && duration > 0 && position >= duration)
+                if (_clock.Rate > 0 && _clock.Duration > 0 && _clock.Position >= _clock.Duration)
                 {
-                    FreezePosition();
+                    _clock.Stop();
                     ChangeState(WMPPlayState.wmppsMediaEnded);
-                    int next = NextIndex(IndexOfCurrentItem(), GetMode("loop"));
+                    int next = NextIndex(IndexOf(_currentItem), GetMode("loop"));
                     if (next >= 0)
                     {
                         PlayItemAt(next, false);
@@ -744,11 +600,9 @@ namespace AxWMPLib
                         ChangeCurrentItem(_currentPlaylist.count > 0 ? _currentPlaylist[NextIndex(-1, false)] : null);
                     }
                 }
-                else if (_rate < 0 && position <= 0)
+                else if (_clock.Rate < 0 && _clock.Position <= 0)
                 {
-                    _position = 0;
-                    _rate = 1.0;
-                    _clock.Restart();
+                    _clock.Rate = 1.0;
                     ChangeState(WMPPlayState.wmppsPlaying);
                 }
             }
@@ -791,120 +645,114 @@ namespace AxWMPLib
 
         #endregion
 
-        #region Nested Types
+        #region IWMPControls, IWMPSettings, IWMPDVD Members
 
-        /// <summary>
-        /// The player's transport controls.
-        /// </summary>
-        private sealed class PlayerControls : IWMPControls
+        double IWMPControls.currentPosition
         {
-            private readonly AxWindowsMediaPlayer _player;
+            get { return _clock.Position; }
+            set { _clock.Position = value; }
+        }
 
-            public PlayerControls(AxWindowsMediaPlayer player)
+        IWMPMedia IWMPControls.currentItem
+        {
+            get { return _currentItem; }
+            set
             {
-                _player = player;
-            }
-
-            public double currentPosition
-            {
-                get { return _player.CurrentPosition; }
-                set { _player.CurrentPosition = value; }
-            }
-
-            public IWMPMedia currentItem
-            {
-                get { return _player._currentItem; }
-                set { _player.Operate(() => _player.SelectItem(value)); }
-            }
-
-            public void play()
-            {
-                _player.Operate(_player.Play);
-            }
-
-            public void pause()
-            {
-                _player.Operate(_player.Pause);
-            }
-
-            public void stop()
-            {
-                _player.Operate(_player.Stop);
-            }
-
-            public void next()
-            {
-                _player.Operate(() => _player.MoveTo(_player.NextIndex(_player.IndexOfCurrentItem(), _player.GetMode("loop"))));
-            }
-
-            public void previous()
-            {
-                _player.Operate(() => _player.MoveTo(_player.PreviousIndex(_player.IndexOfCurrentItem(), _player.GetMode("loop"))));
+                Operate(() =>
+                {
+                    int index = IndexOf(value);
+                    if (index >= 0)
+                    {
+                        PlayItemAt(index, false);
+                    }
+                });
             }
         }
 
-        /// <summary>
-        /// The player's settings.
-        /// </summary>
-        private sealed class PlayerSettings : IWMPSettings
+        void IWMPControls.play()
         {
-            private readonly AxWindowsMediaPlayer _player;
+            Operate(Play);
+        }
 
-            public PlayerSettings(AxWindowsMediaPlayer player)
-            {
-                _player = player;
-            }
+        void IWMPControls.pause()
+        {
+            Operate(Pause);
+        }
 
-            public bool mute
-            {
-                get { return _player._mute; }
-                set { _player._mute = value; }
-            }
+        void IWMPControls.stop()
+        {
+            Operate(Stop);
+        }
 
-            public int volume
-            {
-                get { return _player._volume; }
-                set { _player._volume = value; }
-            }
+        void IWMPControls.next()
+        {
+            Operate(() => MoveTo(NextIndex(IndexOf(_currentItem), GetMode("loop"))));
+        }
 
-            public double rate
-            {
-                get { return _player._rate; }
-                set { _player.Operate(() => _player.SetRate(value)); }
-            }
+        void IWMPControls.previous()
+        {
+            Operate(() => MoveTo(PreviousIndex(IndexOf(_currentItem), GetMode("loop"))));
+        }
 
-            public void setMode(string mode, bool on)
-            {
-                _player.SetMode(mode, on);
-            }
+        bool IWMPSettings.mute
+        {
+            get { return _mute; }
+            set { _mute = value; }
+        }
 
-            public bool getMode(string mode)
+        int IWMPSettings.volume
+        {
+            get { return _volume; }
+            set { _volume = value; }
+        }
+
+        double IWMPSettings.rate
+        {
+            get { return _clock.Rate; }
+            set
             {
-                return _player.GetMode(mode);
+                Operate(() =>
+                {
+                    _clock.Rate = value;
+                    if (IsRunning)
+                    {
+                        ChangeState(RunningState);
+                    }
+                });
             }
         }
 
-        /// <summary>
-        /// DVD navigation: this player decodes any DVD.
-        /// </summary>
-        private sealed class PlayerDvd : IWMPDVD
+        void IWMPSettings.setMode(string mode, bool on)
         {
-            private readonly AxWindowsMediaPlayer _player;
+            _modes[mode] = on;
+            _shuffleOrder.Clear();
+        }
 
-            public PlayerDvd(AxWindowsMediaPlayer player)
-            {
-                _player = player;
-            }
+        bool IWMPSettings.getMode(string mode)
+        {
+            return GetMode(mode);
+        }
 
-            public bool get_isAvailable(string feature)
-            {
-                return string.Equals(feature, "dvdDecoder", StringComparison.OrdinalIgnoreCase);
-            }
+        /// <summary>
+        /// This player decodes any DVD.
+        /// </summary>
+        bool IWMPDVD.get_isAvailable(string feature)
+        {
+            return string.Equals(feature, "dvdDecoder", StringComparison.OrdinalIgnoreCase);
+        }
 
-            public void topMenu()
+        /// <summary>
+        /// Goes to the DVD's top menu (the first item of a DVD playlist).
+        /// </summary>
+        void IWMPDVD.topMenu()
+        {
+            Operate(() =>
             {
-                _player.Operate(_player.TopMenu);
-            }
+                if (_currentPlaylist.count > 0 && _currentPlaylist[0].sourceURL.StartsWith("wmpdvd://", StringComparison.Ordinal))
+                {
+                    PlayItemAt(0, false);
+                }
+            });
         }
 
         #endregion

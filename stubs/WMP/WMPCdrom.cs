@@ -3,7 +3,6 @@
 // name order; a DVD is a folder holding VIDEO_TS; an empty (or missing) folder is an empty drive.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 using Torrimex.Obdatra.StandIns;
@@ -52,17 +51,12 @@ namespace WMPLib
 
         public IWMPCdrom getByDriveSpecifier(string driveSpecifier)
         {
-            string letter = (driveSpecifier ?? string.Empty).Trim().TrimEnd('\\');
+            string letter = driveSpecifier.Trim().TrimEnd('\\');
             if (!letter.EndsWith(":", StringComparison.Ordinal))
             {
                 letter += ":";
             }
-            WMPCdrom drive = _drives.Find(candidate => string.Equals(candidate.driveSpecifier, letter, StringComparison.OrdinalIgnoreCase));
-            if (drive == null)
-            {
-                throw new ArgumentException("There is no optical drive " + driveSpecifier + ".", "driveSpecifier");
-            }
-            return drive;
+            return _drives.Find(drive => string.Equals(drive.driveSpecifier, letter, StringComparison.OrdinalIgnoreCase));
         }
     }
 
@@ -76,7 +70,7 @@ namespace WMPLib
         /// <summary>
         /// The name of an empty drive's playlist.
         /// </summary>
-        public const string NoDiscName = "No Disc in Drive";
+        private const string NoDiscName = "No Disc in Drive";
 
         private static readonly string[] _audioExtensions = { ".mp3", ".wma", ".wav", ".flac", ".ogg", ".oga", ".m4a", ".aac", ".aif", ".aiff", ".ape", ".wv", ".mpc", ".opus" };
 
@@ -113,14 +107,6 @@ namespace WMPLib
         public int Index
         {
             get { return _index; }
-        }
-
-        /// <summary>
-        /// The playlist last handed out; null before the first.
-        /// </summary>
-        public IWMPPlaylist LastPlaylist
-        {
-            get { return _playlist; }
         }
 
         #endregion
@@ -192,16 +178,14 @@ namespace WMPLib
             WMPPlaylist playlist = new WMPPlaylist(Path.GetFileName(_folder));
             playlist.appendItem(new WMPMedia(DvdURL(0), null, 0, "Menu"));
 
-            SortedDictionary<int, List<string>> titles = new SortedDictionary<int, List<string>>();
+            SortedDictionary<string, List<string>> titles = new SortedDictionary<string, List<string>>(StringComparer.Ordinal);
             foreach (string file in Directory.GetFiles(videoTsFolder))
             {
                 // Title set video objects are VTS_tt_p.VOB, p from 1; part 0 is the title set's menu.
                 string fileName = Path.GetFileName(file).ToUpperInvariant();
-                int title, part;
-                if (fileName.Length == 12 && fileName.StartsWith("VTS_", StringComparison.Ordinal) && fileName.EndsWith(".VOB", StringComparison.Ordinal)
-                    && int.TryParse(fileName.Substring(4, 2), NumberStyles.None, CultureInfo.InvariantCulture, out title)
-                    && int.TryParse(fileName.Substring(7, 1), NumberStyles.None, CultureInfo.InvariantCulture, out part) && part > 0)
+                if (fileName.Length == 12 && fileName.StartsWith("VTS_", StringComparison.Ordinal) && fileName.EndsWith(".VOB", StringComparison.Ordinal) && fileName[7] != '0')
                 {
+                    string title = fileName.Substring(0, 6);
                     if (!titles.ContainsKey(title))
                     {
                         titles[title] = new List<string>();
@@ -231,14 +215,12 @@ namespace WMPLib
 
         private WMPMedia NewDvdTitle(int number, string localPath, double duration)
         {
-            WMPMedia title = new WMPMedia(DvdURL(number), localPath, duration, "Title " + number.ToString(CultureInfo.InvariantCulture));
-            title.setItemInfo("MediaType", "video");
-            return title;
+            return new WMPMedia(DvdURL(number), localPath, duration, "Title " + number);
         }
 
         private string DvdURL(int title)
         {
-            return string.Format(CultureInfo.InvariantCulture, "wmpdvd://{0}/{1}", _index, title);
+            return "wmpdvd://" + _index + "/" + title;
         }
 
         /// <summary>
@@ -262,18 +244,13 @@ namespace WMPLib
             string album = string.Empty;
             foreach (string file in files)
             {
-                int number = tracks.Count + 1;
-                string trackNumber = number.ToString(CultureInfo.InvariantCulture);
-                MediaFileFacts facts = MediaFileFacts.Read(file);
-                string url = string.Format(CultureInfo.InvariantCulture, "wmpcd://{0}/{1}", _index, number);
-                WMPMedia track = new WMPMedia(url, file, facts.Duration, facts.Title.Length > 0 ? facts.Title : "Track " + trackNumber);
-                track.SetTags(facts);
+                string trackNumber = (tracks.Count + 1).ToString();
+                WMPMedia track = WMPMedia.FromFile("wmpcd://" + _index + "/" + trackNumber, file, "Track " + trackNumber);
                 track.setItemInfo("WM/TrackNumber", trackNumber);
-                track.setItemInfo("MediaType", "audio");
                 tracks.Add(track);
                 if (album.Length == 0)
                 {
-                    album = facts.Album;
+                    album = track.getItemInfo("WM/AlbumTitle");
                 }
             }
             return new WMPPlaylist(album.Length > 0 ? album : Path.GetFileName(_folder), tracks);

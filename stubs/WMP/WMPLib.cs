@@ -18,9 +18,7 @@ namespace WMPLib
         wmppsWaiting = 7,
         wmppsMediaEnded = 8,
         wmppsTransitioning = 9,
-        wmppsReady = 10,
-        wmppsReconnecting = 11,
-        wmppsLast = 12
+        wmppsReady = 10
     }
 
     /// <summary>
@@ -116,8 +114,6 @@ namespace WMPLib
 
         IWMPPlaylist getAll();
 
-        IWMPPlaylist getByName(string name);
-
         IWMPPlaylist getByAlbum(string album);
 
         IWMPPlaylist getByAttribute(string attribute, string value);
@@ -173,7 +169,7 @@ namespace WMPLib
         IWMPCdrom Item(int index);
 
         /// <summary>
-        /// The drive with this letter ("d", "D:" or "D:\").
+        /// The drive with this letter ("d", "D:" or "D:\"); null when there is none.
         /// </summary>
         IWMPCdrom getByDriveSpecifier(string driveSpecifier);
     }

@@ -1,6 +1,6 @@
 // Stands in for Windows Media Player's media library (WMPLib): the library of added files with their
-// tags as attributes, and the named playlists. Kept in memory for the life of the program and shared by
-// every player, as the machine's one library is.
+// tags as attributes, and the named playlists, kept in memory. The player holds one of each for the life
+// of the program, shared by every player, as the machine's one library is.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,21 +14,7 @@ namespace WMPLib
     {
         #region Fields
 
-        private static readonly WMPMediaCollection _instance = new WMPMediaCollection();
-
         private readonly List<IWMPMedia> _items = new List<IWMPMedia>();
-
-        #endregion
-
-        #region Properties
-
-        /// <summary>
-        /// The one library.
-        /// </summary>
-        public static WMPMediaCollection Instance
-        {
-            get { return _instance; }
-        }
 
         #endregion
 
@@ -36,10 +22,7 @@ namespace WMPLib
 
         private IWMPPlaylist Select(string name, Predicate<IWMPMedia> match)
         {
-            lock (_items)
-            {
-                return new WMPPlaylist(name, _items.FindAll(match));
-            }
+            return new WMPPlaylist(name, _items.FindAll(match));
         }
 
         #endregion
@@ -53,27 +36,18 @@ namespace WMPLib
         /// </summary>
         public IWMPMedia add(string url)
         {
-            lock (_items)
+            IWMPMedia media = _items.Find(item => string.Equals(item.sourceURL, url, StringComparison.OrdinalIgnoreCase));
+            if (media == null)
             {
-                IWMPMedia existing = _items.Find(item => string.Equals(item.sourceURL, url, StringComparison.OrdinalIgnoreCase));
-                if (existing != null)
-                {
-                    return existing;
-                }
-                IWMPMedia media = WMPMedia.FromURL(url);
+                media = WMPMedia.FromURL(url);
                 _items.Add(media);
-                return media;
             }
+            return media;
         }
 
         public IWMPPlaylist getAll()
         {
             return Select("All Media", item => true);
-        }
-
-        public IWMPPlaylist getByName(string name)
-        {
-            return Select(name, item => string.Equals(item.name, name, StringComparison.OrdinalIgnoreCase));
         }
 
         public IWMPPlaylist getByAlbum(string album)
@@ -92,17 +66,14 @@ namespace WMPLib
         public IWMPStringCollection getAttributeStringCollection(string attribute, string mediaType)
         {
             List<string> values = new List<string>();
-            lock (_items)
+            foreach (IWMPMedia item in _items)
             {
-                foreach (IWMPMedia item in _items)
+                if (string.Equals(item.getItemInfo("MediaType"), mediaType, StringComparison.OrdinalIgnoreCase))
                 {
-                    if (string.Equals(item.getItemInfo("MediaType"), mediaType, StringComparison.OrdinalIgnoreCase))
+                    string value = item.getItemInfo(attribute);
+                    if (!values.Exists(known => string.Equals(known, value, StringComparison.OrdinalIgnoreCase)))
                     {
-                        string value = item.getItemInfo(attribute);
-                        if (!values.Exists(known => string.Equals(known, value, StringComparison.OrdinalIgnoreCase)))
-                        {
-                            values.Add(value);
-                        }
+                        values.Add(value);
                     }
                 }
             }
@@ -111,10 +82,7 @@ namespace WMPLib
 
         public void remove(IWMPMedia item, bool deleteFile)
         {
-            lock (_items)
-            {
-                _items.Remove(item);
-            }
+            _items.Remove(item);
             WMPMedia media = item as WMPMedia;
             if (deleteFile && media != null && media.LocalPath != null && File.Exists(media.LocalPath))
             {
@@ -132,21 +100,7 @@ namespace WMPLib
     {
         #region Fields
 
-        private static readonly WMPPlaylistCollection _instance = new WMPPlaylistCollection();
-
         private readonly List<IWMPPlaylist> _playlists = new List<IWMPPlaylist>();
-
-        #endregion
-
-        #region Properties
-
-        /// <summary>
-        /// The one collection of playlists.
-        /// </summary>
-        public static WMPPlaylistCollection Instance
-        {
-            get { return _instance; }
-        }
 
         #endregion
 
@@ -158,35 +112,23 @@ namespace WMPLib
         public IWMPPlaylist newPlaylist(string name)
         {
             IWMPPlaylist playlist = new WMPPlaylist(name);
-            lock (_playlists)
-            {
-                _playlists.Add(playlist);
-            }
+            _playlists.Add(playlist);
             return playlist;
         }
 
         public IWMPPlaylistArray getAll()
         {
-            lock (_playlists)
-            {
-                return new WMPPlaylistArray(new List<IWMPPlaylist>(_playlists));
-            }
+            return new WMPPlaylistArray(new List<IWMPPlaylist>(_playlists));
         }
 
         public IWMPPlaylistArray getByName(string name)
         {
-            lock (_playlists)
-            {
-                return new WMPPlaylistArray(_playlists.FindAll(playlist => string.Equals(playlist.name, name, StringComparison.OrdinalIgnoreCase)));
-            }
+            return new WMPPlaylistArray(_playlists.FindAll(playlist => string.Equals(playlist.name, name, StringComparison.OrdinalIgnoreCase)));
         }
 
         public void remove(IWMPPlaylist playlist)
         {
-            lock (_playlists)
-            {
-                _playlists.Remove(playlist);
-            }
+            _playlists.Remove(playlist);
         }
 
         #endregion

@@ -54,34 +54,35 @@ namespace WMPLib
                 return new WMPMedia(url, null, 0, url);
             }
 
-            string localPath = MediaFileFacts.LocalPath(url);
+            string localPath = StandInSettings.MapPath(url);
+            string name = Path.GetFileNameWithoutExtension(localPath);
             if (!File.Exists(localPath))
             {
                 // Opening it will fail with a media error; until then it is known by name only.
-                return new WMPMedia(url, localPath, 0, Path.GetFileNameWithoutExtension(localPath));
+                return new WMPMedia(url, localPath, 0, name);
             }
-
-            MediaFileFacts facts = MediaFileFacts.Read(localPath);
-            string title = facts.Title.Length > 0 ? facts.Title : Path.GetFileNameWithoutExtension(localPath);
-            WMPMedia media = new WMPMedia(url, localPath, facts.Duration, title);
-            media.SetTags(facts);
-            media.setItemInfo("MediaType", facts.HasVideo ? "video" : "audio");
-            return media;
+            return FromFile(url, localPath, name);
         }
 
         /// <summary>
-        /// Sets the attributes that come from a file's tags.
+        /// The item for an existing local file, with its length and its tags as attributes (album,
+        /// album artist, genre, publisher, year, track number, title, media type). A file with no title
+        /// tag gets the name given.
         /// </summary>
-        public void SetTags(MediaFileFacts facts)
+        public static WMPMedia FromFile(string url, string localPath, string name)
         {
-            setItemInfo("WM/AlbumTitle", facts.Album);
-            setItemInfo("WM/AlbumArtist", facts.AlbumArtist);
-            setItemInfo("WM/Genre", facts.Genre);
-            setItemInfo("WM/Publisher", facts.Publisher);
-            setItemInfo("ReleaseDate", facts.Year > 0 ? facts.Year.ToString(CultureInfo.InvariantCulture) : string.Empty);
-            setItemInfo("WM/TrackNumber", facts.Track > 0 ? facts.Track.ToString(CultureInfo.InvariantCulture) : string.Empty);
+            MediaFileFacts facts = MediaFileFacts.Read(localPath);
+            WMPMedia media = new WMPMedia(url, localPath, facts.Duration, facts.Title.Length > 0 ? facts.Title : name);
+            media.setItemInfo("WM/AlbumTitle", facts.Album);
+            media.setItemInfo("WM/AlbumArtist", facts.AlbumArtist);
+            media.setItemInfo("WM/Genre", facts.Genre);
+            media.setItemInfo("WM/Publisher", facts.Publisher);
+            media.setItemInfo("ReleaseDate", facts.Year > 0 ? facts.Year.ToString(CultureInfo.InvariantCulture) : string.Empty);
+            media.setItemInfo("WM/TrackNumber", facts.Track > 0 ? facts.Track.ToString(CultureInfo.InvariantCulture) : string.Empty);
             // An album is known by its artist and title together.
-            setItemInfo("AlbumID", facts.Album.Length > 0 ? facts.AlbumArtist + " - " + facts.Album : string.Empty);
+            media.setItemInfo("AlbumID", facts.Album.Length > 0 ? facts.AlbumArtist + " - " + facts.Album : string.Empty);
+            media.setItemInfo("MediaType", facts.HasVideo ? "video" : "audio");
+            return media;
         }
 
         /// <summary>
@@ -138,7 +139,7 @@ namespace WMPLib
 
         public void setItemInfo(string attribute, string value)
         {
-            _attributes[attribute] = value ?? string.Empty;
+            _attributes[attribute] = value;
         }
 
         public IWMPErrorItem Error
@@ -194,18 +195,6 @@ namespace WMPLib
 
         #endregion
 
-        #region Methods
-
-        /// <summary>
-        /// The position of an item in the list; -1 when it is not in it.
-        /// </summary>
-        public int IndexOf(IWMPMedia item)
-        {
-            return _items.IndexOf(item);
-        }
-
-        #endregion
-
         #region IWMPPlaylist Members
 
         public string name
@@ -242,48 +231,41 @@ namespace WMPLib
     }
 
     /// <summary>
-    /// A list of playlists.
+    /// A read-only list: of playlists (WMPPlaylistArray) or of strings (WMPStringCollection).
     /// </summary>
-    internal sealed class WMPPlaylistArray : IWMPPlaylistArray
+    internal class WMPList<T>
     {
-        private readonly List<IWMPPlaylist> _playlists;
+        private readonly List<T> _items;
 
-        public WMPPlaylistArray(List<IWMPPlaylist> playlists)
+        public WMPList(List<T> items)
         {
-            _playlists = playlists;
+            _items = items;
         }
 
         public int count
         {
-            get { return _playlists.Count; }
+            get { return _items.Count; }
         }
 
-        public IWMPPlaylist Item(int index)
+        public T Item(int index)
         {
-            return _playlists[index];
+            return _items[index];
         }
     }
 
-    /// <summary>
-    /// A list of strings.
-    /// </summary>
-    internal sealed class WMPStringCollection : IWMPStringCollection
+    internal sealed class WMPPlaylistArray : WMPList<IWMPPlaylist>, IWMPPlaylistArray
     {
-        private readonly List<string> _strings;
+        public WMPPlaylistArray(List<IWMPPlaylist> playlists)
+            : base(playlists)
+        {
+        }
+    }
 
+    internal sealed class WMPStringCollection : WMPList<string>, IWMPStringCollection
+    {
         public WMPStringCollection(List<string> strings)
+            : base(strings)
         {
-            _strings = strings;
-        }
-
-        public int count
-        {
-            get { return _strings.Count; }
-        }
-
-        public string Item(int index)
-        {
-            return _strings[index];
         }
     }
 }

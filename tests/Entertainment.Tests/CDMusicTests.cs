@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AxWMPLib;
-using Torrimex.Obdatra.Applications.Common;
 using Torrimex.Obdatra.Applications.Entertainment.Common;
 using Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls;
 using Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors;
@@ -25,21 +22,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
     /// <summary>
     /// The CD player pane as the host shows it, with a temporary folder standing for the disc in drive D:.
     /// </summary>
-    public class CDMusicTests : IDisposable
+    public class CDMusicTests : PaneTests<CDMusicPaneForm>
     {
-        private readonly TempFolders _folders = new TempFolders();
         private readonly string _drive;
 
-        public CDMusicTests()
+        public CDMusicTests() : base("cd", 0)
         {
             _drive = _folders.Folder("D");
             StandInSettings.Set("OpticalDrives", "D:=" + _drive);
-        }
-
-        public void Dispose()
-        {
-            StandInSettings.Set("OpticalDrives", string.Empty);
-            _folders.Dispose();
         }
 
         #region Helpers
@@ -55,82 +45,44 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             }
         }
 
-        private static void Pump(Func<bool> until, double seconds = 5)
+        /// <summary>
+        /// Clicks a button of the pane's menu, on whichever panel.
+        /// </summary>
+        private void Click(string panel, string button)
         {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            do
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            while (!until() && DateTime.Now < end);
-        }
-
-        private static CDMusicPaneForm Open(out Form window)
-        {
-            window = Host.Program.CreateWindow("cd");
-            window.Show();
-            Application.DoEvents();
-            return window.Controls.OfType<CDMusicPaneForm>().Single();
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private static void Click(CDMusicPaneForm pane, string panel, string button)
-        {
-            pane.ApplicationMenu.GetButton(panel, button).PerformClick();
+            _pane.ApplicationMenu.GetButton(panel, button).PerformClick();
             Application.DoEvents();
         }
 
         /// <summary>
-        /// The texts of the pane's visible labels and buttons (the message shown over it, its answers).
+        /// Answers the message shown over the pane.
         /// </summary>
-        private static List<Control> Shown(Control parent)
+        private void Answer(string answer)
         {
-            List<Control> shown = new List<Control>();
-            foreach (Control child in parent.Controls)
-            {
-                if (child.Visible)
-                {
-                    shown.Add(child);
-                    shown.AddRange(Shown(child));
-                }
-            }
-            return shown;
-        }
-
-        private static void Answer(CDMusicPaneForm pane, string answer)
-        {
-            ((Button)Shown(pane).First(c => c is Button && !(c is MultiButton) && c.Text == answer)).PerformClick();
+            MessageButton(answer).PerformClick();
             Application.DoEvents();
         }
 
-        private static bool Showing(CDMusicPaneForm pane, string text)
+        /// <summary>
+        /// Whether a label showing on the pane holds the text.
+        /// </summary>
+        private bool Showing(string text)
         {
-            return Shown(pane).Any(c => c is Label && c.Text.Contains(text));
-        }
-
-        private static void Mouse(Control control, string handler, int x)
-        {
-            control.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, control.Height - 2, 0) });
+            return All(_pane).Any(c => c is Label && c.Visible && c.Text.Contains(text));
         }
 
         /// <summary>
         /// Goes to the rip screen and fills in the album details.
         /// </summary>
-        private static void RipScreen(CDMusicPaneForm pane, string album, string artist, string genre)
+        private void RipScreen(string album, string artist, string genre)
         {
-            Click(pane, "MainPanel", "btnRecordCD");
-            pane.CDRecordControl.Album = album;
-            pane.CDRecordControl.Artist = artist;
-            pane.CDRecordControl.Genre = genre;
+            Click("MainPanel", "btnRecordCD");
+            _pane.CDRecordControl.Album = album;
+            _pane.CDRecordControl.Artist = artist;
+            _pane.CDRecordControl.Genre = genre;
         }
 
-        private string Ripped(string artist, string album, string track, string library = null)
+        private static string Ripped(string artist, string album, string track, string library = null)
         {
             return Path.Combine(library ?? DataCache.Instance.MusicLibraryFolder, artist, album, track + ".mp3");
         }
@@ -141,157 +93,139 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         public void Play_ListsTheDiscAndPlaysStepsJumpsSeeksShufflesRepeatsAndScrolls()
         {
             Disc(10, 10);
-            Form window;
-            CDMusicPaneForm pane = Open(out window);
-            using (window)
-            {
-                AxWindowsMediaPlayer player = Field<AxWindowsMediaPlayer>(pane, "WinMediaPlayerMain");
-                TrackProgressionMarker marker = Field<TrackProgressionMarker>(pane, "trackProgressionMarker1");
-                // The list shows (the player surface is hidden, not over it); a disc there at the start isn't played.
-                Assert.True(pane._CDGrid.Visible && !player.Visible);
-                Assert.Equal(new[] { "1", "Track 1", "(00:10)" }, pane._CDGrid.Rows[0].Cells.Select(c => c.Text));
-                Assert.Equal(10, pane._CDGrid.RowCount);
-                Assert.NotEqual(WMPPlayState.wmppsPlaying, player.playState);
+            Open();
+            AxWindowsMediaPlayer player = Field<AxWindowsMediaPlayer>(_pane, "WinMediaPlayerMain");
+            TrackProgressionMarker marker = Field<TrackProgressionMarker>(_pane, "trackProgressionMarker1");
+            // The list shows (the player surface is hidden, not over it); a disc there at the start isn't played.
+            Assert.True(_pane._CDGrid.Visible && !player.Visible);
+            Assert.Equal(new[] { "1", "Track 1", "(00:10)" }, _pane._CDGrid.Rows[0].Cells.Select(c => c.Text));
+            Assert.Equal(10, _pane._CDGrid.RowCount);
+            Assert.NotEqual(WMPPlayState.wmppsPlaying, player.playState);
 
-                Click(pane, "MainPanel", "btnPlay");
-                Pump(() => marker.Value > 0);
-                Assert.Equal(WMPPlayState.wmppsPlaying, player.playState);
-                Assert.Equal("Pause", pane.ApplicationMenu.GetButton("MainPanel", "btnPlay").Text);
-                Assert.Equal(0, pane._CDGrid.CurrentSelectedRowIndex);
-                Click(pane, "MainPanel", "btnNext");
-                Assert.Equal("Track 2", player.currentMedia.name);
-                Assert.Equal(1, pane._CDGrid.CurrentSelectedRowIndex);
-                Click(pane, "MainPanel", "btnPrevious");
-                Assert.Equal("Track 1", player.currentMedia.name);
-                pane._CDGrid.SetRowSelected(3, true, true);
-                Application.DoEvents();
-                Assert.Equal("Track 4", player.currentMedia.name);
+            Click("MainPanel", "btnPlay");
+            Pump(() => marker.Value > 0, 5);
+            Assert.Equal(WMPPlayState.wmppsPlaying, player.playState);
+            Assert.Equal("Pause", Button("MainPanel/btnPlay").Text);
+            Assert.Equal(0, _pane._CDGrid.CurrentSelectedRowIndex);
+            Click("MainPanel", "btnNext");
+            Assert.Equal("Track 2", player.currentMedia.name);
+            Assert.Equal(1, _pane._CDGrid.CurrentSelectedRowIndex);
+            Click("MainPanel", "btnPrevious");
+            Assert.Equal("Track 1", player.currentMedia.name);
+            _pane._CDGrid.SetRowSelected(3, true, true);
+            Application.DoEvents();
+            Assert.Equal("Track 4", player.currentMedia.name);
 
-                // Dragging the marker to the middle seeks there.
-                Mouse(marker, "OnMouseDown", marker.Width / 2);
-                Mouse(marker, "OnMouseUp", marker.Width / 2);
-                Assert.InRange(player.Ctlcontrols.currentPosition, 4.5, 5.5);
+            // Dragging the marker to the middle seeks there.
+            DragTo(marker, marker.Width / 2, marker.Height - 2);
+            Assert.InRange(player.Ctlcontrols.currentPosition, 4.5, 5.5);
 
-                Click(pane, "MainPanel", "btnPlay");
-                Assert.Equal(WMPPlayState.wmppsPaused, player.playState);
-                Click(pane, "MainPanel", "btnStop");
-                Assert.Equal(WMPPlayState.wmppsStopped, player.playState);
+            Click("MainPanel", "btnPlay");
+            Assert.Equal(WMPPlayState.wmppsPaused, player.playState);
+            Click("MainPanel", "btnStop");
+            Assert.Equal(WMPPlayState.wmppsStopped, player.playState);
 
-                Click(pane, "MainPanel", "btnShuffle");
-                Click(pane, "MainPanel", "btnRepeat");
-                Assert.True(player.settings.getMode("shuffle") && player.settings.getMode("loop"));
+            Click("MainPanel", "btnShuffle");
+            Click("MainPanel", "btnRepeat");
+            Assert.True(player.settings.getMode("shuffle") && player.settings.getMode("loop"));
 
-                // Ten rows overflow the list: the menu scroller and the on-pane buttons scroll it.
-                Click(pane, "MainPanel", "btnScroll");
-                Assert.Equal("NavScrollBar", pane.ApplicationMenu.CurrentPanelName);
-                ((NavScroller)pane.ApplicationMenu.GetControl("NavScrollBar", "NavScroller")).Value = 3;
-                Assert.Equal(2, pane._CDGrid.CurrentTopRowIndex);
-                NavScrollButtons buttons = Field<NavScrollButtons>(pane, "_scrollButtons");
-                buttons.GetType().GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(buttons, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 1, 0) });
-                Assert.Equal(0, pane._CDGrid.CurrentTopRowIndex);
-            }
+            // Ten rows overflow the list: the menu scroller and the on-pane buttons scroll it.
+            Click("MainPanel", "btnScroll");
+            Assert.Equal("NavScrollBar", _pane.ApplicationMenu.CurrentPanelName);
+            Scroller.Value = 3;
+            Assert.Equal(2, _pane._CDGrid.CurrentTopRowIndex);
+            Call(Field<NavScrollButtons>(_pane, "_scrollButtons"), "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 5, 1, 0));
+            Assert.Equal(0, _pane._CDGrid.CurrentTopRowIndex);
+            Close();
 
             // Shuffle and repeat are saved and restored at the next start.
-            pane = Open(out window);
-            using (window)
-            {
-                AxWindowsMediaPlayer player = Field<AxWindowsMediaPlayer>(pane, "WinMediaPlayerMain");
-                Assert.Equal("On", pane.ApplicationMenu.GetButton("MainPanel", "btnShuffle").AdditionalButtonText);
-                Assert.Equal("On", pane.ApplicationMenu.GetButton("MainPanel", "btnRepeat").AdditionalButtonText);
-                Assert.True(player.settings.getMode("shuffle") && player.settings.getMode("loop"));
-            }
+            Open();
+            player = Field<AxWindowsMediaPlayer>(_pane, "WinMediaPlayerMain");
+            Assert.Equal("On", Button("MainPanel/btnShuffle").AdditionalButtonText);
+            Assert.Equal("On", Button("MainPanel/btnRepeat").AdditionalButtonText);
+            Assert.True(player.settings.getMode("shuffle") && player.settings.getMode("loop"));
         }
 
         [Fact]
         public void DiscAndDrive_InsertAndRemovalUpdateTheListAndButtons_NoDriveMakesThePaneUnavailable()
         {
-            Form window;
-            CDMusicPaneForm pane = Open(out window);
-            using (window)
-            {
-                MultiButton play = pane.ApplicationMenu.GetButton("MainPanel", "btnPlay");
-                Assert.True(Showing(pane, "Please insert a CD or DVD"));
-                Assert.False(play.Enabled);
+            Open();
+            MultiButton play = Button("MainPanel/btnPlay");
+            Assert.True(Showing("Please insert a CD or DVD"));
+            Assert.False(play.Enabled);
 
-                // A disc goes in (a new one plays), is swapped for a shorter one, and is taken out.
-                Disc(4, 10);
-                Pump(() => pane._CDGrid.RowCount == 4);
-                Assert.True(pane._CDGrid.Visible && play.Enabled);
-                Directory.Delete(_drive, true);
-                Directory.CreateDirectory(_drive);
-                Pump(() => !pane._CDGrid.Visible);
-                Disc(2, 10);
-                Pump(() => pane._CDGrid.Visible);
-                Assert.Equal(2, pane._CDGrid.RowCount);
-                Pump(() => pane.PlayerState == PlayerMode.Play);
-                Assert.Equal(2, Field<AxWindowsMediaPlayer>(pane, "WinMediaPlayerMain").currentPlaylist.count);
-                Directory.Delete(_drive, true);
-                Directory.CreateDirectory(_drive);
-                Pump(() => Showing(pane, "Please insert a CD or DVD"));
-                Assert.False(play.Enabled);
+            // A disc goes in (a new one plays), is swapped for a shorter one, and is taken out.
+            Disc(4, 10);
+            Pump(() => _pane._CDGrid.RowCount == 4, 5);
+            Assert.True(_pane._CDGrid.Visible && play.Enabled);
+            Directory.Delete(_drive, true);
+            Directory.CreateDirectory(_drive);
+            Pump(() => !_pane._CDGrid.Visible, 5);
+            Disc(2, 10);
+            Pump(() => _pane._CDGrid.Visible, 5);
+            Assert.Equal(2, _pane._CDGrid.RowCount);
+            Pump(() => _pane.PlayerState == PlayerMode.Play, 5);
+            Assert.Equal(2, Field<AxWindowsMediaPlayer>(_pane, "WinMediaPlayerMain").currentPlaylist.count);
+            Directory.Delete(_drive, true);
+            Directory.CreateDirectory(_drive);
+            Pump(() => Showing("Please insert a CD or DVD"), 5);
+            Assert.False(play.Enabled);
 
-                // The drive goes (the player with it) and comes back (a new player in the pane).
-                Directory.Delete(_drive);
-                Pump(() => !pane.Available);
-                Assert.True(Showing(pane, "[No CD drive available]"));
-                Assert.Null(Field<AxWindowsMediaPlayer>(pane, "WinMediaPlayerMain"));
-                Directory.CreateDirectory(_drive);
-                Pump(() => pane.Available);
-                Assert.Contains(Field<AxWindowsMediaPlayer>(pane, "WinMediaPlayerMain"), Field<Panel>(pane, "pnlPane").Controls.Cast<Control>());
-            }
+            // The drive goes (the player with it) and comes back (a new player in the pane).
+            Directory.Delete(_drive);
+            Pump(() => !_pane.Available, 5);
+            Assert.True(Showing("[No CD drive available]"));
+            Assert.Null(Field<AxWindowsMediaPlayer>(_pane, "WinMediaPlayerMain"));
+            Directory.CreateDirectory(_drive);
+            Pump(() => _pane.Available, 5);
+            Assert.Contains(Field<AxWindowsMediaPlayer>(_pane, "WinMediaPlayerMain"), Field<Panel>(_pane, "pnlPane").Controls.Cast<Control>());
+            Close();
 
             // No drive: the panes shut before are told nothing; a new one is unavailable.
             StandInSettings.Set("OpticalDrives", string.Empty);
             Pump(() => false, 1.5);
-            using (window = Host.Program.CreateWindow("cd"))
-            {
-                Assert.Empty(window.Controls.OfType<CDMusicPaneForm>());
-                Assert.Contains("CD Player Unavailable", window.Controls.OfType<Label>().Single().Text);
-            }
+            _window = Host.Program.CreateWindow("cd");
+            Assert.Empty(_window.Controls.OfType<CDMusicPaneForm>());
+            Assert.Contains("CD Player Unavailable", _window.Controls.OfType<Label>().Single().Text);
         }
 
         [Fact]
         public void Rip_StopsPlaybackRipsTheSelectedTracksIntoTheLibraryTagsThemAndEjects()
         {
             Disc(3, 2);
-            Form window;
-            CDMusicPaneForm pane = Open(out window);
-            using (window)
+            Open();
+            AxWindowsMediaPlayer player = Field<AxWindowsMediaPlayer>(_pane, "WinMediaPlayerMain");
+            Click("MainPanel", "btnPlay");
+            Assert.Equal(WMPPlayState.wmppsPlaying, player.playState);
+            RipScreen("First Album", "The Testers", "Rock");
+            Assert.NotEqual(WMPPlayState.wmppsPlaying, player.playState);
+            Assert.Equal("RecordCDPanel", _pane.ApplicationMenu.CurrentPanelName);
+            Assert.Equal(3, _pane.CDRecordControl._recordGrid.SelectedRowCodes().Length);
+            Assert.Equal("Unknown", _pane.CDRecordControl.Publisher);
+            _pane.CDRecordControl.ReleaseYear = "2024";
+            _pane.CDRecordControl._recordGrid.SetRowSelected(1, false, true);
+            int tracksFinished = 0;
+            int mostProgress = 0;
+            _pane.CDRecordTrackFinished += (sender, e) => tracksFinished++;
+            _pane.CDRecordControl.trackProgressionMarker1.Invalidated += (sender, e) => mostProgress = Math.Max(mostProgress, _pane.CDRecordControl.trackProgressionMarker1.Value);
+
+            Click("RecordCDPanel", "btnRecord");
+
+            Assert.Equal(2, tracksFinished);
+            Assert.Equal(100, mostProgress);
+            Assert.False(File.Exists(Ripped("The Testers", "First Album", "Track 2")));
+            using (TagLib.File mp3 = TagLib.File.Create(Ripped("The Testers", "First Album", "Track 3")))
             {
-                AxWindowsMediaPlayer player = Field<AxWindowsMediaPlayer>(pane, "WinMediaPlayerMain");
-                Click(pane, "MainPanel", "btnPlay");
-                Assert.Equal(WMPPlayState.wmppsPlaying, player.playState);
-                RipScreen(pane, "First Album", "The Testers", "Rock");
-                Assert.NotEqual(WMPPlayState.wmppsPlaying, player.playState);
-                Assert.Equal("RecordCDPanel", pane.ApplicationMenu.CurrentPanelName);
-                Assert.Equal(3, pane.CDRecordControl._recordGrid.SelectedRowCodes().Length);
-                Assert.Equal("Unknown", pane.CDRecordControl.Publisher);
-                pane.CDRecordControl.ReleaseYear = "2024";
-                pane.CDRecordControl._recordGrid.SetRowSelected(1, false, true);
-                int tracksFinished = 0;
-                int mostProgress = 0;
-                pane.CDRecordTrackFinished += (sender, e) => tracksFinished++;
-                pane.CDRecordControl.trackProgressionMarker1.Invalidated += (sender, e) => mostProgress = Math.Max(mostProgress, pane.CDRecordControl.trackProgressionMarker1.Value);
-
-                Click(pane, "RecordCDPanel", "btnRecord");
-
-                Assert.Equal(2, tracksFinished);
-                Assert.Equal(100, mostProgress);
-                Assert.False(File.Exists(Ripped("The Testers", "First Album", "Track 2")));
-                using (TagLib.File mp3 = TagLib.File.Create(Ripped("The Testers", "First Album", "Track 3")))
-                {
-                    Assert.Equal(new object[] { "Track 3", "First Album", "The Testers", "Rock", 2024u },
-                        new object[] { mp3.Tag.Title, mp3.Tag.Album, mp3.Tag.FirstAlbumArtist, mp3.Tag.FirstGenre, mp3.Tag.Year });
-                    Assert.Equal(TagLib.MediaTypes.Audio, mp3.Properties.MediaTypes);
-                }
-                MusicLibrary library = TempFolders.Library(true);
-                int albumId = TempFolders.Id(library.Album, "Name = 'First Album'");
-                Assert.Equal(new[] { "Track 1", "Track 3" }, TempFolders.Column(library.Track, "Name").Where((name, i) => (int)library.Track.Rows[i]["AlbumID"] == albumId));
-                Assert.Equal(2, player.mediaCollection.getByAlbum("First Album").count);
-                Assert.Empty(Directory.GetFileSystemEntries(_drive));
-                Assert.True(pane.ApplicationMenu.GetButton("RecordCDPanel", "btnReturn").Enabled);
+                Assert.Equal(new object[] { "Track 3", "First Album", "The Testers", "Rock", 2024u },
+                    new object[] { mp3.Tag.Title, mp3.Tag.Album, mp3.Tag.FirstAlbumArtist, mp3.Tag.FirstGenre, mp3.Tag.Year });
+                Assert.Equal(TagLib.MediaTypes.Audio, mp3.Properties.MediaTypes);
             }
+            MusicLibrary library = TempFolders.Library(true);
+            int albumId = TempFolders.Id(library.Album, "Name = 'First Album'");
+            Assert.Equal(new[] { "Track 1", "Track 3" }, TempFolders.Column(library.Track, "Name").Where((name, i) => (int)library.Track.Rows[i]["AlbumID"] == albumId));
+            Assert.Equal(2, player.mediaCollection.getByAlbum("First Album").count);
+            Assert.Empty(Directory.GetFileSystemEntries(_drive));
+            Assert.True(Button("RecordCDPanel/btnReturn").Enabled);
         }
 
         [Fact]
@@ -300,40 +234,36 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Disc(3, 2);
             DataCache.Instance.AccessDataCache(new AddCDAlbumToLibrary("Second Album", "The Testers", "Rock", "", "", @"\x.mp3", "",
                 "", "", "x", "The Testers", "Rock", @"\x.mp3", "(00:02)", "", "", 1, 2, false));
-            Form window;
-            CDMusicPaneForm pane = Open(out window);
-            using (window)
+            Open();
+            string[][] refused =
             {
-                string[][] refused =
-                {
-                    new[] { "Unknown Album", "The Testers", "Rock", "You must enter an album name" },
-                    new[] { "Second Album", "", "Rock", "You must enter an artist name" },
-                    new[] { "Second Album", "The Testers", "Unknown", "You must enter genre" },
-                };
-                RipScreen(pane, "", "", "");
-                foreach (string[] details in refused)
-                {
-                    RipScreen(pane, details[0], details[1], details[2]);
-                    Click(pane, "RecordCDPanel", "btnRecord");
-                    Assert.True(Showing(pane, details[3]), details[3]);
-                    Answer(pane, "Return");
-                }
-
-                RipScreen(pane, "second album", "THE TESTERS", "Rock");
-                Click(pane, "RecordCDPanel", "btnRecord");
-                Assert.True(Showing(pane, "Record anyway?"));
-                Answer(pane, "No");
-                Click(pane, "RecordCDPanel", "btnRecord");
-                Assert.True(Showing(pane, "Record anyway?"));
-                // Yes: the rip starts; Stop pressed while the first track is added ends it there.
-                pane.CDRecordTrackFinished += (sender, e) => Click(pane, "RecordCDPanel", "btnRecord");
-                Answer(pane, "Yes");
-
-                Assert.True(File.Exists(Ripped("THE TESTERS", "second album", "Track 1")));
-                Assert.False(File.Exists(Ripped("THE TESTERS", "second album", "Track 2")));
-                Assert.Empty(Directory.GetFileSystemEntries(_drive));
-                Assert.True(pane.ApplicationMenu.GetButton("RecordCDPanel", "btnReturn").Enabled);
+                new[] { "Unknown Album", "The Testers", "Rock", "You must enter an album name" },
+                new[] { "Second Album", "", "Rock", "You must enter an artist name" },
+                new[] { "Second Album", "The Testers", "Unknown", "You must enter genre" },
+            };
+            RipScreen("", "", "");
+            foreach (string[] details in refused)
+            {
+                RipScreen(details[0], details[1], details[2]);
+                Click("RecordCDPanel", "btnRecord");
+                Assert.True(Showing(details[3]), details[3]);
+                Answer("Return");
             }
+
+            RipScreen("second album", "THE TESTERS", "Rock");
+            Click("RecordCDPanel", "btnRecord");
+            Assert.True(Showing("Record anyway?"));
+            Answer("No");
+            Click("RecordCDPanel", "btnRecord");
+            Assert.True(Showing("Record anyway?"));
+            // Yes: the rip starts; Stop pressed while the first track is added ends it there.
+            _pane.CDRecordTrackFinished += (sender, e) => Click("RecordCDPanel", "btnRecord");
+            Answer("Yes");
+
+            Assert.True(File.Exists(Ripped("THE TESTERS", "second album", "Track 1")));
+            Assert.False(File.Exists(Ripped("THE TESTERS", "second album", "Track 2")));
+            Assert.Empty(Directory.GetFileSystemEntries(_drive));
+            Assert.True(Button("RecordCDPanel/btnReturn").Enabled);
         }
 
         [Fact]
@@ -351,30 +281,26 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
                 writer.Write(Enumerable.Range(0, 88200).SelectMany(i => BitConverter.GetBytes((short)(i % 200 * 100))).ToArray());
             }
             string library = _folders.Folder("NewLibrary");
-            Form window;
-            CDMusicPaneForm pane = Open(out window);
-            using (window)
+            Open();
+            try
             {
-                try
-                {
-                    GlobalProperties.Instance.EntertainmentCDVolume = 30;
-                    GlobalProperties.Instance.EntertainmentRecordCDBitRate = RecordCDBitRateSetting.Kbps192;
-                    GlobalProperties.Instance.EntertainmentMusicLibraryLocation = library;
+                GlobalProperties.Instance.EntertainmentCDVolume = 30;
+                GlobalProperties.Instance.EntertainmentRecordCDBitRate = RecordCDBitRateSetting.Kbps192;
+                GlobalProperties.Instance.EntertainmentMusicLibraryLocation = library;
 
-                    Assert.Equal(30, Field<AxWindowsMediaPlayer>(pane, "WinMediaPlayerMain").settings.volume);
-                    RipScreen(pane, "Loud", "Band", "Pop");
-                    Click(pane, "RecordCDPanel", "btnRecord");
-                    using (TagLib.File mp3 = TagLib.File.Create(Ripped("Band", "Loud", "Track 1", library)))
-                    {
-                        Assert.Equal(192, mp3.Properties.AudioBitrate);
-                        Assert.Equal(2, mp3.Properties.AudioChannels);
-                    }
-                }
-                finally
+                Assert.Equal(30, Field<AxWindowsMediaPlayer>(_pane, "WinMediaPlayerMain").settings.volume);
+                RipScreen("Loud", "Band", "Pop");
+                Click("RecordCDPanel", "btnRecord");
+                using (TagLib.File mp3 = TagLib.File.Create(Ripped("Band", "Loud", "Track 1", library)))
                 {
-                    StandInSettings.Set("CDVolume", "50");
-                    StandInSettings.Set("RecordCDBitRate", "128");
+                    Assert.Equal(192, mp3.Properties.AudioBitrate);
+                    Assert.Equal(2, mp3.Properties.AudioChannels);
                 }
+            }
+            finally
+            {
+                StandInSettings.Set("CDVolume", "50");
+                StandInSettings.Set("RecordCDBitRate", "128");
             }
         }
 
@@ -382,13 +308,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         public void MediaPlayerController_LibraryAndPlaylistCallsWorkOnThePlayer()
         {
             Disc(3, 2);
-            Form window;
-            CDMusicPaneForm pane = Open(out window);
-            using (window)
-            {
-                RipScreen(pane, "Third Album", "Trio", "Folk");
-                Click(pane, "RecordCDPanel", "btnRecord");
-            }
+            Open();
+            RipScreen("Third Album", "Trio", "Folk");
+            Click("RecordCDPanel", "btnRecord");
+            Close();
             string[] tracks = Enumerable.Range(1, 3).Select(i => Ripped("Trio", "Third Album", "Track " + i)).ToArray();
             EntertainmentSettingsData settingsData = new EntertainmentSettingsData();
             settingsData.ConfiguredCameraURLs.AddConfiguredCameraURLsRow("Rear", "http://camera/rear");

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
@@ -7,15 +6,8 @@ using Xunit;
 
 namespace Torrimex.Obdatra.Applications.Entertainment.Tests
 {
-    public class CDROMWatcherTests : IDisposable
+    public class CDROMWatcherTests : FolderTests
     {
-        private readonly TempFolders _folders = new TempFolders();
-
-        public void Dispose()
-        {
-            _folders.Dispose();
-        }
-
         /// <summary>
         /// Waits up to three seconds (the watcher polls twice a second) for the count of states seen.
         /// </summary>

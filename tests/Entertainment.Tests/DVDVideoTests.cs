@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AxWMPLib;
 using Torrimex.Obdatra.Applications.Common;
@@ -9,11 +8,9 @@ using Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls;
 using Torrimex.Obdatra.Common;
 using Torrimex.Obdatra.Common.Enumerations;
 using Torrimex.Obdatra.Common.UI;
-using Torrimex.Obdatra.LogicalDiskHelpers;
 using Torrimex.Obdatra.ServerStatusTracking;
 using Torrimex.Obdatra.SetupProperties;
 using Torrimex.Obdatra.StandIns;
-using Torrimex.Obdatra.UI;
 using WMPLib;
 using Xunit;
 
@@ -23,32 +20,18 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
     /// The DVD/CD pane as the host gives it (with autoplay), on an optical drive folder holding a DVD
     /// (VIDEO_TS), an audio CD (WAV tracks) or nothing; and the application's availability answer.
     /// </summary>
-    public class DVDVideoTests : IDisposable
+    public class DVDVideoTests : PaneTests<DVDVideoPaneForm>
     {
-        private readonly TempFolders _folders = new TempFolders();
-        private Form _window;
-        private DVDVideoPaneForm _pane;
-
-        public DVDVideoTests()
+        public DVDVideoTests() : base("dvd", 0.3)
         {
-            // Closed panes of other tests may still listen for drives coming and going.
-            foreach (string name in new[] { "OnOpticalInserted", "OnOpticalRemoved" })
-            {
-                typeof(DeviceVolumeMonitorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DeviceVolumeMonitorForm.Instance, null);
-            }
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            if (_window != null)
-            {
-                _window.Dispose();
-            }
-            StandInSettings.Set("OpticalDrives", string.Empty);
+            base.Dispose();
             NetworkAvailabilityHandler.Instance.IsNetworkAvailable = true;
             MediaServerAvailabilityHandler.Instance.MediaServer = Environment.MachineName;
             MediaServerAvailabilityHandler.Instance.MediaServerAvailable = MediaServerStatus.Available;
-            _folders.Dispose();
         }
 
         #region Helpers
@@ -83,26 +66,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         }
 
         /// <summary>
-        /// The host's window on the DVD pane, the folder (null: none) standing for drive D:.
+        /// The host's window on the DVD pane, the folder standing for drive D:.
         /// </summary>
         private void Open(string drive)
         {
-            StandInSettings.Set("OpticalDrives", drive == null ? string.Empty : "D:=" + drive);
-            _window = Host.Program.CreateWindow("dvd");
-            _window.Show();
-            _pane = _window.Controls.OfType<DVDVideoPaneForm>().Single();
-            Pump(() => false, 0.3);
-        }
-
-        private static bool Pump(Func<bool> condition, double seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return condition();
+            StandInSettings.Set("OpticalDrives", "D:=" + drive);
+            Open();
         }
 
         private AxWindowsMediaPlayer Player
@@ -115,33 +84,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             get { return Player.currentMedia == null ? null : Player.currentMedia.sourceURL; }
         }
 
-        private T Field<T>(string name)
-        {
-            return (T)typeof(DVDVideoPaneForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_pane);
-        }
-
-        private MultiButton Button(string button)
-        {
-            string[] names = button.Split('/');
-            return _pane.ApplicationMenu.GetButton(names[0], names[1]);
-        }
-
-        /// <summary>
-        /// Presses a button of the menu panel showing ("Panel/button"), as the user can: only when enabled.
-        /// </summary>
-        private void Press(string button)
-        {
-            Assert.Equal(button.Split('/')[0], _pane.ApplicationMenu.CurrentPanelName);
-            Assert.True(Button(button).Enabled, button);
-            Button(button).PerformClick();
-            Application.DoEvents();
-        }
-
-        private static void Call(Control control, string method, EventArgs e)
-        {
-            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
-        }
-
         #endregion
 
         [Fact]
@@ -151,7 +93,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.True(Pump(() => Player.playState == WMPPlayState.wmppsPlaying, 2));
             Assert.Equal("wmpdvd://0/0", Item);
             Assert.True(Player.Visible);
-            Assert.False(Field<NavGrid>("_cdGrid").Visible);
+            Assert.False(Field<NavGrid>(_pane, "_cdGrid").Visible);
 
             Press("MainPanel/btnTransportMenu");
             Press("DVDTransportPanel/btnNext");
@@ -190,8 +132,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.False(Player.fullScreen);
 
             // Closing the window disposes the pane and its player.
-            _window.Dispose();
-            _window = null;
+            Close();
         }
 
         [Fact]
@@ -199,7 +140,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         {
             Open(Cd("CD", 12));
             Assert.True(Pump(() => Player.playState == WMPPlayState.wmppsPlaying, 2));
-            NavGrid grid = Field<NavGrid>("_cdGrid");
+            NavGrid grid = Field<NavGrid>(_pane, "_cdGrid");
             Assert.Equal("CDPanel", _pane.ApplicationMenu.CurrentPanelName);
             Assert.Equal(12, grid.RowCount);
             Assert.Equal(new[] { "4", "Track 4", "00:06" }, grid.Rows[3].Cells.Select(c => c.Text).ToArray());
@@ -222,19 +163,17 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.True(Player.settings.getMode("loop"));
 
             // The progress marker follows the track and seeks where it is dropped.
-            TrackProgressionMarker marker = Field<TrackProgressionMarker>("_progressBar");
+            TrackProgressionMarker marker = Field<TrackProgressionMarker>(_pane, "_progressBar");
             Assert.True(Pump(() => marker.Value > 0, 2));
-            MouseEventArgs middle = new MouseEventArgs(MouseButtons.Left, 1, marker.Width / 2, marker.Height / 2, 0);
-            Call(marker, "OnMouseDown", middle);
-            Call(marker, "OnMouseUp", middle);
+            DragTo(marker, marker.Width / 2, marker.Height / 2);
             Assert.InRange(Player.Ctlcontrols.currentPosition, 2.0, 3.0);
 
-            NavScrollButtons scrollButtons = Field<NavScrollButtons>("_cdGridButtons");
+            NavScrollButtons scrollButtons = Field<NavScrollButtons>(_pane, "_cdGridButtons");
             Call(scrollButtons, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 5, scrollButtons.Height - 5, 0));
             Assert.True(grid.CurrentTopRowIndex > 0);
             int bottom = grid.CurrentTopRowIndex;
             Press("CDPanel/btnScroll");
-            NavScroller scroller = (NavScroller)_pane.ApplicationMenu.GetControl("NavScrollBar", "NavScroller");
+            NavScroller scroller = Scroller;
             Assert.Equal(bottom + 1, scroller.Value);
             scroller.Value = 2;
             Assert.Equal(1, grid.CurrentTopRowIndex);
@@ -247,13 +186,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         {
             string drive = _folders.Folder("Empty");
             Open(drive);
-            Label notice = Field<Label>("labelInsertDVD");
+            Label notice = Field<Label>(_pane, "labelInsertDVD");
             Assert.True(notice.Visible);
             Assert.Equal("Insert DVD or CD", notice.Text);
             Assert.False(Button("CDPanel/btnPlay").Enabled);
 
             TempFolders.Wav(drive, "Track01.wav", 3);
-            Assert.True(Pump(() => Field<NavGrid>("_cdGrid").Visible, 4));
+            Assert.True(Pump(() => Field<NavGrid>(_pane, "_cdGrid").Visible, 4));
             Assert.False(notice.Visible);
             Assert.True(Pump(() => Player.playState == WMPPlayState.wmppsPlaying, 2));
 
@@ -262,7 +201,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.True(Pump(() => notice.Visible, 4));
             Assert.Equal("Insert DVD or CD", notice.Text);
 
-            _window.Dispose();
+            Close();
             StandInSettings.Set("OpticalDrives", string.Empty);
             Pump(() => false, 1.2);
             _window = Host.Program.CreateWindow("dvd");

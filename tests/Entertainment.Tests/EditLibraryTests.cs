@@ -4,10 +4,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Torrimex.Obdatra.Applications.Common;
-using Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors;
 using Torrimex.Obdatra.Common.UI;
 using Torrimex.Obdatra.Data.GlobalData;
 using Torrimex.Obdatra.Data.LocalData;
@@ -15,6 +13,7 @@ using Torrimex.Obdatra.DataCaching;
 using Torrimex.Obdatra.StandIns;
 using Torrimex.Obdatra.UI;
 using Xunit;
+using static Torrimex.Obdatra.Applications.Entertainment.Tests.TempFolders;
 
 namespace Torrimex.Obdatra.Applications.Entertainment.Tests
 {
@@ -22,38 +21,20 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
     /// The library-editing dialogs as the music pane opens them (host -> pane -> its menu -> the dialogs' menus),
     /// and the EditLibraryController calls of the CD pane.
     /// </summary>
-    public class EditLibraryTests : IDisposable
+    public class EditLibraryTests : PaneTests<HardDiscMusicPaneForm>
     {
-        private readonly TempFolders _folders = new TempFolders();
-        private Form _window;
-        private HardDiscMusicPaneForm _pane;
-
-        public void Dispose()
+        public EditLibraryTests() : base("music", 0.2)
         {
-            if (_window != null)
-            {
-                _pane._HardDriveMusicDisplay._trackTimer.Stop();
-                _window.Dispose();
-            }
-            StandInSettings.Set("RemovableDrives", string.Empty);
-            _folders.Dispose();
         }
 
         #region Helpers
 
         /// <summary>
-        /// An album of one-second WAV tracks in the library (\Artist\Album\Title.wav).
+        /// The display timer is stopped so it doesn't run on.
         /// </summary>
-        private static void Album(string artist, string album, params string[] tracks)
+        protected override void StopPlayer()
         {
-            string url = "\\" + artist + "\\" + album + "\\";
-            string folder = Directory.CreateDirectory(Path.Combine(DataCache.Instance.MusicLibraryFolder, artist, album)).FullName;
-            for (int i = 0; i < tracks.Length; i++)
-            {
-                TempFolders.Wav(folder, tracks[i] + ".wav", 1);
-                DataCache.Instance.AccessDataCache(new AddCDAlbumToLibrary(album, artist, "Rock", "", "", url, album + "(" + artist + ")",
-                    "", "", tracks[i], artist, "Rock", url + tracks[i] + ".wav", "0:01", "", "", i + 1, 1, false));
-            }
+            _pane._HardDriveMusicDisplay._trackTimer.Stop();
         }
 
         /// <summary>
@@ -65,7 +46,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             string folder = Directory.CreateDirectory(Path.Combine(_folders.Root, name, "Music", artist, album)).FullName;
             foreach (string track in tracks)
             {
-                TempFolders.Wav(folder, track + ".wav", 1);
+                Wav(folder, track + ".wav", 1);
             }
             Jpeg(Path.Combine(folder, "Folder.jpg"));
             return Path.Combine(_folders.Root, name);
@@ -79,66 +60,30 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             }
         }
 
-        private void Open()
-        {
-            _window = Host.Program.CreateWindow("music");
-            _window.Show();
-            _pane = _window.Controls.OfType<HardDiscMusicPaneForm>().Single();
-            Pump(() => false, 0.2);
-        }
-
-        private static bool Pump(Func<bool> condition, double seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return condition();
-        }
-
-        private IEnumerable<Control> Controls(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in Controls(child))
-                {
-                    yield return grandChild;
-                }
-            }
-        }
-
         /// <summary>
         /// The key of the dialog showing, or null.
         /// </summary>
         private string OpenDialog()
         {
-            NavDialog dialog = Controls(_pane).OfType<NavDialog>().FirstOrDefault(d => d.Visible);
+            NavDialog dialog = All(_pane).OfType<NavDialog>().FirstOrDefault(d => d.Visible);
             return (dialog == null) ? null : dialog.Key;
         }
 
         private NavDialog Dialog()
         {
-            return Controls(_pane).OfType<NavDialog>().Single(d => d.Visible);
+            return All(_pane).OfType<NavDialog>().Single(d => d.Visible);
         }
 
         /// <summary>
         /// Presses a button of the menu showing: the open dialog's, else the pane's current panel.
         /// </summary>
-        private void Press(string button)
+        private new void Press(string button)
         {
             NavMenu menu = (OpenDialog() == null) ? _pane.ApplicationMenu : Dialog().DialogMenu;
             MultiButton pressed = menu.GetButton(menu.CurrentPanelName, button);
             Assert.True(pressed != null && pressed.Enabled, button);
             pressed.PerformClick();
             Application.DoEvents();
-        }
-
-        private MultiButton PaneButton(string button)
-        {
-            return _pane.ApplicationMenu.GetButton("PlaylistLibraryPanel", button);
         }
 
         /// <summary>
@@ -151,7 +96,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
 
         private NavGrid List(int list)
         {
-            return Controls(Dialog()).OfType<NavGrid>().ElementAt(list);
+            return All(Dialog()).OfType<NavGrid>().ElementAt(list);
         }
 
         /// <summary>
@@ -169,7 +114,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
 
         private TextBox Field(string caption)
         {
-            return Controls(Dialog()).OfType<TextBox>().Single(t => t.Parent.Controls.OfType<Label>().Any(l => l.Text == caption));
+            return Field(Dialog(), caption);
         }
 
         /// <summary>
@@ -177,21 +122,15 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         /// </summary>
         private void Answer(string message, string button)
         {
-            Label text = Controls(_pane).OfType<Label>().Single(l => l.Visible && l.Parent.Visible && l.Text == message);
-            Controls(text.Parent).OfType<Button>().Single(b => b.Visible && b.Text == button).PerformClick();
+            Label text = All(_pane).OfType<Label>().Single(l => l.Visible && l.Parent.Visible && l.Text == message);
+            All(text.Parent).OfType<Button>().Single(b => b.Visible && b.Text == button).PerformClick();
             Application.DoEvents();
-        }
-
-        private EditLibraryController Controller()
-        {
-            return (EditLibraryController)_pane.Controller.GetType().GetField("_editLibrary", BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(_pane.Controller);
         }
 
         private static string[] PlaylistTracks(string playlist)
         {
-            MusicLibrary library = TempFolders.Library();
-            int id = TempFolders.Id(library.PlayList, "Name='" + playlist + "'");
+            MusicLibrary library = Library();
+            int id = Id(library.PlayList, "Name='" + playlist + "'");
             return library.PlayListTrack.Select("PlayListID=" + id, "Position")
                 .Select(r => ((MusicLibrary.PlayListTrackRow)r).Position + " " + ((MusicLibrary.PlayListTrackRow)r).TrackRow.Name).ToArray();
         }
@@ -201,7 +140,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         [Fact]
         public void MaintainPlaylist_BuildsAPlaylistThePaneLists()
         {
-            Album("Artist A", "Album One", "One", "Two", "Three");
+            Album("Artist A", "Album One", "Rock", 1, "One", "Two", "Three");
             Open();
             Press("btnLibrary");
             Press("btnMaintainPlaylist");
@@ -235,7 +174,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.Null(OpenDialog());
 
             Assert.Equal(new[] { "1 One", "2 Two" }, PlaylistTracks("Road Trip"));
-            Assert.Equal(2, ((MusicLibrary.PlayListRow)TempFolders.Library().PlayList.Select("Name='Road Trip'")[0]).Tracks);
+            Assert.Equal(2, ((MusicLibrary.PlayListRow)Library().PlayList.Select("Name='Road Trip'")[0]).Tracks);
             Press("btnReturn");
             while (_pane.ApplicationMenu.GetButton("MainPanel", "btnViewBy").AdditionalButtonText != "Playlist")
             {
@@ -247,7 +186,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         [Fact]
         public void MaintainPlaylist_NamesNewOnesByTheLowestFreeNumberAndChoosesOrDeletesExistingOnes()
         {
-            Album("Artist A", "Album One", "One");
+            Album("Artist A", "Album One", "Rock", 1, "One");
             Open();
             Press("btnLibrary");
             Press("btnMaintainPlaylist");
@@ -277,21 +216,17 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.Equal(new[] { "Playlist1 0", "Playlist3 0" }, Rows());
             Press("btnReturn");
             Assert.Null(OpenDialog());
-            Assert.Equal(new[] { "Playlist1", "Playlist3" }, TempFolders.Column(TempFolders.Library(true).PlayList, "Name"));
+            Assert.Equal(new[] { "Playlist1", "Playlist3" }, Column(Library(true).PlayList, "Name"));
         }
 
         [Fact]
         public void ModifyLibraryFile_ChangesATrackChoosesTheAlbumImageAndDeletesATrack()
         {
-            Album("Artist A", "Album One", "One", "Two");
+            Album("Artist A", "Album One", "Rock", 1, "One", "Two");
             string albumFolder = Path.Combine(DataCache.Instance.MusicLibraryFolder, "Artist A", "Album One");
             Jpeg(Path.Combine(albumFolder, "Cover.jpg"));
             Jpeg(Path.Combine(albumFolder, "Back.jpg"));
-            MusicLibrary library = TempFolders.Library();
-            DataCache.Instance.AccessDataCache(new AddPlayListToLibrary());
-            int playlist = library.PlayList[0].PlayListID;
-            DataCache.Instance.AccessDataCache(new AddTrackToPlaylist(playlist, TempFolders.Id(library.Track, "Name='One'"), 1));
-            DataCache.Instance.AccessDataCache(new AddTrackToPlaylist(playlist, TempFolders.Id(library.Track, "Name='Two'"), 2));
+            Playlist("Playlist1", "One", "Two");
             Open();
             Press("btnLibrary");
             Press("btnModifyLibrary");
@@ -305,7 +240,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Field("Artist").Text = "Artista";
             Field("Genre").Text = "Pop";
             Press("btnSave");
-            library = TempFolders.Library(true);
+            MusicLibrary library = Library(true);
             MusicLibrary.TrackRow uno = (MusicLibrary.TrackRow)library.Track.Select("Name='Uno'").Single();
             Assert.Equal("Artista", uno.TrackAlbumArtistRow.ArtistRow.ArtistName);
             Assert.Equal("Pop", uno.TrackAlbumGenreRow.GenreRow.Genre);
@@ -317,7 +252,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Select(0, "Cover.jpg");
             Press("btnSelect");
             Assert.Equal("music_dialog_two_by_two", OpenDialog());
-            MusicLibrary.AlbumRow album = TempFolders.Library(true).Album[0];
+            MusicLibrary.AlbumRow album = Library(true).Album[0];
             Assert.Equal("\\Artist A\\Album One\\Cover.jpg", album.ImageURLSmall);
             Assert.Equal(album.ImageURLSmall, album.ImageURLLarge);
 
@@ -326,7 +261,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Answer("Delete Uno from the library?", "Yes");
             Assert.Equal(new[] { "Album One(Artist A) 2  Two" }, Rows());
             Assert.Equal(new[] { "1 Two" }, PlaylistTracks("Playlist1"));
-            Assert.Equal(1, TempFolders.Library(true).PlayList[0].Tracks);
+            Assert.Equal(1, Library(true).PlayList[0].Tracks);
             Press("btnReturn");
             Assert.Null(OpenDialog());
         }
@@ -338,7 +273,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Drive("E", "Artist B", "Album Two", "01 Alpha", "02 Beta");
             Open();
             List<bool> busy = new List<bool>();
-            Controller().SystemBusy += delegate(object sender, SystemBusyEventArgs e) { busy.Add(e.ShowUnavailable); };
+            EditLibrary.SystemBusy += delegate(object sender, SystemBusyEventArgs e) { busy.Add(e.ShowUnavailable); };
             Press("btnLibrary");
             Press("btnTransfer");
             Assert.Equal("music_dialog_transfer_media", OpenDialog());
@@ -352,12 +287,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.Equal(new[] { true, false }, busy);
             string copied = Path.Combine(DataCache.Instance.MusicLibraryFolder, "Artist B", "Album Two");
             Assert.True(File.Exists(Path.Combine(copied, "02 Beta.wav")) && File.Exists(Path.Combine(copied, "Folder.jpg")));
-            MusicLibrary library = TempFolders.Library(true);
+            MusicLibrary library = Library(true);
             MusicLibrary.AlbumRow album = library.Album[0];
             Assert.Equal(1, library.Album.Count);
             Assert.False(album.PortableDrive);
             Assert.Equal("\\Artist B\\Album Two\\Folder.jpg", album.ImageURLSmall);
-            Assert.Equal(new[] { "\\Artist B\\Album Two\\01 Alpha.wav", "\\Artist B\\Album Two\\02 Beta.wav" }, TempFolders.Column(library.Track, "URL"));
+            Assert.Equal(new[] { "\\Artist B\\Album Two\\01 Alpha.wav", "\\Artist B\\Album Two\\02 Beta.wav" }, Column(library.Track, "URL"));
             Assert.Equal(new[] { "Album Two(Artist B)" }, _pane.LibraryGrid.Rows.Select(r => r.Cells[1].Text).ToArray());
         }
 
@@ -384,30 +319,29 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         {
             string drive = Path.Combine(_folders.Root, "E");
             StandInSettings.Set("RemovableDrives", "E:=" + drive);
-            Album("Artist A", "Album One", "One");
+            Album("Artist A", "Album One", "Rock", 1, "One");
             Open();
             Press("btnLibrary");
-            Assert.False(PaneButton("btnTransfer").Enabled || PaneButton("btnUsePortable").Enabled);
+            Assert.False(Button("PlaylistLibraryPanel/btnTransfer").Enabled || Button("PlaylistLibraryPanel/btnUsePortable").Enabled);
             // The monitor looks at the drives each second: it sees the drive missing, then inserted.
             Pump(() => false, 1.2);
             Drive("E", "Artist C", "Album Three", "01 Drive Song");
-            Assert.True(Pump(() => PaneButton("btnUsePortable").Enabled, 5));
-            Assert.True(PaneButton("btnTransfer").Enabled);
+            Assert.True(Pump(() => Button("PlaylistLibraryPanel/btnUsePortable").Enabled, 5));
+            Assert.True(Button("PlaylistLibraryPanel/btnTransfer").Enabled);
             Press("btnUsePortable");
-            MusicLibrary library = TempFolders.Library(true);
+            MusicLibrary library = Library(true);
             MusicLibrary.AlbumRow portable = (MusicLibrary.AlbumRow)library.Album.Select("Name='Album Three'").Single();
             Assert.True(portable.PortableDrive);
             string url = portable.GetTrackRows().Single().URL;
             Assert.Equal(Path.Combine(drive, "Music", "Artist C", "Album Three", "01 Drive Song.wav"), url.Replace('\\', '/'));
             Assert.Contains("Album Three(Artist C)", _pane.LibraryGrid.Rows.Select(r => r.Cells[1].Text));
-            DataCache.Instance.AccessDataCache(new AddPlayListToLibrary());
-            DataCache.Instance.AccessDataCache(new AddTrackToPlaylist(library.PlayList[0].PlayListID, portable.GetTrackRows()[0].TrackID, 1));
+            Playlist("Playlist1", "01 Drive Song");
 
             Directory.Move(drive, drive + "-out");
-            Assert.True(Pump(() => !PaneButton("btnTransfer").Enabled, 5));
-            Assert.False(PaneButton("btnUsePortable").Enabled);
-            library = TempFolders.Library(true);
-            Assert.Equal(new[] { "Album One" }, TempFolders.Column(library.Album, "Name"));
+            Assert.True(Pump(() => !Button("PlaylistLibraryPanel/btnTransfer").Enabled, 5));
+            Assert.False(Button("PlaylistLibraryPanel/btnUsePortable").Enabled);
+            library = Library(true);
+            Assert.Equal(new[] { "Album One" }, Column(library.Album, "Name"));
             Assert.Equal(0, library.PlayList[0].Tracks);
             Assert.Equal(new[] { "Album One(Artist A)" }, _pane.LibraryGrid.Rows.Select(r => r.Cells[1].Text).ToArray());
         }
@@ -423,9 +357,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
                 "Other", "Artist C", "Jazz", "E:\\Music\\01.wav", "0:01", "", "", 1, 1, true, true);
             Assert.True(controller.CDInLibrary("artist c", "album three"));
             Assert.False(controller.CDInLibrary("artist c", "album four"));
-            Assert.Equal(new[] { "Song", "Other" }, TempFolders.Column(TempFolders.Library(true).Track, "Name"));
+            Assert.Equal(new[] { "Song", "Other" }, Column(Library(true).Track, "Name"));
 
-            string file = TempFolders.Wav(_folders.Folder("Rip"), "01.wav", 1);
+            string file = Wav(_folders.Folder("Rip"), "01.wav", 1);
             string[] values = { "Song", "Album Three", "Artist C", "Jazz", "Label", "1999" };
             string[] attributes = { "Title", "WM/AlbumTitle", "WM/AlbumArtist", "WM/Genre", "WM/Publisher", "WM/Year" };
             for (int i = 0; i < attributes.Length; i++)

@@ -1,16 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
-using Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors;
 using Torrimex.Obdatra.Applications.Navigation;
 using Torrimex.Obdatra.Common.UI;
-using Torrimex.Obdatra.Data.GlobalData;
 using Torrimex.Obdatra.DataCaching;
 using Torrimex.Obdatra.SetupProperties;
-using Torrimex.Obdatra.UI;
 using Xunit;
+using static Torrimex.Obdatra.Applications.Entertainment.Tests.TempFolders;
 using ButtonState = Torrimex.Obdatra.Common.UI.ButtonState;
 
 namespace Torrimex.Obdatra.Applications.Entertainment.Tests
@@ -19,102 +16,21 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
     /// The music jukebox pane as the host gives it, on a library built with the accessors (MusicLibrary.xml
     /// plus WAV files under \Artist\Album\ of the library folder, as the media server leaves them).
     /// </summary>
-    public class HardDiscMusicTests : IDisposable
+    public class HardDiscMusicTests : PaneTests<HardDiscMusicPaneForm>
     {
-        private readonly TempFolders _folders = new TempFolders();
-        private Form _window;
-        private HardDiscMusicPaneForm _pane;
-
-        public void Dispose()
+        public HardDiscMusicTests() : base("music", 0.2)
         {
-            Close();
-            _folders.Dispose();
         }
 
         #region Helpers
 
         /// <summary>
-        /// Adds an album of WAV tracks of the given length to the library.
+        /// The player and the display timer are stopped so they don't run on.
         /// </summary>
-        private static void Album(string artist, string album, string genre, int seconds, params string[] tracks)
+        protected override void StopPlayer()
         {
-            string url = "\\" + artist + "\\" + album + "\\";
-            string folder = Directory.CreateDirectory(Path.Combine(DataCache.Instance.MusicLibraryFolder, artist, album)).FullName;
-            for (int i = 0; i < tracks.Length; i++)
-            {
-                TempFolders.Wav(folder, tracks[i] + ".wav", seconds);
-                DataCache.Instance.AccessDataCache(new AddCDAlbumToLibrary(album, artist, genre, "Sire", "2001", url,
-                    album + "(" + artist + ")", url + "AlbumArtSmall.jpg", url + "AlbumArtLarge.jpg", tracks[i], artist, genre,
-                    url + tracks[i] + ".wav", seconds / 60 + ":" + (seconds % 60).ToString("00"), "Ripped", "", i + 1, seconds, false));
-            }
-        }
-
-        /// <summary>
-        /// A playlist of the named tracks, in order.
-        /// </summary>
-        private static void Playlist(string name, params string[] tracks)
-        {
-            MusicLibrary library = TempFolders.Library();
-            DataCache.Instance.AccessDataCache(new AddPlayListToLibrary());
-            int list = library.PlayList[library.PlayList.Count - 1].PlayListID;
-            DataCache.Instance.AccessDataCache(new UpdatePlaylist(list, name));
-            for (int i = 0; i < tracks.Length; i++)
-            {
-                DataCache.Instance.AccessDataCache(new AddTrackToPlaylist(list, TempFolders.Id(library.Track, "Name='" + tracks[i] + "'"), i + 1));
-            }
-        }
-
-        private void Open()
-        {
-            _window = Host.Program.CreateWindow("music");
-            _window.Show();
-            _pane = _window.Controls.OfType<HardDiscMusicPaneForm>().Single();
-            Pump(() => false, 0.2);
-        }
-
-        /// <summary>
-        /// Closes the window; its player and display timer are stopped first so they don't run on.
-        /// </summary>
-        private void Close()
-        {
-            if (_window != null)
-            {
-                _pane._HardDriveMusicDisplay._trackTimer.Stop();
-                _pane._dsController.StopClip();
-                _window.Dispose();
-                _window = null;
-            }
-        }
-
-        /// <summary>
-        /// Runs the message loop until the condition holds or the time is up; the condition's last answer.
-        /// </summary>
-        private static bool Pump(Func<bool> condition, double seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return condition();
-        }
-
-        /// <summary>
-        /// Presses a button of the menu panel showing ("Panel/button").
-        /// </summary>
-        private void Press(string button)
-        {
-            string[] names = button.Split('/');
-            Assert.Equal(names[0], _pane.ApplicationMenu.CurrentPanelName);
-            _pane.ApplicationMenu.GetButton(names[0], names[1]).PerformClick();
-            Application.DoEvents();
-        }
-
-        private MultiButton Button(string button)
-        {
-            string[] names = button.Split('/');
-            return _pane.ApplicationMenu.GetButton(names[0], names[1]);
+            _pane._HardDriveMusicDisplay._trackTimer.Stop();
+            _pane._dsController.StopClip();
         }
 
         /// <summary>
@@ -125,11 +41,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             int row = _pane.LibraryGrid.Rows.ToList().FindIndex(r => r.Cells[1].Text == text);
             Assert.True(row >= 0, text);
             _pane.LibraryGrid.SetRowSelected(row, true, true);
-        }
-
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
         }
 
         private string[] GridRows()
@@ -160,11 +71,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         {
             Control marker = _pane._HardDriveMusicDisplay.trackProgressionMarker1;
             int half = Math.Max(4, marker.Height / 2) / 2;
-            MouseEventArgs at = new MouseEventArgs(MouseButtons.Left, 1, half + (marker.Width - 2 * half) * percent / 100, 5, 0);
-            foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
-            {
-                typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(marker, new object[] { at });
-            }
+            DragTo(marker, half + (marker.Width - 2 * half) * percent / 100, 5);
         }
 
         #endregion
@@ -292,16 +199,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             }
             Open();
             Press("MainPanel/btnScroll");
-            NavScroller scroller = (NavScroller)_pane.ApplicationMenu.GetControl("NavScrollBar", "NavScroller");
+            NavScroller scroller = Scroller;
             Assert.Equal(12, scroller.Maximum);
             scroller.Value = 3;
             Assert.Equal(2, _pane.LibraryGrid.CurrentTopRowIndex);
             scroller.Controls.OfType<System.Windows.Forms.Button>().Single(b => b.Text == "Close").PerformClick();
             Assert.Equal("MainPanel", _pane.ApplicationMenu.CurrentPanelName);
             // The on-pane scroll buttons, from the top: Top, Page Up, Up, Down, Page Down, Bottom.
-            Control buttons = _pane._scrollButtons;
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(buttons, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 1, 0) });
+            Call(_pane._scrollButtons, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 5, 1, 0));
             Assert.Equal(0, _pane.LibraryGrid.CurrentTopRowIndex);
             Assert.Equal(1, scroller.Value);
 
@@ -384,10 +289,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Press("PlayMusicPanel/btnSelectMusic");
             Press("MainPanel/btnViewBy");
             NavTreeBranch prince = _pane.LibraryTree.Controls.OfType<NavTreeBranch>().Single(b => b.Title == "Prince");
-            Click(prince);
+            Call(prince, "OnClick", EventArgs.Empty);
             Control[] leaves = _pane.LibraryTree.Controls.Cast<Control>().SkipWhile(c => c != prince).Skip(1).TakeWhile(c => c is NavImageLabel).ToArray();
             Assert.Equal(new[] { "Hits", "Purple Rain" }, leaves.Select(l => l.Text).ToArray());
-            Click(leaves[0]);
+            Call(leaves[0], "OnClick", EventArgs.Empty);
             Press("MainPanel/btnPlay");
             Assert.Equal(new[] { "1 Kiss (Prince)" }, Queue());
         }

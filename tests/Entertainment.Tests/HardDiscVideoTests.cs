@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Torrimex.Obdatra.Applications.Entertainment.EntertainmentControls;
 using Torrimex.Obdatra.Common;
@@ -13,7 +11,6 @@ using Torrimex.Obdatra.Data.GlobalData;
 using Torrimex.Obdatra.DataCaching;
 using Torrimex.Obdatra.EventMediator;
 using Torrimex.Obdatra.EventMediatorPublishableEvents;
-using Torrimex.Obdatra.LogicalDiskHelpers;
 using Torrimex.Obdatra.StandIns;
 using Torrimex.Obdatra.UI;
 using Xunit;
@@ -25,19 +22,24 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
     /// The hard-disc video pane as the host gives it, on a video library written by the data cache
     /// (VideoLibrary.xml plus video files in the library folder) and a portable drive folder.
     /// </summary>
-    public class HardDiscVideoTests : IDisposable
+    public class HardDiscVideoTests : PaneTests<HardDiscVideoPaneForm>
     {
-        private readonly TempFolders _folders = new TempFolders();
-        private Form _window;
-        private HardDiscVideoPaneForm _pane;
-
-        public void Dispose()
+        public HardDiscVideoTests() : base("video", 0.2)
         {
-            Close();
-            ForgetDriveListeners();
-            StandInSettings.Set("RemovableDrives", string.Empty);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
             StandInSettings.Set("MaxVideoBitRate", int.MaxValue.ToString());
-            _folders.Dispose();
+        }
+
+        /// <summary>
+        /// The player is stopped so it doesn't run on.
+        /// </summary>
+        protected override void StopPlayer()
+        {
+            _pane._dsController.StopClip();
         }
 
         #region Helpers
@@ -88,99 +90,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             }
         }
 
-        /// <summary>
-        /// Drops the drive monitor's listeners: the edit controllers of closed panes stay subscribed.
-        /// </summary>
-        private static void ForgetDriveListeners()
-        {
-            foreach (string name in new[] { "OnRemovableInserted", "OnRemovableRemoved" })
-            {
-                typeof(DeviceVolumeMonitorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DeviceVolumeMonitorForm.Instance, null);
-            }
-        }
-
-        private void Open()
-        {
-            _window = Host.Program.CreateWindow("video");
-            _window.Show();
-            _pane = _window.Controls.OfType<HardDiscVideoPaneForm>().Single();
-            Pump(() => false, 0.2);
-        }
-
-        private void Close()
-        {
-            if (_window != null)
-            {
-                _pane._dsController.StopClip();
-                _window.Dispose();
-                _window = null;
-            }
-        }
-
-        /// <summary>
-        /// Runs the message loop until the condition holds or the time is up; the condition's last answer.
-        /// </summary>
-        private static bool Pump(Func<bool> condition, double seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return condition();
-        }
-
-        private MultiButton Button(string button)
-        {
-            string[] names = button.Split('/');
-            return _pane.ApplicationMenu.GetButton(names[0], names[1]);
-        }
-
-        /// <summary>
-        /// Presses a button of the menu panel showing ("Panel/button"), as the user can: only when enabled.
-        /// </summary>
-        private void Press(string button)
-        {
-            Assert.Equal(button.Split('/')[0], _pane.ApplicationMenu.CurrentPanelName);
-            Assert.True(Button(button).Enabled, button);
-            Button(button).PerformClick();
-            Application.DoEvents();
-        }
-
         private static void PressDialog(NavDialog dialog, string button)
         {
             Assert.True(dialog.Visible, dialog.Key);
             dialog.DialogMenu.GetButton("MainPanel", button).PerformClick();
             Application.DoEvents();
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                {
-                    yield return grandChild;
-                }
-            }
-        }
-
-        /// <summary>
-        /// The button of the pane's message showing this text (null: no such message showing).
-        /// </summary>
-        private System.Windows.Forms.Button MessageButton(string text)
-        {
-            return All(_pane).OfType<System.Windows.Forms.Button>().FirstOrDefault(b => !(b is MultiButton) && b.Visible && b.Text == text);
-        }
-
-        /// <summary>
-        /// The dialog's text box captioned so.
-        /// </summary>
-        private static TextBox Field(NavDialog dialog, string caption)
-        {
-            return All(dialog).OfType<Label>().Single(l => l.Text == caption).Parent.Controls.OfType<TextBox>().Single();
         }
 
         private void Select(string title)
@@ -197,11 +111,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         private PlayState State
         {
             get { return _pane._dsController.playState; }
-        }
-
-        private EditLibraryController EditLibrary
-        {
-            get { return (EditLibraryController)typeof(HardDiscVideoController).GetField("_editLibrary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_pane.Controller); }
         }
 
         #endregion
@@ -352,7 +261,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             VideoFile(driveVideos, "Dunes", 2);
             VideoFile(driveVideos, "Bridges", 2);
             StandInSettings.Set("RemovableDrives", "E:=" + drive);
-            ForgetDriveListeners();
             // The drive monitor looks at the drives each second.
             Pump(() => false, 1.2);
             Open();

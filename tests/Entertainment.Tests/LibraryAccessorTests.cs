@@ -12,15 +12,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
     /// <summary>
     /// Each accessor runs through the data cache; what it changed is read back after a restart of the cache.
     /// </summary>
-    public class LibraryAccessorTests : IDisposable
+    public class LibraryAccessorTests : FolderTests
     {
-        private readonly TempFolders _folders = new TempFolders();
-
-        public void Dispose()
-        {
-            _folders.Dispose();
-        }
-
         private static void Run(BaseCacheAccessor accessor)
         {
             DataCache.Instance.AccessDataCache(accessor);

@@ -5,15 +5,8 @@ using Xunit;
 
 namespace Torrimex.Obdatra.Applications.Entertainment.Tests
 {
-    public class PortableDriveControllerTests : IDisposable
+    public class PortableDriveControllerTests : FolderTests
     {
-        private readonly TempFolders _folders = new TempFolders();
-
-        public void Dispose()
-        {
-            _folders.Dispose();
-        }
-
         /// <summary>
         /// Rows as the library editor hands them over: a track with cover art (Artist\Blue), a track
         /// without (Artist\Hejira), both under musicRoot, and a video in videoRoot.

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Torrimex.Obdatra.Data.GlobalData;
 using Torrimex.Obdatra.DataCaching;
@@ -6,15 +5,8 @@ using Xunit;
 
 namespace Torrimex.Obdatra.Applications.Entertainment.Tests
 {
-    public class SettingsTests : IDisposable
+    public class SettingsTests : FolderTests
     {
-        private readonly TempFolders _folders = new TempFolders();
-
-        public void Dispose()
-        {
-            _folders.Dispose();
-        }
-
         /// <summary>
         /// Saves the settings data set (name, value pairs and one camera) where the data cache loads it from.
         /// </summary>

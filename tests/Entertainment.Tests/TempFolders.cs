@@ -4,9 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors;
 using Torrimex.Obdatra.Data.GlobalData;
 using Torrimex.Obdatra.DataCaching;
 using Torrimex.Obdatra.LogicalDiskHelpers;
+using Torrimex.Obdatra.StandIns;
 using Xunit;
 
 // The tests share the data cache and the stand-in settings, so they run one at a time.
@@ -15,7 +17,21 @@ using Xunit;
 namespace Torrimex.Obdatra.Applications.Entertainment.Tests
 {
     /// <summary>
-    /// A test's own temporary folders; the data cache is restarted on its music, video and data folders.
+    /// A test on its own temporary folders, removed when it ends.
+    /// </summary>
+    public abstract class FolderTests : IDisposable
+    {
+        protected readonly TempFolders _folders = new TempFolders();
+
+        public virtual void Dispose()
+        {
+            _folders.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// A test's own temporary folders; the data cache is restarted on its music, video and data folders. At the
+    /// end the test's optical and removable drives are gone.
     /// </summary>
     public sealed class TempFolders : IDisposable
     {
@@ -109,8 +125,41 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             return path;
         }
 
+        /// <summary>
+        /// Adds an album of WAV tracks of the given length to the library (\Artist\Album\Track.wav in the library folder).
+        /// </summary>
+        public static void Album(string artist, string album, string genre, int seconds, params string[] tracks)
+        {
+            string url = "\\" + artist + "\\" + album + "\\";
+            string folder = Directory.CreateDirectory(Path.Combine(DataCache.Instance.MusicLibraryFolder, artist, album)).FullName;
+            for (int i = 0; i < tracks.Length; i++)
+            {
+                Wav(folder, tracks[i] + ".wav", seconds);
+                DataCache.Instance.AccessDataCache(new AddCDAlbumToLibrary(album, artist, genre, "Sire", "2001", url,
+                    album + "(" + artist + ")", url + "AlbumArtSmall.jpg", url + "AlbumArtLarge.jpg", tracks[i], artist, genre,
+                    url + tracks[i] + ".wav", seconds / 60 + ":" + (seconds % 60).ToString("00"), "Ripped", "", i + 1, seconds, false));
+            }
+        }
+
+        /// <summary>
+        /// Adds a playlist of the named tracks, in order.
+        /// </summary>
+        public static void Playlist(string name, params string[] tracks)
+        {
+            MusicLibrary library = Library();
+            DataCache.Instance.AccessDataCache(new AddPlayListToLibrary());
+            int list = library.PlayList[library.PlayList.Count - 1].PlayListID;
+            DataCache.Instance.AccessDataCache(new UpdatePlaylist(list, name));
+            for (int i = 0; i < tracks.Length; i++)
+            {
+                DataCache.Instance.AccessDataCache(new AddTrackToPlaylist(list, Id(library.Track, "Name='" + tracks[i] + "'"), i + 1));
+            }
+        }
+
         public void Dispose()
         {
+            StandInSettings.Set("OpticalDrives", string.Empty);
+            StandInSettings.Set("RemovableDrives", string.Empty);
             DataCache.Instance.MusicLibraryFolder = DataCache.Instance.VideoLibraryFolder = DataCache.Instance.DataFolder = string.Empty;
             DataCache.Instance.Reset();
             Directory.Delete(Root, true);

@@ -249,7 +249,7 @@ namespace Torrimex.Obdatra.Common.UI
         /// </summary>
         public void Initialise(int columnCount, int rowHeight)
         {
-            float[] widths = new float[Math.Max(1, columnCount)];
+            float[] widths = new float[columnCount];
             for (int i = 0; i < widths.Length; i++)
             {
                 widths[i] = 1f / widths.Length;
@@ -266,16 +266,13 @@ namespace Torrimex.Obdatra.Common.UI
         }
 
         /// <summary>
-        /// Sets the columns, their widths and text alignment, and the row height; the rows are kept.
+        /// Sets the columns (one per width given, as fractions of the grid width), their text alignment and
+        /// the row height; the rows are kept.
         /// </summary>
         public void Initialise(int columnCount, int rowHeight, float[] columnWidths, CellAlign[] columnAlign)
         {
-            _rowHeight = Math.Max(1, rowHeight);
-            _columnWidths = new float[Math.Max(1, columnCount)];
-            for (int i = 0; i < _columnWidths.Length; i++)
-            {
-                _columnWidths[i] = i < columnWidths.Length ? columnWidths[i] : 0f;
-            }
+            _rowHeight = rowHeight;
+            _columnWidths = columnWidths;
             _columnAlign = columnAlign;
             _topRowIndex = Math.Min(_topRowIndex, MaxTopRowIndex);
             Invalidate();
@@ -525,22 +522,10 @@ namespace Torrimex.Obdatra.Common.UI
 
         private void DrawCell(Graphics g, NavGridCell cell, RectangleF rect, CellAlign align, Brush brush)
         {
-            if (cell.Image != null && rect.Width > 0 && rect.Height > 0)
-            {
-                float scale = Math.Min(rect.Width / cell.Image.Width, rect.Height / cell.Image.Height);
-                SizeF size = new SizeF(cell.Image.Width * scale, cell.Image.Height * scale);
-                g.DrawImage(cell.Image, rect.X + (rect.Width - size.Width) / 2, rect.Y + (rect.Height - size.Height) / 2,
-                    size.Width, size.Height);
-            }
+            RowPainter.DrawImage(g, cell.Image, rect);
             if (!string.IsNullOrEmpty(cell.Text))
             {
-                using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap))
-                {
-                    format.Alignment = align == CellAlign.Right ? StringAlignment.Far : StringAlignment.Near;
-                    format.LineAlignment = StringAlignment.Center;
-                    format.Trimming = StringTrimming.EllipsisCharacter;
-                    g.DrawString(cell.Text, Font, brush, rect, format);
-                }
+                RowPainter.DrawText(g, cell.Text, Font, brush, rect, align == CellAlign.Right ? StringAlignment.Far : StringAlignment.Near);
             }
         }
 

@@ -113,11 +113,11 @@ namespace Torrimex.Obdatra.Common.UI
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
-            if (e.Button != MouseButtons.Left || Height <= 0)
+            if (e.Button != MouseButtons.Left)
             {
                 return;
             }
-            int index = Math.Min(_order.Length - 1, Math.Max(0, e.Y * _order.Length / Height));
+            int index = e.Y * _order.Length / Height;
             NavScrollButtonClickedDelegate handler = ButtonClicked;
             if (handler != null)
             {

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Torrimex.Obdatra.Common.UI;
 
 namespace Torrimex.Obdatra.Applications.Navigation
 {
@@ -36,7 +37,7 @@ namespace Torrimex.Obdatra.Applications.Navigation
             get { return _title; }
             set
             {
-                _title = value ?? string.Empty;
+                _title = value;
                 Invalidate();
             }
         }
@@ -69,13 +70,9 @@ namespace Torrimex.Obdatra.Applications.Navigation
             Graphics g = e.Graphics;
             g.Clear(BackColor);
             using (Brush brush = new SolidBrush(ForeColor))
-            using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap))
             {
-                format.LineAlignment = StringAlignment.Center;
-                format.Trimming = StringTrimming.EllipsisCharacter;
-                string sign = _expanded ? "-" : "+";
-                g.DrawString(sign, Font, brush, new RectangleF(4, 0, Height, Height), format);
-                g.DrawString(_title, Font, brush, new RectangleF(Height, 0, Width - Height, Height), format);
+                RowPainter.DrawText(g, _expanded ? "-" : "+", Font, brush, new RectangleF(4, 0, Height, Height), StringAlignment.Near);
+                RowPainter.DrawText(g, _title, Font, brush, new RectangleF(Height, 0, Width - Height, Height), StringAlignment.Near);
             }
             base.OnPaint(e);
         }
@@ -169,18 +166,10 @@ namespace Torrimex.Obdatra.Applications.Navigation
             Graphics g = e.Graphics;
             g.Clear(_selected ? SystemColors.Highlight : BackColor);
             float imageWidth = Width * _imageWidth;
-            if (_labelImage != null && imageWidth > 0 && Height > 0)
-            {
-                float scale = System.Math.Min(imageWidth / _labelImage.Width, (float)Height / _labelImage.Height);
-                SizeF size = new SizeF(_labelImage.Width * scale, _labelImage.Height * scale);
-                g.DrawImage(_labelImage, (imageWidth - size.Width) / 2, (Height - size.Height) / 2, size.Width, size.Height);
-            }
+            RowPainter.DrawImage(g, _labelImage, new RectangleF(0, 0, imageWidth, Height));
             using (Brush brush = new SolidBrush(_selected ? SystemColors.HighlightText : ForeColor))
-            using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap))
             {
-                format.LineAlignment = StringAlignment.Center;
-                format.Trimming = StringTrimming.EllipsisCharacter;
-                g.DrawString(Text, LabelFont, brush, new RectangleF(imageWidth + 4, 0, Width - imageWidth - 4, Height), format);
+                RowPainter.DrawText(g, Text, LabelFont, brush, new RectangleF(imageWidth + 4, 0, Width - imageWidth - 4, Height), StringAlignment.Near);
             }
             base.OnPaint(e);
         }

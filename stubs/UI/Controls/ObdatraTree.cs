@@ -112,7 +112,7 @@ namespace Torrimex.Obdatra.Common.UI
             get { return _branchSize; }
             set
             {
-                _branchSize = new Size(value.Width, Math.Max(1, value.Height));
+                _branchSize = value;
                 LayoutRows();
             }
         }

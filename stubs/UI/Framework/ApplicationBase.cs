@@ -41,14 +41,9 @@ namespace Torrimex.Obdatra.Applications.Common
     /// </summary>
     public abstract class ApplicationBase
     {
-        public virtual void Initialise()
-        {
-        }
+        public abstract void Initialise();
 
-        public virtual AppUnavailableReason GetAppUnavailableReason(ChangePaneContentsEventArgs paneArgs)
-        {
-            return AppUnavailableReason.Unavailable;
-        }
+        public abstract AppUnavailableReason GetAppUnavailableReason(ChangePaneContentsEventArgs paneArgs);
 
         /// <summary>
         /// The pane for the requested application type, or null when the application can't give it.

@@ -1,6 +1,5 @@
 // Stand-in for the platform's focus classes (Torrimex.Obdatra.Common.UI): which control of a pane or its
-// menu has the input focus, and the policy by which focus moves between them.
-using System.Collections.Generic;
+// menu has the input focus. The focus policies are named only: no focus moves by keys here.
 using System.Windows.Forms;
 using Torrimex.Obdatra.UI;
 
@@ -35,15 +34,14 @@ namespace Torrimex.Obdatra.Common.UI
     }
 
     /// <summary>
-    /// Keeps the focused control of one pane, the controls that can take focus and the policy.
+    /// Keeps the focused control of one pane. The stand-in moves no focus by keys, so the policy and the
+    /// controls that can take focus are handed to it but not kept.
     /// </summary>
     public class FocusManager
     {
         #region Fields
 
         private IFocusable _focus;
-        private IFocusTransferPolicy _policy;
-        private readonly List<IFocusable> _focusableControls = new List<IFocusable>();
 
         #endregion
 
@@ -59,20 +57,10 @@ namespace Torrimex.Obdatra.Common.UI
 
         public void SetPolicy(IFocusTransferPolicy policy)
         {
-            _policy = policy;
         }
 
-        /// <summary>
-        /// Collects the focusable controls of the pane, and of the menu when includeMenu is true.
-        /// </summary>
         public void SetFocusableControls(bool includeMenu, Control pane, NavMenu menu)
         {
-            _focusableControls.Clear();
-            AddFocusable(pane);
-            if (includeMenu && menu != null)
-            {
-                AddFocusable(menu);
-            }
         }
 
         /// <summary>
@@ -85,23 +73,6 @@ namespace Torrimex.Obdatra.Common.UI
             if (control != null && control.CanFocus)
             {
                 control.Focus();
-            }
-        }
-
-        private void AddFocusable(Control parent)
-        {
-            if (parent == null)
-            {
-                return;
-            }
-            foreach (Control child in parent.Controls)
-            {
-                IFocusable focusable = child as IFocusable;
-                if (focusable != null)
-                {
-                    _focusableControls.Add(focusable);
-                }
-                AddFocusable(child);
             }
         }
 

@@ -88,11 +88,6 @@ namespace Torrimex.Obdatra.UI
         private NavMenu BuildMenu(string elementName, string id, string menuName, ArrayList delegates)
         {
             XmlElement definition = (XmlElement)_definitions.DocumentElement.SelectSingleNode(elementName + "[@Id='" + id + "']");
-            if (definition == null)
-            {
-                throw new ArgumentException("No " + elementName + " " + id + " in " + MenuFileName);
-            }
-
             NavMenu navMenu = new NavMenu(menuName);
             string firstPanel = null;
             foreach (XmlElement panelDefinition in definition.SelectNodes("Panel"))

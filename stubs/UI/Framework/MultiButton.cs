@@ -83,11 +83,11 @@ namespace Torrimex.Obdatra.Common.UI
         private static readonly MultiButtonChild _noChoice = new MultiButtonChild(string.Empty);
 
         private readonly List<MultiButtonChild> _children = new List<MultiButtonChild>();
-        private string _caption = string.Empty;
+        private string _caption;
         private string _additionalButtonText = string.Empty;
         private int _currentSelectedChildIndex;
         private ButtonState _state = ButtonState.Normal;
-        private MultiChangedEventHandler _handler;
+        private readonly MultiChangedEventHandler _handler;
 
         #endregion
 
@@ -100,11 +100,8 @@ namespace Torrimex.Obdatra.Common.UI
         public MultiButton(string name, string caption, IList<MultiButtonChild> children, int selectedChild, MultiChangedEventHandler handler)
         {
             Name = name;
-            _caption = caption ?? string.Empty;
-            if (children != null)
-            {
-                _children.AddRange(children);
-            }
+            _caption = caption;
+            _children.AddRange(children);
             if (_children.Count > 0)
             {
                 _currentSelectedChildIndex = selectedChild;

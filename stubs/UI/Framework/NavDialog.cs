@@ -54,7 +54,7 @@ namespace Torrimex.Obdatra.UI
         public string DialogTitle
         {
             get { return _dialogTitle; }
-            set { _dialogTitle = value ?? string.Empty; }
+            set { _dialogTitle = value; }
         }
 
         #endregion

@@ -81,7 +81,6 @@ namespace Torrimex.Obdatra.UI
 
         private readonly List<NavMenuPanel> _panels = new List<NavMenuPanel>();
         private NavMenuPanel _currentPanel;
-        private bool _available = true;
 
         #endregion
 
@@ -112,12 +111,8 @@ namespace Torrimex.Obdatra.UI
         /// </summary>
         public bool Available
         {
-            get { return _available; }
-            set
-            {
-                _available = value;
-                Enabled = value;
-            }
+            get { return Enabled; }
+            set { Enabled = value; }
         }
 
         #endregion
@@ -136,10 +131,6 @@ namespace Torrimex.Obdatra.UI
         public void SetCurrentPanel(string panelName)
         {
             NavMenuPanel panel = FindPanel(panelName);
-            if (panel == null)
-            {
-                throw new ArgumentException("Menu " + Name + " has no panel " + panelName, "panelName");
-            }
             foreach (NavMenuPanel other in _panels)
             {
                 other.Visible = (other == panel);

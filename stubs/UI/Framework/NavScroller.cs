@@ -53,8 +53,8 @@ namespace Torrimex.Obdatra.Common.UI
         private int _largeChange = 1;
         private bool _showButtons = true;
         private bool _updating;
-        private ScrollerValueChangedDelegate _valueChanged;
-        private ScrollerValueChangedCloseDelegate _closed;
+        private readonly ScrollerValueChangedDelegate _valueChanged;
+        private readonly ScrollerValueChangedCloseDelegate _closed;
 
         #endregion
 

@@ -24,7 +24,7 @@ namespace Torrimex.Obdatra.Common.UI
     {
         #region Fields
 
-        private static NavTheme _current;
+        private static readonly NavTheme _current = new NavTheme();
 
         private readonly Dictionary<ThemeDimension, int> _dimensions = new Dictionary<ThemeDimension, int>();
         private readonly Dictionary<string, Font> _fonts = new Dictionary<string, Font>();
@@ -34,7 +34,7 @@ namespace Torrimex.Obdatra.Common.UI
 
         #region Constructor
 
-        public NavTheme()
+        private NavTheme()
         {
             _dimensions[ThemeDimension.ScrollArrowWidth] = 48;
             _dimensions[ThemeDimension.ScrollerWidth] = 48;
@@ -53,14 +53,7 @@ namespace Torrimex.Obdatra.Common.UI
         /// </summary>
         public static NavTheme Current
         {
-            get
-            {
-                if (_current == null)
-                {
-                    _current = new NavTheme();
-                }
-                return _current;
-            }
+            get { return _current; }
         }
 
         /// <summary>
@@ -89,7 +82,7 @@ namespace Torrimex.Obdatra.Common.UI
         public Font GetFont(string fontName)
         {
             Font font;
-            if (fontName != null && _fonts.TryGetValue(fontName, out font))
+            if (_fonts.TryGetValue(fontName, out font))
             {
                 return font;
             }

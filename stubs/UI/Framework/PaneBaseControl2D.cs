@@ -137,7 +137,7 @@ namespace Torrimex.Obdatra.Applications.Common
 
         /// <summary>
         /// The pane's application menu, shown in pnlMenus (while a dialog is open, the dialog's menu
-        /// is shown instead); greyed while the pane is unavailable.
+        /// is shown instead).
         /// </summary>
         public NavMenu ApplicationMenu
         {
@@ -145,10 +145,6 @@ namespace Torrimex.Obdatra.Applications.Common
             set
             {
                 _ApplicationMenu = value;
-                if (value != null && !_available)
-                {
-                    value.Available = false;
-                }
                 if (_openDialog == null)
                 {
                     ShowMenu(value);
@@ -161,7 +157,7 @@ namespace Torrimex.Obdatra.Applications.Common
             get { return _pageTitle; }
             set
             {
-                _pageTitle = value ?? string.Empty;
+                _pageTitle = value;
                 UpdateTitle();
             }
         }
@@ -276,12 +272,21 @@ namespace Torrimex.Obdatra.Applications.Common
         }
 
         /// <summary>
-        /// Shows a message over the content with two buttons; the answer goes to the callback
-        /// (Confirmed: the top button).
+        /// Shows a message over the content with two buttons (no bottom button when its text is null);
+        /// the answer goes to the callback (Confirmed: the top button).
         /// </summary>
         public void ShowMessage(string message, string title, string topButtonText, string bottomButtonText, NavMessageResponseDelegate callback)
         {
-            OpenMessage(message, title, topButtonText, bottomButtonText, callback);
+            _messageResponse = callback;
+            _messageCaption.Text = title;
+            _messageText.Text = message;
+            _messageTopButton.Text = topButtonText;
+            _messageBottomButton.Text = bottomButtonText;
+            _messageBottomButton.Visible = (bottomButtonText != null);
+            _messagePanel.Bounds = AvailableRegion;
+            _messagePanel.Visible = true;
+            _messagePanel.BringToFront();
+            pnlMenus.Enabled = false;
         }
 
         /// <summary>
@@ -289,7 +294,7 @@ namespace Torrimex.Obdatra.Applications.Common
         /// </summary>
         public void ShowMessageReturn(string message, string title)
         {
-            OpenMessage(message, title, "Return", null, null);
+            ShowMessage(message, title, "Return", null, null);
         }
 
         /// <summary>
@@ -439,20 +444,6 @@ namespace Torrimex.Obdatra.Applications.Common
                 _noticePanel.Bounds = AvailableRegion;
                 _noticePanel.BringToFront();
             }
-        }
-
-        private void OpenMessage(string message, string title, string topButtonText, string bottomButtonText, NavMessageResponseDelegate callback)
-        {
-            _messageResponse = callback;
-            _messageCaption.Text = title;
-            _messageText.Text = message;
-            _messageTopButton.Text = topButtonText;
-            _messageBottomButton.Text = bottomButtonText;
-            _messageBottomButton.Visible = (bottomButtonText != null);
-            _messagePanel.Bounds = AvailableRegion;
-            _messagePanel.Visible = true;
-            _messagePanel.BringToFront();
-            pnlMenus.Enabled = false;
         }
 
         private void CloseMessage(bool confirmed)

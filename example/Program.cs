@@ -79,13 +79,20 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Host
             window.Controls.Add(pane);
             pane.BringToFront();
             window.Text = pane.PageTitle;
-            // The shell hands the zoom keys (-/+) to the pane shown.
+            // The shell plays with sound on.
+            pane.SetMute(false);
+            // The shell hands the zoom keys (-/+) to the pane shown, and Escape brings it back from full screen.
             window.KeyPreview = true;
             window.KeyDown += delegate(object sender, KeyEventArgs e)
             {
                 if (e.KeyCode == Keys.Add || e.KeyCode == Keys.Subtract)
                 {
                     e.Handled = pane.ZoomEvent(e.KeyCode);
+                }
+                else if (e.KeyCode == Keys.Escape && pane.IsFullScreen())
+                {
+                    pane.ReturnFromFullScreen();
+                    e.Handled = true;
                 }
             };
             return window;

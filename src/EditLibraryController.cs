@@ -1083,6 +1083,15 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         #region Portable drives
 
         /// <summary>
+        /// Takes every portable album and video out of the playlists and the library.
+        /// </summary>
+        public static void DeletePortableMedia()
+        {
+            DeleteFromPlaylists(delegate(MusicLibrary.TrackRow trackRow) { return trackRow.AlbumRow.PortableDrive; });
+            DataCache.Instance.AccessDataCache(new DeleteTemporaryMedia());
+        }
+
+        /// <summary>
         /// Lists the drives to choose from: every connected drive for a transfer, the drives holding
         /// the pane's media folder for use.
         /// </summary>
@@ -1274,8 +1283,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             {
                 _drivesInUse.RemoveAll(delegate(string root) { return !Directory.Exists(root); });
 
-                DeleteFromPlaylists(delegate(MusicLibrary.TrackRow trackRow) { return trackRow.AlbumRow.PortableDrive; });
-                DataCache.Instance.AccessDataCache(new DeleteTemporaryMedia());
+                DeletePortableMedia();
                 foreach (string root in _drivesInUse)
                 {
                     AddDriveMedia(root);

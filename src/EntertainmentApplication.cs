@@ -68,6 +68,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
         public override void Initialise()
         {
+            // No drive is in use yet, so portable media in the library are left from an earlier run.
+            EditLibraryController.DeletePortableMedia();
         }
 
 

@@ -179,6 +179,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
         public override void ReturnFromFullScreen()
         {
+            _dsController.CancelFullScreen();
             _fullScreen = false;
         }
         #endregion

@@ -15,7 +15,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
     /// folder, in name order, are its tracks 1, 2, 3 ... as the player lists them; a track's audio
     /// is PCM in a WAV file, as on a CD. Ripping a track encodes it to MP3 at the recording bit
     /// rate (LAME, libmp3lame) into the track's Destination. RipTracks works on the caller's thread
-    /// and raises every event there before it returns.
+    /// and raises every event there before it returns; after each block read it lets the caller's
+    /// windows handle their messages, so they paint the progress and a Stop pressed meanwhile ends
+    /// the rip at its next read.
     /// </summary>
     public class CDRipper
     {
@@ -155,6 +157,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.CDRipper
                             : Lame.lame_encode_buffer(encoder, samples, samples, sampleCount, mp3, mp3.Length);
                         destination.Write(mp3, 0, written);
                         progress(this, new ReadProgressEventArgs(source.Position, source.Length));
+                        System.Windows.Forms.Application.DoEvents();
                     }
                     if (!_stopRequested)
                     {

@@ -114,7 +114,7 @@ namespace Torrimex.Obdatra.DataCaching
         }
 
         /// <summary>
-        /// Runs the accessor on the data set it names, with the set locked, then saves the set.
+        /// Runs the accessor on the data set it names, with the set locked, then saves the set when it changed.
         /// </summary>
         /// <returns>What the accessor returned.</returns>
         public object AccessDataCache(BaseCacheAccessor accessor)
@@ -123,8 +123,12 @@ namespace Torrimex.Obdatra.DataCaching
             lock (dataSet)
             {
                 object result = accessor.AccessCache(dataSet);
+                bool changed = dataSet.HasChanges();
                 dataSet.AcceptChanges();
-                Save(dataSet);
+                if (changed)
+                {
+                    Save(dataSet);
+                }
                 return result;
             }
         }

@@ -79,8 +79,6 @@ namespace WMPLib
             media.setItemInfo("WM/Publisher", facts.Publisher);
             media.setItemInfo("ReleaseDate", facts.Year > 0 ? facts.Year.ToString(CultureInfo.InvariantCulture) : string.Empty);
             media.setItemInfo("WM/TrackNumber", facts.Track > 0 ? facts.Track.ToString(CultureInfo.InvariantCulture) : string.Empty);
-            // An album is known by its artist and title together.
-            media.setItemInfo("AlbumID", facts.Album.Length > 0 ? facts.AlbumArtist + " - " + facts.Album : string.Empty);
             media.setItemInfo("MediaType", facts.HasVideo ? "video" : "audio");
             return media;
         }
@@ -133,6 +131,12 @@ namespace WMPLib
 
         public string getItemInfo(string attribute)
         {
+            if (string.Equals(attribute, "AlbumID", StringComparison.OrdinalIgnoreCase))
+            {
+                // An album is known by its artist and title together, as they stand now.
+                string album = getItemInfo("WM/AlbumTitle");
+                return album.Length > 0 ? getItemInfo("WM/AlbumArtist") + " - " + album : string.Empty;
+            }
             string value;
             return _attributes.TryGetValue(attribute, out value) ? value : string.Empty;
         }

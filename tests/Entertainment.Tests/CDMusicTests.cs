@@ -267,6 +267,33 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         }
 
         [Fact]
+        public void Rip_StopPressedDuringATrack_EndsTheRipThereWithNothingOfItLeft()
+        {
+            Disc(2, 40);
+            Open();
+            RipScreen("Long Album", "The Testers", "Rock");
+            int progressAtStop = -1;
+            // Stop is pressed as the user would, on the window, once the marker has moved.
+            _pane.CDRecordControl.trackProgressionMarker1.Invalidated += (sender, e) =>
+            {
+                if (progressAtStop < 0 && _pane.CDRecordControl.trackProgressionMarker1.Value > 0)
+                {
+                    progressAtStop = _pane.CDRecordControl.trackProgressionMarker1.Value;
+                    _pane.BeginInvoke((MethodInvoker)(() => Click("RecordCDPanel", "btnRecord")));
+                }
+            };
+
+            Click("RecordCDPanel", "btnRecord");
+
+            Assert.InRange(progressAtStop, 1, 99);
+            Assert.False(File.Exists(Ripped("The Testers", "Long Album", "Track 1")));
+            Assert.False(File.Exists(Ripped("The Testers", "Long Album", "Track 2")));
+            Assert.Empty(TempFolders.Library(true).Album.Select("Name = 'Long Album'"));
+            Assert.Empty(Directory.GetFileSystemEntries(_drive));
+            Assert.True(Button("RecordCDPanel/btnReturn").Enabled);
+        }
+
+        [Fact]
         public void MediatorChanges_CDVolumeRipBitRateAndLibraryLocationTakeEffect()
         {
             // One second of CD audio: 44.1 kHz, 16-bit stereo.
@@ -365,7 +392,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
                 edits.Rows.Add(urls[1], "", "Renamed", "Jazz", "Duo", "", "music");
                 controller.ModifyMedia(edits);
                 controller.ReturnHardDiscMusicData(data = new EntertainmentApplicationData());
-                Assert.Equal("Duo", data.Track.Select("URL = '" + urls[1] + "'")[0]["Artist"]);
+                DataRow renamed = data.Track.Select("URL = '" + urls[1] + "'")[0];
+                Assert.Equal("Duo", renamed["Artist"]);
+                DataRow renamedAlbum = data.Album.Rows.Find(renamed["AlbumID"]);
+                Assert.Equal(new[] { "Renamed", "Duo" }, new[] { renamedAlbum["Name"], renamedAlbum["Artist"] });
                 Assert.Equal(1, player.mediaCollection.getByAlbum("Renamed").count);
                 controller.DeleteMediaFromMusicLibrary(edits);
                 Assert.Equal(0, player.mediaCollection.getByAttribute("SourceURL", urls[1]).count);

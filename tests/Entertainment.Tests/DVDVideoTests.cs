@@ -228,14 +228,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
                 _pane.PausePlaybackIfPlaying();
                 Assert.Equal(WMPPlayState.wmppsPlaying, Player.playState);
 
-                // The CD is changed for a DVD: it plays at the DVD volume once sound is on.
+                // The CD is changed for a DVD: it plays at the DVD volume, sound being on from the host.
                 foreach (string track in Directory.GetFiles(drive))
                 {
                     File.Delete(track);
                 }
                 Dvd(drive);
                 Assert.True(Pump(() => Item == "wmpdvd://0/0", 4));
-                _pane.SetMute(false);
                 Assert.Equal(20, Player.settings.volume);
                 GlobalProperties.Instance.EntertainmentDVDVolume = 40;
                 GlobalProperties.Instance.EntertainmentCDVolume = 90;

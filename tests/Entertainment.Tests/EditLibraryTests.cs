@@ -127,6 +127,17 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Application.DoEvents();
         }
 
+        /// <summary>
+        /// Shows the pane as a new run of the program does: the data cache read afresh from its files, no
+        /// handlers of closed panes on the drive monitor.
+        /// </summary>
+        private void Restart()
+        {
+            ResetDriveMonitor();
+            DataCache.Instance.Reset();
+            Open();
+        }
+
         private static string[] PlaylistTracks(string playlist)
         {
             MusicLibrary library = Library();
@@ -344,6 +355,36 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.Equal(new[] { "Album One" }, Column(library.Album, "Name"));
             Assert.Equal(0, library.PlayList[0].Tracks);
             Assert.Equal(new[] { "Album One(Artist A)" }, _pane.LibraryGrid.Rows.Select(r => r.Cells[1].Text).ToArray());
+        }
+
+        [Fact]
+        public void UsePortableDrive_MediaLeftByAnEarlierRun_LeaveTheLibraryAtTheNextStart()
+        {
+            string drive = Drive("E", "Artist C", "Album Three", "01 Drive Song");
+            StandInSettings.Set("RemovableDrives", "E:=" + drive);
+            Album("Artist A", "Album One", "Rock", 1, "One");
+            Pump(() => false, 1.2);
+            Open();
+            Press("btnLibrary");
+            Assert.True(Pump(() => Button("PlaylistLibraryPanel/btnUsePortable").Enabled, 5));
+            Press("btnUsePortable");
+            DataCache.Instance.AccessDataCache(new HDMDataCacheAccessors.AddPortableVideoToLibrary("Canal", "Author", "2004", Path.Combine(drive, "Video", "Canal.avi")));
+
+            // Quit, the drive removed, start again.
+            Close();
+            Directory.Move(drive, drive + "-out");
+            Restart();
+            MusicLibrary library = Library(true);
+            Assert.Equal(new[] { "Album One" }, Column(library.Album, "Name"));
+            Assert.Empty(library.Video);
+            Assert.Equal(new[] { "Album One(Artist A)" }, _pane.LibraryGrid.Rows.Select(r => r.Cells[1].Text).ToArray());
+
+            // A library with no portable media is left as it is.
+            string file = Path.Combine(DataCache.Instance.MusicLibraryFolder, "MusicLibrary.xml");
+            File.SetLastWriteTimeUtc(file, new DateTime(2020, 1, 1));
+            Close();
+            Restart();
+            Assert.Equal(new DateTime(2020, 1, 1), File.GetLastWriteTimeUtc(file));
         }
 
         [Fact]

@@ -159,6 +159,27 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         }
 
         [Fact]
+        public void FullScreen_EscapeInTheHostBringsTheVideoWindowBack()
+        {
+            Videos(30, 500, "Harbour");
+            Open();
+            Select("Harbour");
+            Press("MainPanel/btnPlay");
+            DShowNET.IVideoWindow videoWindow = Field<DShowNET.IVideoWindow>(_pane._dsController, "videoWin");
+            int fullScreen;
+
+            Press("PlayVideoPanel/btnFullScreen");
+            videoWindow.get_FullScreenMode(out fullScreen);
+            Assert.Equal((int)DShowNET.OABool.True, fullScreen);
+            Call(_window, "OnKeyDown", new KeyEventArgs(Keys.Escape));
+            videoWindow.get_FullScreenMode(out fullScreen);
+            Assert.Equal((int)DShowNET.OABool.False, fullScreen);
+            Assert.False(_pane.IsFullScreen());
+            Press("PlayVideoPanel/btnStop");
+            Assert.Equal(PlayState.Stopped, State);
+        }
+
+        [Fact]
         public void FastForwardAndRewind_DoubleTheSpeedTo64_ThenGoBackToNormal()
         {
             Videos(3600, 500, "Long Voyage");

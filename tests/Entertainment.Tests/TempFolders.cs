@@ -51,7 +51,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
         /// dropped, and its timer, which ticks only on the thread that started it, is started again on this
         /// test's thread.
         /// </summary>
-        private static void ResetDriveMonitor()
+        public static void ResetDriveMonitor()
         {
             DeviceVolumeMonitorForm monitor = DeviceVolumeMonitorForm.Instance;
             foreach (string name in new[] { "OnOpticalInserted", "OnOpticalRemoved", "OnRemovableInserted", "OnRemovableRemoved" })

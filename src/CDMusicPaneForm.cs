@@ -211,6 +211,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         public CDMusicPaneForm(string[] mediaPathsInitial, string modeParameter1, Settings applicationSettings)
         {
             InitializeComponent();
+
+            // Set before ResetMediaPlayer, which hands them to the controller it creates.
+            _appSettings = applicationSettings;
+            //append strings already loaded otherwise they are lost
+            mediaPaths = mediaPathsInitial;
+
             // Must run after InitializeComponent, because it clears _CDGrid and resets
             // trackProgressionMarker1. It also adds the player control to pnlPane. If no optical
             // drive exists it returns early, leaving WinMediaPlayerMain null and the pane marked
@@ -218,10 +224,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             ResetMediaPlayer();
 
             _ApplicationType = Torrimex.Obdatra.Common.Enumerations.ApplicationType.MediaPlayer;
-
-            _appSettings = applicationSettings;
-            //append strings already loaded otherwise they are lost
-            mediaPaths = mediaPathsInitial;
 
             // Runs before the ripper, grid and event wiring exist. If ResetMediaPlayer returned
             // early, winMediaPlayerMain is null here and the exception is published and swallowed.
@@ -486,8 +488,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             base.OnLoad (e);
 
             // A CD takes precedence over a DVD. When a CD is already present at load, autoplay is
-            // turned off, so the track list is shown without starting playback and the first
-            // end-of-media event stops instead of advancing.
+            // turned off, so the track list is shown and the player's own start of the disc is
+            // stopped (see winMediaPlayerMain_PlayStateChange).
             if(winMediaPlayerMain != null && MediaPlayerControllerMain.IsPlayCDROMAvailable())
             {
                 _autoPlay = false;                
@@ -1577,7 +1579,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             // changes no longer stop playback.
             if (this.RecordMode == true || this._autoPlay == false)
             {
-                if (e.newState == 3)//finished playing
+                if (e.newState == 3)//started playing
                 {
                     this._autoPlay = true;
                     RunStopCommand();

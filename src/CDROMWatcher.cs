@@ -77,11 +77,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             // Events fire only on a change of state, never on each poll.
             if (cdROMState != _previousState)
             {
-                if (h != null)
+                // Read once, so a handler removed on another thread meanwhile can't leave it null.
+                CDROMWatcherEventArgs.CDROMWatcherEventHandler handler = h;
+                if (handler != null)
                 {
                     // Runs on the watcher thread, so handlers that touch forms must marshal to the
                     // UI thread.
-                    h(this, new CDROMWatcherEventArgs(cdROMState));
+                    handler(this, new CDROMWatcherEventArgs(cdROMState));
                 }
 
                 _previousState = cdROMState;
@@ -108,8 +110,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 // Polls twice a second, so a change is seen within about half a second.
                 Thread.Sleep(500);
             }
-
-            System.Windows.Forms.MessageBox.Show(null, "end", "end");
         }
 
         private enuCDROMState _previousState;

@@ -128,7 +128,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             bool repeatOn = e.EventTemplate.DomainData == "On";
 
             _pane.RunRepeat(repeatOn);
-            ((MultiButton)sender).AdditionalButtonText = e.EventTemplate.DomainData;
+            ((MultiButton)sender).AdditionalButtonText = LT.Get(e.EventTemplate.DomainData);
         }
 
         private void DoDVDMenu(object sender, MultiChangedEventArgs e)

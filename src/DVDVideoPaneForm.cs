@@ -405,6 +405,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 			}
 			if( disposing )
 			{
+				// The progress timer stops ticking with the pane.
+				_mediaTimer.Dispose();
 				if(components != null)
 				{
 					components.Dispose();

@@ -357,7 +357,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             {
                 // DirectShow media time is in 100-nanosecond units, so 1 s = 10,000,000 units and
                 // 5 s = 50,000,000.
-                long milliseconds = seconds * 10000000; //for some reason when using stream files time is in 100 nano seconds
+                long milliseconds = seconds * 10000000L; //for some reason when using stream files time is in 100 nano seconds
                 //so need to use 10 millisecs rather than 1 millisecond
                 long curPositionTicks = 0;
                 long stopPositionTicks = 0;
@@ -441,7 +441,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             }
             else
             {
-                long milliseconds = seconds * 10000000; //for some reason when using stream files time is in 100 nano seconds
+                long milliseconds = seconds * 10000000L; //for some reason when using stream files time is in 100 nano seconds
                 //so need to use 10 millisecs rather than 1 millisecond
                 long curPositionTicks = 0;
                 hr = mediaSeek.GetCurrentPosition(out curPositionTicks);

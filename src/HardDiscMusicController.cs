@@ -819,11 +819,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                      }
                      catch
                      {
+                        fileInfo = null;
                      }
 
-                     // fileInfo keeps its previous value when the path cannot be built, so the
-                     // leaf reuses the last image.
-                     _pane.LibraryTree.AddLeafToBranch(branchIndex, alr.AlbumID.ToString(), alr.Name, 0.2f, fileInfo.FullName);
+                     // An album whose image path cannot be built gets a leaf with no image.
+                     _pane.LibraryTree.AddLeafToBranch(branchIndex, alr.AlbumID.ToString(), alr.Name, 0.2f, fileInfo == null ? string.Empty : fileInfo.FullName);
                   }
                   branchIndex++;
                   break;
@@ -882,7 +882,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
          }
          else
          {
-            filter = _AlphabeticPlaylistFilter + " AND Tracks > 0";
+            filter = "(" + _AlphabeticPlaylistFilter + ") AND Tracks > 0";
          }
 
          DataRow[] rows = _AlbumData.PlayList.Select(filter, "Name");
@@ -899,7 +899,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                _pane.LibraryGrid.AddRow(plr.PlayListID.ToString(), subItems, true);
 
                //load the default album icon
-               ImageLoader.IL.GetBitmap(_imagePathBase + ".Entertainment.DefaultImageSmall.jpg");
+               _pane.LibraryGrid.SetCellImage(i, 0, _imagePathBase + ".Entertainment.DefaultImageSmall.jpg", true);
             }
          }
 
@@ -964,9 +964,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                      }
                      catch
                      {
+                        fileInfo = null;
                      }
 
-                     _pane.LibraryTree.AddLeafToBranch(branchIndex, alr.AlbumID.ToString(), alr.PlaylistDisplayByAlbum, 0.2f, fileInfo.FullName);
+                     _pane.LibraryTree.AddLeafToBranch(branchIndex, alr.AlbumID.ToString(), alr.PlaylistDisplayByAlbum, 0.2f, fileInfo == null ? string.Empty : fileInfo.FullName);
                   }
                   branchIndex++;
                   break;
@@ -1000,9 +1001,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
       // Note: Each of the set filter functions are almost the same.
       private void SetFilterString(char[] firstCharacters)
       {
-         // Only album, artist and genre filters are built, so the playlist filter keeps its
-         // previous value when a letter range is chosen.
-         DisplayMode[] modes = { DisplayMode.ByAlbum, DisplayMode.ByArtist, DisplayMode.ByGenre };
+         // A filter is built for each view: albums, artists, genres and playlists.
+         DisplayMode[] modes = { DisplayMode.ByAlbum, DisplayMode.ByArtist, DisplayMode.ByGenre, DisplayMode.ByPlaylist };
 
          foreach (DisplayMode mode in modes)
          {

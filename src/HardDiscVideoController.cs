@@ -398,6 +398,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
 			if (selectedFiles.Length > 0)
 			{
+				// The play/pause flag follows the video that now plays.
+				_playing = true;
+
 				// Only the first selected row is played; FindByVideoID returns null if the ID is
 				// missing.
 				MusicLibrary.VideoRow vRow = _VideoLibrary.Video.FindByVideoID(Convert.ToInt32(selectedFiles[0]));

@@ -708,6 +708,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             }
             if (disposing)
             {
+                // The timers stop ticking with the pane.
+                _trackTimer.Dispose();
+                _rewindOrForwardTimer.Dispose();
                 if (components != null)
                 {
                     components.Dispose();

@@ -176,6 +176,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         private bool ShowAttributes(string fileName, ushort streamNum, string directory, bool musicFile)
         {
+            // The editor that has the file open, closed at the end whether or not the header was read.
+            Torrimex.Obdatra.Applications.Entertainment.WMFSDKWrapper.IWMMetadataEditor openEditor = null;
+
             /* Go get some information */
             try
             {
@@ -185,6 +188,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
                 /* Open the WMFile object for reading */
                 pEditor.Open(fileName);
+                openEditor = pEditor;
 
                 Torrimex.Obdatra.Applications.Entertainment.WMFSDKWrapper.IWMHeaderInfo3 pHeaderInfo = (Torrimex.Obdatra.Applications.Entertainment.WMFSDKWrapper.IWMHeaderInfo3)pEditor;
 
@@ -271,6 +275,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             {
                 return false;
             }
+            finally
+            {
+                if (openEditor != null)
+                {
+                    openEditor.Close();
+                }
+            }
             return true;
         }
 
@@ -299,26 +310,26 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                     }
                     else if ((254 == Convert.ToInt16(attribValue[0])) && (255 == Convert.ToInt16(attribValue[1])))
                     {
-                        outVal = "\"" + "UTF-16LE BOM+" + "\"";
+                        // Byte order mark FE FF: big-endian text. The mark itself is not kept.
+                        outVal = "\"";
 
                         if (4 <= valueLen)
                         {
                             // Stops two bytes short of the end to drop the UTF-16 null terminator.
-                            // Each character is read little-endian whatever the marker, and the
-                            // marker text stays at the front of the result.
-                            for (int i = 0; i < (attribValue.Length - 2); i += 2)
+                            for (int i = 2; i < (attribValue.Length - 2); i += 2)
                             {
-                                outVal += Convert.ToString(BitConverter.ToChar(attribValue, i));
+                                outVal += Convert.ToString((char)((attribValue[i] << 8) | attribValue[i + 1]));
                             }
                         }
                         outVal += "\"";
                     }
                     else if ((255 == Convert.ToInt16(attribValue[0])) && (254 == Convert.ToInt16(attribValue[1])))
                     {
-                        outVal = "\"" + "UTF-16BE BOM+" + "\"";
+                        // Byte order mark FF FE: little-endian text. The mark itself is not kept.
+                        outVal = "\"";
                         if (4 <= valueLen)
                         {
-                            for (int j = 0; j < (attribValue.Length - 2); j += 2)
+                            for (int j = 2; j < (attribValue.Length - 2); j += 2)
                             {
                                 outVal += Convert.ToString(BitConverter.ToChar(attribValue, j));
                             }

@@ -662,13 +662,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         private void RefreshPlayLists(EntertainmentApplicationData.PlaylistDataTable playListsData)
         {
-            for (int itemCount = 0; itemCount < _mediaPlayer.playlistCollection.getAll().count; itemCount++)
+            for (int itemCount = _mediaPlayer.playlistCollection.getAll().count - 1; itemCount >= 0; itemCount--)
             {
                 IWMPPlaylist plList = _mediaPlayer.playlistCollection.getAll().Item(itemCount);
                 if (!PlayListExistsInData(playListsData, plList.name))
                 {
-                    // The loop index keeps counting after a removal, so each pass asks the
-                    // collection again for the full list.
+                    // The list is walked from its end, so a removal moves none of the playlists
+                    // still to be checked.
                     _mediaPlayer.playlistCollection.remove(plList);
                 }
             }
@@ -1906,7 +1906,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         {
             IWMPStringCollection albums = _mediaPlayer.mediaCollection.getAttributeStringCollection("WM/AlbumTitle", "audio");
 
-            for (int returnItemCount = 0; returnItemCount < albums.count; returnItemCount++)
+            // Albums and their items are walked from the end, so an album or item that a removal
+            // shifts has been checked already.
+            for (int returnItemCount = albums.count - 1; returnItemCount >= 0; returnItemCount--)
             {
                 //Get the album name
                 string albumreturned = (string)albums.Item(returnItemCount);
@@ -1915,7 +1917,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
                 if (albumFiles.count >= 1)
                 {
-                    for (int fileCount = 0; fileCount < albumFiles.count; fileCount++)
+                    for (int fileCount = albumFiles.count - 1; fileCount >= 0; fileCount--)
                     {
                         if (PortableDriveMedia(albumFiles[fileCount]))
                         {
@@ -1929,7 +1931,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
             if (videoplaylist.count >= 1)
             {
-                for (int itemCount = 0; itemCount < videoplaylist.count; itemCount++)
+                for (int itemCount = videoplaylist.count - 1; itemCount >= 0; itemCount--)
                 {
                     if (PortableDriveMedia(videoplaylist[itemCount]))
                     {
@@ -1975,8 +1977,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         }
 
         /// <summary>
-        /// Each removal shrinks the result list, so every pass removes the item that is now first.
-        /// A URL that fails is skipped so the rest are still removed.
+        /// The matching items are removed from the last, so a removal that shrinks the result list
+        /// moves none still to be removed. A URL that fails is skipped so the rest are still removed.
         /// </summary>
         void RemoveMediaCollectionFromURLs(IWMPMediaCollection mediaCollectionFill, String[] fileUrls)
         {
@@ -1986,9 +1988,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 {
                     IWMPPlaylist albumFiles = _mediaPlayer.mediaCollection.getByAttribute("SourceURL", fileUrl);
 
-                    for (int itemCount = 0; itemCount < albumFiles.count; itemCount++)
+                    for (int itemCount = albumFiles.count - 1; itemCount >= 0; itemCount--)
                     {
-                        IWMPMedia currentVideo = albumFiles[0];
+                        IWMPMedia currentVideo = albumFiles[itemCount];
                         mediaCollectionFill.remove(currentVideo, true);
                     }
                 }

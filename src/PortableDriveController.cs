@@ -126,11 +126,18 @@ namespace Torrimex.Obdatra.Applications.Entertainment{    //PortableDriveControl
 					CopyFile(trackToCopyData["ImageURL"].ToString(), musicLibraryPath + ReturnTracksDirectory(trackToCopyData));
 				}
 
-				// Change row data to have new intra-mediaLibrary directory references
-				trackToCopyData["URL"] = musicLibraryPath + ReturnTracksDirectory(trackToCopyData) +
-					"\\" + Path.GetFileName(trackToCopyData["URL"].ToString());
-				trackToCopyData["ImageURL"] = musicLibraryPath + ReturnTracksDirectory(trackToCopyData) +
-					"\\" + Path.GetFileName(trackToCopyData["ImageURL"].ToString());
+				// Change row data to have new intra-mediaLibrary directory references, for the files
+				// now in the library (not for one that was not copied, nor an empty image reference)
+				if (File.Exists(musicLibraryPath + ReturnTracksDirectory(trackToCopyData) + "\\" + Path.GetFileName(trackToCopyData["URL"].ToString())))
+				{
+					trackToCopyData["URL"] = musicLibraryPath + ReturnTracksDirectory(trackToCopyData) +
+						"\\" + Path.GetFileName(trackToCopyData["URL"].ToString());
+				}
+				if (File.Exists(musicLibraryPath + ReturnTracksDirectory(trackToCopyData) + "\\" + Path.GetFileName(trackToCopyData["ImageURL"].ToString())))
+				{
+					trackToCopyData["ImageURL"] = musicLibraryPath + ReturnTracksDirectory(trackToCopyData) +
+						"\\" + Path.GetFileName(trackToCopyData["ImageURL"].ToString());
+				}
 			}
 		}
 
@@ -147,9 +154,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment{    //PortableDriveControl
 				// Actually copy file
 				CopyFile(trackToCopyData["FileName"].ToString(), videoLibraryPath + "\\Video");
 
-				// Change row data to have new intra-mediaLibrary directory references
-				trackToCopyData["FileName"] = videoLibraryPath + "\\Video" +
-					"\\" + Path.GetFileName(trackToCopyData["FileName"].ToString());
+				// Change row data to have new intra-mediaLibrary directory references, once the file is there
+				if (File.Exists(videoLibraryPath + "\\Video" + "\\" + Path.GetFileName(trackToCopyData["FileName"].ToString())))
+				{
+					trackToCopyData["FileName"] = videoLibraryPath + "\\Video" +
+						"\\" + Path.GetFileName(trackToCopyData["FileName"].ToString());
+				}
 			}
 		}
 
@@ -248,10 +258,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment{    //PortableDriveControl
 
 			foreach (FileInfo theFile in theDirectory.GetFiles())
 			{
-				// Extension is compared case-sensitively, so a ".JPG" file counts as a real track
-				// and keeps its folder.
-				if (theFile.Extension == ".jpg" ||
-					theFile.Extension == ".gif" || 
+				// Extension is compared in any case, so a ".JPG" file counts as cover art too.
+				if (theFile.Extension.ToLower() == ".jpg" ||
+					theFile.Extension.ToLower() == ".gif" || 
 					theFile.Name.ToLower() == "thumbs.db" ||
 					theFile.Name.ToLower() == "desktop.ini")
 				{

@@ -136,9 +136,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Command
             {
                 //You can't rewind and fast forward..so if one is set, the other is cleared
                 _fastForward = value;
-                // Setting FastForward to false sets Rewind to true, so the two flags always hold
-                // opposite values after either setter runs.
-                _rewind = !value;
+                if (value)
+                {
+                    _rewind = false;
+                }
 
                 //Also, you can't select so this is now incremental move (into list box)
                 SetIncremental();
@@ -154,8 +155,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Command
             {
                 //You can't rewind and fast forward..so if one is set, the other is cleared
                 _rewind = value;
-                // Mirrors FastForward: Rewind = false leaves FastForward true.
-                _fastForward = !value;
+                if (value)
+                {
+                    _fastForward = false;
+                }
 
                 //Also, you can't select so this is now incremental move (into list box)
                 SetIncremental();

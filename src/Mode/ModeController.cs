@@ -43,8 +43,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Mode
         }
 
         /// <summary>
-        /// Returns null for modes with no case here, such as HardDiscVideo, so the current mode for
-        /// that pane becomes null.
+        /// Returns null for a mode with no case here (Idle), so the current mode for that pane
+        /// becomes null.
         /// </summary>
         private ModeBase CreateNewMode(Modes newModeToCreate)
         {
@@ -62,6 +62,9 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Mode
                     break;
                 case Modes.DVDVideo:
                     newMode = new DVDVideo();
+                    break;
+                case Modes.HardDiscVideo:
+                    newMode = new HardDiscVideo();
                     break;
                 case Modes.CDMusic:
                     newMode = new CDMusic();
@@ -118,8 +121,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Mode
         }
 
         /// <summary>
-        /// A stored HardDiscVideo request still gets null from CreateNewMode, and that null is then
-        /// stored.
+        /// DVD and hard disc video are kept. A newly created stored mode replaces the previous one,
+        /// so at most one is remembered per pane.
         /// </summary>
         private void ChangeModeForVideoPane(Modes newMode)
         {

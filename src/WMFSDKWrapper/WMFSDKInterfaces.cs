@@ -29,6 +29,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment.WMFSDKWrapper
     public interface IWMMetadataEditor
     {
         void Open([In, MarshalAs(UnmanagedType.LPWStr)] string pwszFilename);
+
+        void Close();
     }
 
     /// <summary>

@@ -363,7 +363,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
                 data.Playlist.AddPlaylistRow("Mix");
                 data.PlaylistTrack.AddPlaylistTrackRow("Mix", 1, urls[2]);
                 data.PlaylistTrack.AddPlaylistTrackRow("Mix", 2, urls[0]);
+                // Playlists the data no longer has leave the library, side by side ones too.
+                player.playlistCollection.newPlaylist("Old One");
+                player.playlistCollection.newPlaylist("Old Two");
                 controller.RefreshMediaCollectionPlaylists(data);
+                Assert.Equal(0, player.playlistCollection.getByName("Old One").count + player.playlistCollection.getByName("Old Two").count);
                 data = new EntertainmentApplicationData();
                 controller.ReturnHDDMusicDataWithPlaylists(data);
                 Assert.Equal(new[] { urls[2], urls[0] }, data.PlaylistTrack.Select("PlayListName = 'Mix'", "Number").Select(row => (string)row["URL"]));

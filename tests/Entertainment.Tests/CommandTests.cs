@@ -1,4 +1,6 @@
+using System;
 using Torrimex.Obdatra.Applications.Entertainment.Command;
+using Torrimex.Obdatra.Applications.Entertainment.Common;
 using WMPLib;
 using Xunit;
 
@@ -15,6 +17,18 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.Equal(100, new Position(101).NewPositionPercentage);
             Assert.Equal(0, new Position(-1).NewPositionPercentage);
             Assert.Equal(55, new Position(55).NewPositionPercentage);
+        }
+
+        [Fact]
+        public void ModeController_VideoPaneTakesHardDiscVideoMode()
+        {
+            object modes = Activator.CreateInstance(typeof(SetMode).Assembly.GetType("Torrimex.Obdatra.Applications.Entertainment.Mode.ModeController"), true);
+            SetMode setMode = new SetMode(Modes.HardDiscVideo);
+            setMode.PaneRequestingChange = RequestedPaneSetting.Video;
+            modes.GetType().GetMethod("ChangeMode").Invoke(modes, new object[] { setMode });
+            object mode = modes.GetType().GetMethod("ReturnCurrentMode").Invoke(modes, new object[] { RequestedPaneSetting.Video });
+            Assert.NotNull(mode);
+            Assert.Equal(Modes.HardDiscVideo, mode.GetType().GetProperty("Mode").GetValue(mode));
         }
 
         [Fact]

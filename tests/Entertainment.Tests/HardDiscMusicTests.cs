@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Torrimex.Obdatra.Applications.Navigation;
 using Torrimex.Obdatra.Common.UI;
 using Torrimex.Obdatra.DataCaching;
@@ -84,6 +85,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Album("Joni", "Blue", "Folk", 1, "River");
             Album("Prince", "Purple Rain", "Pop", 1, "Kiss");
             Playlist("Road", "Kiss");
+            // Blue has no small image (left out of the library file): the views list it all the same.
+            string file = Path.Combine(DataCache.Instance.MusicLibraryFolder, "MusicLibrary.xml");
+            XDocument xml = XDocument.Load(file);
+            xml.Descendants().Where(e => e.Name.LocalName == "ImageURLSmall" && e.Value.Contains("Blue")).Remove();
+            xml.Save(file);
             Open();
             Assert.True(_pane.LibraryGrid.Visible);
             Assert.Equal(new[] { "Blue(Joni)", "Purple Rain(Prince)" }, GridRows());

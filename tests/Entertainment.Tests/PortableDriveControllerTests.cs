@@ -67,7 +67,14 @@ namespace Torrimex.Obdatra.Applications.Entertainment.Tests
             Assert.Equal(TempFolders.Column(expected, "URL"), TempFolders.Column(rowsBack, "URL"));
             Assert.Equal(TempFolders.Column(expected, "FileName"), TempFolders.Column(rowsBack, "FileName"));
             Assert.Equal(expected.Rows[0]["ImageURL"], rowsBack.Rows[0]["ImageURL"]);
+            Assert.Equal("", rowsBack.Rows[1]["ImageURL"]);
             AssertFilesExist(expected);
+
+            // A track that isn't on the drive isn't copied: its row keeps the drive's path.
+            DataTable missing = Rows(drive + "\\Music", drive + "\\Video");
+            missing.Rows[0]["URL"] = drive + "\\Music\\Joni\\Blue\\Gone.mp3";
+            controller.CopyMediaFileFromPortableDrive(missing, copiedBack);
+            Assert.Equal(drive + "\\Music\\Joni\\Blue\\Gone.mp3", missing.Rows[0]["URL"]);
 
             DataTable onDrive = Rows(drive + "\\Music", drive + "\\Video");
             onDrive.Rows.RemoveAt(1);

@@ -128,15 +128,17 @@ namespace Torrimex.Obdatra.Applications.Entertainment{    //PortableDriveControl
 
 				// Change row data to have new intra-mediaLibrary directory references, for the files
 				// now in the library (not for one that was not copied, nor an empty image reference)
-				if (File.Exists(musicLibraryPath + ReturnTracksDirectory(trackToCopyData) + "\\" + Path.GetFileName(trackToCopyData["URL"].ToString())))
+				string copiedTrack = musicLibraryPath + ReturnTracksDirectory(trackToCopyData) +
+					"\\" + Path.GetFileName(trackToCopyData["URL"].ToString());
+				string copiedImage = musicLibraryPath + ReturnTracksDirectory(trackToCopyData) +
+					"\\" + Path.GetFileName(trackToCopyData["ImageURL"].ToString());
+				if (File.Exists(copiedTrack))
 				{
-					trackToCopyData["URL"] = musicLibraryPath + ReturnTracksDirectory(trackToCopyData) +
-						"\\" + Path.GetFileName(trackToCopyData["URL"].ToString());
+					trackToCopyData["URL"] = copiedTrack;
 				}
-				if (File.Exists(musicLibraryPath + ReturnTracksDirectory(trackToCopyData) + "\\" + Path.GetFileName(trackToCopyData["ImageURL"].ToString())))
+				if (File.Exists(copiedImage))
 				{
-					trackToCopyData["ImageURL"] = musicLibraryPath + ReturnTracksDirectory(trackToCopyData) +
-						"\\" + Path.GetFileName(trackToCopyData["ImageURL"].ToString());
+					trackToCopyData["ImageURL"] = copiedImage;
 				}
 			}
 		}
@@ -155,10 +157,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment{    //PortableDriveControl
 				CopyFile(trackToCopyData["FileName"].ToString(), videoLibraryPath + "\\Video");
 
 				// Change row data to have new intra-mediaLibrary directory references, once the file is there
-				if (File.Exists(videoLibraryPath + "\\Video" + "\\" + Path.GetFileName(trackToCopyData["FileName"].ToString())))
+				string copiedVideo = videoLibraryPath + "\\Video" +
+					"\\" + Path.GetFileName(trackToCopyData["FileName"].ToString());
+				if (File.Exists(copiedVideo))
 				{
-					trackToCopyData["FileName"] = videoLibraryPath + "\\Video" +
-						"\\" + Path.GetFileName(trackToCopyData["FileName"].ToString());
+					trackToCopyData["FileName"] = copiedVideo;
 				}
 			}
 		}

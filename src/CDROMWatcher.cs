@@ -20,12 +20,12 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             {
-                h += value;
+                _cdromChangedEvent += value;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                h -= value;
+                _cdromChangedEvent -= value;
             }
         }
 
@@ -33,7 +33,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         string _driveSpecifier = "";
 
         //Private member for holding CDROMWatcher events.
-        private CDROMWatcherEventArgs.CDROMWatcherEventHandler h;
+        private CDROMWatcherEventArgs.CDROMWatcherEventHandler _cdromChangedEvent;
         
         /// <summary>
         /// Constructor for the CDROMWatcher class.
@@ -66,7 +66,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// </summary>
         public void Stop()
         {
-            _resetThread = true;
+            _stopThread = true;
             // The flag is set first so the loop can end by itself before the thread is killed.
             ThreadKiller.Kill(ref _WorkerThread);
         }
@@ -78,7 +78,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             if (cdROMState != _previousState)
             {
                 // Read once, so a handler removed on another thread meanwhile can't leave it null.
-                CDROMWatcherEventArgs.CDROMWatcherEventHandler handler = h;
+                CDROMWatcherEventArgs.CDROMWatcherEventHandler handler = _cdromChangedEvent;
                 if (handler != null)
                 {
                     // Runs on the watcher thread, so handlers that touch forms must marshal to the
@@ -94,7 +94,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         {
             ThreadMonitor.LogThreadID(Thread.CurrentThread);
             DirectoryInfo di = new DirectoryInfo(_driveSpecifier);
-            while (!_resetThread)
+            while (!_stopThread)
             {
                 // Refresh is needed because DirectoryInfo caches Exists from its first check.
                 di.Refresh();
@@ -116,6 +116,6 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
         private Thread _WorkerThread;
 
-        bool _resetThread;		//Lets the watcher thread know when to quit the loop.
+        bool _stopThread;		//Lets the watcher thread know when to quit the loop.
     }
 }

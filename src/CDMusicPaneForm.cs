@@ -876,8 +876,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 tmpArtist = FormatFileName(artist);
                 tmpAlbum = FormatFileName(album);
 
-                // ConverterInfo is indexed and filled by element, which implies a struct; each
-                // slot is filled in the order of the selected codes.
+                // ConverterInfo is a struct, so each slot is filled in place, in the order of the
+                // selected codes.
                 ConverterInfo[] info = new ConverterInfo[numRec];
 
 
@@ -954,7 +954,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             // Byte progress becomes a percentage. For example, 3,000,000 of 12,000,000 bytes read
             // gives 25. The division is done in double, so a zero Bytes2Read produces NaN or
             // infinity before the cast to int.
-            if (CDRecordControl.trackProgressionMarker1.Enabled) CDRecordControl.trackProgressionMarker1.Value = (int)((double)((double)e.BytesRead / (double)e.Bytes2Read) * 100);
+            if (CDRecordControl.trackProgressionMarker1.Enabled) CDRecordControl.trackProgressionMarker1.Value = (int)((double)e.BytesRead / e.Bytes2Read * 100);
         }
 
 
@@ -1436,8 +1436,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             // reader takes Rows[0].
             if (PaneData.PlayerState.Rows.Count < 1)
             {
-                Torrimex.Obdatra.Data.LocalData.EntertainmentApplicationData.PlayerStateRow dr = null;
-                dr = PaneData.PlayerState.NewPlayerStateRow();
+                Torrimex.Obdatra.Data.LocalData.EntertainmentApplicationData.PlayerStateRow dr = PaneData.PlayerState.NewPlayerStateRow();
                 
                 PaneData.PlayerState.AddPlayerStateRow(dr);
             }
@@ -1549,7 +1548,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                     // Convert.
                     int track = Convert.ToInt32(state.CurrentTrackNumber) - 1;
                     _CDGrid.SetRowSelected(track, true, false);
-                    _currentTrack = (int)track;
+                    _currentTrack = track;
                     _CDGrid.ScrollToRowIndex(track);
 
 
@@ -1575,11 +1574,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             UpdatePane();
 
             // Only when record mode is on or autoplay was turned off at load: when the player
-            // reports state 3, autoplay is re-enabled and a Stop is issued, so later play-state
+            // reports Playing, autoplay is re-enabled and a Stop is issued, so later play-state
             // changes no longer stop playback.
             if (this.RecordMode == true || this._autoPlay == false)
             {
-                if (e.newState == 3)//started playing
+                if (e.newState == (int)WMPLib.WMPPlayState.wmppsPlaying)
                 {
                     this._autoPlay = true;
                     RunStopCommand();
@@ -1738,10 +1737,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                     case NavScrollButton.PageUp:
                         _CDGrid.ScrollPage(ScrollDirection.Up);
                         break;
-                    case NavScrollButton.ScrollUp:
+                    case NavScrollButton.Up:
                         _CDGrid.Scroll(ScrollDirection.Up, 1);
                         break;
-                    case NavScrollButton.ScrollDown:
+                    case NavScrollButton.Down:
                         _CDGrid.Scroll(ScrollDirection.Down, 1);
                         break;
                     case NavScrollButton.PageDown:
@@ -1764,10 +1763,10 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                     case NavScrollButton.PageUp:
                         CDRecordControl._recordGrid.ScrollPage(ScrollDirection.Up);
                         break;
-                    case NavScrollButton.ScrollUp:
+                    case NavScrollButton.Up:
                         CDRecordControl._recordGrid.Scroll(ScrollDirection.Up, 1);
                         break;
-                    case NavScrollButton.ScrollDown:
+                    case NavScrollButton.Down:
                         CDRecordControl._recordGrid.Scroll(ScrollDirection.Down, 1);
                         break;
                     case NavScrollButton.PageDown:

@@ -269,22 +269,22 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 			{
 				switch (e.Button)
 				{
-					case NavScrollButton.Jump:
+					case NavScrollButton.Top:
 						_cdGrid.ScrollToTop();
 						break;
-					case NavScrollButton.UpPage:
+					case NavScrollButton.PageUp:
 						this._cdGrid.ScrollPage(ScrollDirection.Up);
 						break;
-					case NavScrollButton.UpRow:
+					case NavScrollButton.Up:
 						this._cdGrid.Scroll(ScrollDirection.Up, 1);
 						break;
-					case NavScrollButton.DownRow:
+					case NavScrollButton.Down:
 						this._cdGrid.Scroll(ScrollDirection.Down, 1);
 						break;
-					case NavScrollButton.DownPage:
+					case NavScrollButton.PageDown:
 						this._cdGrid.ScrollPage(ScrollDirection.Down);
 						break;
-					case NavScrollButton.EndLine:
+					case NavScrollButton.Bottom:
 						this._cdGrid.ScrollToBottom();
 						break;
 				}
@@ -871,11 +871,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 									_cdGrid.DeleteAllRows();
 									for (int index = 0; index < _MediaPlaylist.count; index++)
 									{
-										IWMPMedia para = _MediaPlaylist[index];
+										IWMPMedia item = _MediaPlaylist[index];
 										// The grid shows 1-based track numbers while row keys stay
 										// 0-based. This matches the index logic in
 										// _cdGrid_RowSelected.
-										string[] def = {(index+1).ToString(), para.name, para.durationString};
+										string[] def = {(index+1).ToString(), item.name, item.durationString};
 										_cdGrid.AddRow(index.ToString() ,def);
 									}
 	
@@ -886,15 +886,15 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 									_cdGrid.ScrollToTop();
 									if (_MediaPlaylist.count > 0)
 									{
-										((MultiButton)ApplicationMenu.GetButton("CDPanel","btnNext")).State = ButtonState.Active;
-										((MultiButton)ApplicationMenu.GetButton("CDPanel","btnPrevious")).State = ButtonState.Active;
-										((MultiButton)ApplicationMenu.GetButton("CDPanel","btnScroll")).State = ButtonState.Active;
+										ApplicationMenu.GetButton("CDPanel","btnNext").State = ButtonState.Active;
+										ApplicationMenu.GetButton("CDPanel","btnPrevious").State = ButtonState.Active;
+										ApplicationMenu.GetButton("CDPanel","btnScroll").State = ButtonState.Active;
 									}
 									else
 									{
-										((MultiButton)ApplicationMenu.GetButton("CDPanel","btnNext")).State = ButtonState.Inactive;
-										((MultiButton)ApplicationMenu.GetButton("CDPanel","btnPrevious")).State = ButtonState.Inactive;
-										((MultiButton)ApplicationMenu.GetButton("CDPanel","btnScroll")).State = ButtonState.Inactive;
+										ApplicationMenu.GetButton("CDPanel","btnNext").State = ButtonState.Inactive;
+										ApplicationMenu.GetButton("CDPanel","btnPrevious").State = ButtonState.Inactive;
+										ApplicationMenu.GetButton("CDPanel","btnScroll").State = ButtonState.Inactive;
 									}
 									_WinMediaPlayerMain.currentPlaylist = _MediaPlaylist;
 									_WinMediaPlayerMain.settings.volume = _CDVolume;	
@@ -908,8 +908,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 						_CDDrive = -1;
 						SetUIState(WMPPlayState.wmppsUndefined);
 
-						((MultiButton)ApplicationMenu.GetButton("CDPanel","btnScroll")).State = ButtonState.Inactive;
-						((MultiButton)ApplicationMenu.GetButton("CDPanel","btnPlay")).State = ButtonState.Inactive;
+						ApplicationMenu.GetButton("CDPanel","btnScroll").State = ButtonState.Inactive;
+						ApplicationMenu.GetButton("CDPanel","btnPlay").State = ButtonState.Inactive;
 						ApplicationMenu.SetCurrentPanel("CDPanel");
 						_WinMediaPlayerMain.Visible = false;
 						_cdGrid.Visible = false;
@@ -1117,8 +1117,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
 				for (int index = 0; index < _WinMediaPlayerMain.currentPlaylist.count; index++)
 				{
-					IWMPMedia change = _WinMediaPlayerMain.currentPlaylist[index];
-					if (change.name == songName)
+					IWMPMedia item = _WinMediaPlayerMain.currentPlaylist[index];
+					if (item.name == songName)
 					{
 						_cdGrid.SetRowSelected(index, true, false);
 						_cdGrid.ScrollToRowIndex(index);

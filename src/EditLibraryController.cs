@@ -415,7 +415,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// <summary>
         /// Copy-from-portable dialog: 0 copy the chosen albums or videos, 1 return.
         /// </summary>
-        public ArrayList GetCopyToPortableMenuDelegates()
+        public ArrayList GetCopyFromPortableMenuDelegates()
         {
             ArrayList menuDelegates = new ArrayList();
 

@@ -444,7 +444,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
          _pane.RegisterDialog(_editLibrary.dialogChooseImage);
 
          // music_dialog_transfer_media
-         _editLibrary.dialogCopyFromPortable.DialogMenu = menuController.GetMenu(ApplicationDialogMenu.MusicPortableDrive, _editLibrary.GetCopyToPortableMenuDelegates(), _editLibrary.dialogCopyFromPortable.Key);
+         _editLibrary.dialogCopyFromPortable.DialogMenu = menuController.GetMenu(ApplicationDialogMenu.MusicPortableDrive, _editLibrary.GetCopyFromPortableMenuDelegates(), _editLibrary.dialogCopyFromPortable.Key);
          _editLibrary.InitialisePortableDriveDialog();
          _pane.RegisterDialog(_editLibrary.dialogCopyFromPortable);
 
@@ -1415,7 +1415,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
          {
             MusicLibrary.TrackAlbumGenreRow tagrTemp = _AlbumData.TrackAlbumGenre.NewTrackAlbumGenreRow();
             tagrTemp.GenreID = albumGenreID;
-            tagrTemp.AlbumGenre = (short)1;
+            tagrTemp.AlbumGenre = 1;
             albumTrackGenreID = tagrTemp.TrackAlbumGenreID;
             _AlbumData.TrackAlbumGenre.AddTrackAlbumGenreRow(tagrTemp);
             _AlbumData.TrackAlbumGenre.AcceptChanges();
@@ -1425,7 +1425,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
          {
             MusicLibrary.TrackAlbumGenreRow tagrTemp = _AlbumData.TrackAlbumGenre.NewTrackAlbumGenreRow();
             tagrTemp.GenreID = trackGenreID;
-            tagrTemp.AlbumGenre = (short)0;
+            tagrTemp.AlbumGenre = 0;
             trackAlbumGenreID = tagrTemp.TrackAlbumGenreID;
             _AlbumData.TrackAlbumGenre.AddTrackAlbumGenreRow(tagrTemp);
             _AlbumData.TrackAlbumGenre.AcceptChanges();
@@ -1460,11 +1460,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                trackArtistID = ar.ArtistID;
                alreadyCatalogedTrackArtist = true;
                //has it a taaid
-               foreach (MusicLibrary.TrackAlbumArtistRow taag in ar.GetTrackAlbumArtistRows())
+               foreach (MusicLibrary.TrackAlbumArtistRow taar in ar.GetTrackAlbumArtistRows())
                {
-                  if (taag.AlbumArtist == 0)
+                  if (taar.AlbumArtist == 0)
                   {
-                     trackArtID = taag.TrackAlbumArtistID;
+                     trackArtID = taar.TrackAlbumArtistID;
                      trackArtistLinked = true;
                      break;
                   }
@@ -1502,7 +1502,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
          {
             MusicLibrary.TrackAlbumArtistRow taarTemp = _AlbumData.TrackAlbumArtist.NewTrackAlbumArtistRow();
             taarTemp.ArtistID = albumArtistID;
-            taarTemp.AlbumArtist = (short)1;
+            taarTemp.AlbumArtist = 1;
             albumArtID = taarTemp.TrackAlbumArtistID;
             _AlbumData.TrackAlbumArtist.AddTrackAlbumArtistRow(taarTemp);
             _AlbumData.TrackAlbumArtist.AcceptChanges();
@@ -1512,7 +1512,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
          {
             MusicLibrary.TrackAlbumArtistRow taarTemp = _AlbumData.TrackAlbumArtist.NewTrackAlbumArtistRow();
             taarTemp.ArtistID = trackArtistID;
-            taarTemp.AlbumArtist = (short)0;
+            taarTemp.AlbumArtist = 0;
             trackArtID = taarTemp.TrackAlbumArtistID;
             _AlbumData.TrackAlbumArtist.AddTrackAlbumArtistRow(taarTemp);
             _AlbumData.TrackAlbumArtist.AcceptChanges();

@@ -375,7 +375,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             _pane.RegisterDialog(_editLibrary.dialogEditVideoLibrary);
 
             //copy from portable
-            _editLibrary.dialogCopyFromPortable.DialogMenu = menuController.GetMenu(ApplicationDialogMenu.HardDvdCopyFromPortable, _editLibrary.GetCopyToPortableMenuDelegates(), _editLibrary.dialogCopyFromPortable.Key);
+            _editLibrary.dialogCopyFromPortable.DialogMenu = menuController.GetMenu(ApplicationDialogMenu.HardDvdCopyFromPortable, _editLibrary.GetCopyFromPortableMenuDelegates(), _editLibrary.dialogCopyFromPortable.Key);
             _editLibrary.InitialisePortableDriveDialog();
             _pane.RegisterDialog(_editLibrary.dialogCopyFromPortable);
 

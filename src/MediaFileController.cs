@@ -101,41 +101,41 @@ namespace Torrimex.Obdatra.Applications.Entertainment
         /// mp3 are read as music and wmv as video through the tag reader, while mpg and avi skip
         /// tag reading and go straight to the video list.
         /// </summary>
-        private void RecurseDirectories(DirectoryInfo _root)
+        private void RecurseDirectories(DirectoryInfo root)
         {
             FileInfo[] fileInfos;
 
-            fileInfos = _root.GetFiles("*.wma");
+            fileInfos = root.GetFiles("*.wma");
             foreach (FileInfo fileInfo in fileInfos)
             {
                 ShowAttributes(fileInfo.FullName, 0, fileInfo.DirectoryName, true);
             }
 
-            fileInfos = _root.GetFiles("*.mp3");
+            fileInfos = root.GetFiles("*.mp3");
             foreach (FileInfo fileInfo in fileInfos)
             {
                 ShowAttributes(fileInfo.FullName, 0, fileInfo.DirectoryName, true);
             }
 
-            fileInfos = _root.GetFiles("*.wmv");
+            fileInfos = root.GetFiles("*.wmv");
             foreach (FileInfo fileInfo in fileInfos)
             {
                 ShowAttributes(fileInfo.FullName, 0, fileInfo.DirectoryName, false);
             }
 
-            fileInfos = _root.GetFiles("*.mpg");
+            fileInfos = root.GetFiles("*.mpg");
             foreach (FileInfo fileInfo in fileInfos)
             {
                 AddVideoToPortableList(fileInfo);
             }
 
-            fileInfos = _root.GetFiles("*.avi");
+            fileInfos = root.GetFiles("*.avi");
             foreach (FileInfo fileInfo in fileInfos)
             {
                 AddVideoToPortableList(fileInfo);
             }
 
-            DirectoryInfo[] dirInfo = _root.GetDirectories();
+            DirectoryInfo[] dirInfo = root.GetDirectories();
 
             foreach (DirectoryInfo dir in dirInfo)
             {
@@ -253,7 +253,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                                            dataType,
                                            0,
                                            pValue,
-                                           (uint)sByteLen);
+                                           sByteLen);
 
                     WriteAttribute(pwszName, textVal, ref row);
 
@@ -715,7 +715,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
                 if (URL == "")
                 {
-                    URL = ("F:\\From iTunes\\Artist" + artistID + "\\Album" + albumID + "\\Track" + trackID + "." + fileExtension);
+                    URL = (cPORTABLEFILEROOT + "\\Artist" + artistID + "\\Album" + albumID + "\\Track" + trackID + "." + fileExtension);
                 }
 
                 drTrack.URL = URL;

@@ -1238,7 +1238,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
                         try
                         {
-                            stateRowFill.MediaCurrentPosition = ((double)(_mediaPlayer.Ctlcontrols.currentPosition));
+                            stateRowFill.MediaCurrentPosition = _mediaPlayer.Ctlcontrols.currentPosition;
                         }
                         catch
                         {
@@ -1611,7 +1611,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 for (int returnItemCount = 0; returnItemCount < albums.count; returnItemCount++)
                 {
                     //Get the album name
-                    string albumreturned = (string)albums.Item(returnItemCount);
+                    string albumreturned = albums.Item(returnItemCount);
                     //Get the list of files related to this album
                     IWMPPlaylist albumFiles = mediaCollectionFill.getByAlbum(albumreturned);
 
@@ -1668,7 +1668,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 for (int returnItemCount = 0; returnItemCount < albums.count; returnItemCount++)
                 {
                     //Get the album name
-                    string albumreturned = (string)albums.Item(returnItemCount);
+                    string albumreturned = albums.Item(returnItemCount);
 
                     //Get the list of files related to this album
                     IWMPPlaylist albumFiles = mediaCollectionFill.getByAlbum(albumreturned);
@@ -1887,7 +1887,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                 newGenre = "Unknown";
             }
 
-            EntertainmentApplicationData.GenreRow genreRow = (EntertainmentApplicationData.GenreRow)genreData.FindByGenre(newGenre);
+            EntertainmentApplicationData.GenreRow genreRow = genreData.FindByGenre(newGenre);
             if (genreRow == null)
             {
                 genreRow = genreData.NewGenreRow();
@@ -1911,7 +1911,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             for (int returnItemCount = albums.count - 1; returnItemCount >= 0; returnItemCount--)
             {
                 //Get the album name
-                string albumreturned = (string)albums.Item(returnItemCount);
+                string albumreturned = albums.Item(returnItemCount);
                 //Get the list of files related to this album
                 IWMPPlaylist albumFiles = _mediaPlayer.mediaCollection.getByAlbum(albumreturned);
 

@@ -110,7 +110,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                             _irFlasherHostPortNumber = int.Parse(settingRow.SettingValue);
                             break;
                         case "UseNewForms":
-                            _useNewForms = settingRow.SettingValue.ToString();
+                            _useNewForms = settingRow.SettingValue;
                             break;
                     }
                 }

@@ -177,7 +177,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors
             {
                 trackAlbumGenreRow = dsMusicLibrary.TrackAlbumGenre.NewTrackAlbumGenreRow();
                 trackAlbumGenreRow.GenreID = _GenreID4Album;
-                trackAlbumGenreRow.AlbumGenre = (short)1;
+                trackAlbumGenreRow.AlbumGenre = 1;
                 _AlbumGenreID = trackAlbumGenreRow.TrackAlbumGenreID;
                 dsMusicLibrary.TrackAlbumGenre.AddTrackAlbumGenreRow(trackAlbumGenreRow);
             }
@@ -185,7 +185,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors
             {
                 trackAlbumGenreRow = dsMusicLibrary.TrackAlbumGenre.NewTrackAlbumGenreRow();
                 trackAlbumGenreRow.GenreID = _GenreID4Track;
-                trackAlbumGenreRow.AlbumGenre = (short)0;
+                trackAlbumGenreRow.AlbumGenre = 0;
                 _TrackGenreID = trackAlbumGenreRow.TrackAlbumGenreID;
                 dsMusicLibrary.TrackAlbumGenre.AddTrackAlbumGenreRow(trackAlbumGenreRow);
             }
@@ -248,7 +248,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors
             {
                 trackAlbumArtistRow = dsMusicLibrary.TrackAlbumArtist.NewTrackAlbumArtistRow();
                 trackAlbumArtistRow.ArtistID = _ArtistID4Album;
-                trackAlbumArtistRow.AlbumArtist = (short)1;
+                trackAlbumArtistRow.AlbumArtist = 1;
                 _AlbumArtistID = trackAlbumArtistRow.TrackAlbumArtistID;
                 dsMusicLibrary.TrackAlbumArtist.AddTrackAlbumArtistRow(trackAlbumArtistRow);
             }
@@ -256,7 +256,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment.HDMDataCacheAccessors
             {
                 trackAlbumArtistRow = dsMusicLibrary.TrackAlbumArtist.NewTrackAlbumArtistRow();
                 trackAlbumArtistRow.ArtistID = _ArtistID4Track;
-                trackAlbumArtistRow.AlbumArtist = (short)0;
+                trackAlbumArtistRow.AlbumArtist = 0;
                 _TrackArtistID = trackAlbumArtistRow.TrackAlbumArtistID;
                 dsMusicLibrary.TrackAlbumArtist.AddTrackAlbumArtistRow(trackAlbumArtistRow);
             }

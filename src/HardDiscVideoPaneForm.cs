@@ -487,8 +487,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             this.hdvPlay1.Size = new System.Drawing.Size(584, 616);
             this.hdvPlay1.TabIndex = 11;
             this.hdvPlay1.Visible = false;
-            _dsController.PlayerStateChanged +=new PlayerStateChangedDelegate(hdvPlay1_PlayerStateChanged);
-            _dsController.MediaFileFinished +=new MediaFileFinishedDelegate(hdvPlay1_MediaFileFinished);
+            _dsController.PlayerStateChanged +=new PlayerStateChangedDelegate(_dsController_PlayerStateChanged);
+            _dsController.MediaFileFinished +=new MediaFileFinishedDelegate(_dsController_MediaFileFinished);
             // 
             // trackProgressionMarker1
             // 
@@ -844,18 +844,17 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
         private void _rewindOrForwardTimer_Tick(object sender, EventArgs e)
         {
-            double offset = 0;
             // Each 500 ms tick moves the clip by half the rate. Rate 2 gives 1, rate 8 gives 4,
             // and rate 64 gives 32. Convert.ToInt32 rounds half to even, but the timer only runs
             // with a rate of 2 or more, so the offset is always a whole number.
-            offset = 0.5 * _rate;
+            double offset = 0.5 * _rate;
             if (_playBack == PlayBack.FastForward)
                 _dsController.FastForward(Convert.ToInt32(offset));
             else if (_playBack == PlayBack.Rewind)
                 _dsController.Rewind(Convert.ToInt32(offset));
         }
 
-        private void hdvPlay1_MediaFileFinished(object sender, EventArgs e)
+        private void _dsController_MediaFileFinished(object sender, EventArgs e)
         {
             // A clip that ends during fast-forward or rewind stops the seek timer and resets the
             // speed, so the next clip starts at normal rate.
@@ -868,7 +867,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             }
         }
 
-        private void hdvPlay1_PlayerStateChanged(object sender, PlayState ps)
+        private void _dsController_PlayerStateChanged(object sender, PlayState ps)
         {
             //Get the relevant buttons
             MultiButton multiButton = ApplicationMenu.GetButton("PlayVideoPanel", "btnPlay");
@@ -940,22 +939,22 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             {
                 switch (e.Button)
                 {
-                    case NavScrollButton.ScrollToTop:
+                    case NavScrollButton.Top:
                         _videoGrid.ScrollToTop();
                         break;
-                    case NavScrollButton.ScrollPageUp:
+                    case NavScrollButton.PageUp:
                         _videoGrid.ScrollPage(ScrollDirection.Up);
                         break;
-                    case NavScrollButton.ScrollUp:
+                    case NavScrollButton.Up:
                         _videoGrid.Scroll(ScrollDirection.Up, 1);
                         break;
-                    case NavScrollButton.ScrollDown:
+                    case NavScrollButton.Down:
                         _videoGrid.Scroll(ScrollDirection.Down, 1);
                         break;
-                    case NavScrollButton.ScrollPageDown:
+                    case NavScrollButton.PageDown:
                         _videoGrid.ScrollPage(ScrollDirection.Down);
                         break;
-                    case NavScrollButton.ScrollToBottom:
+                    case NavScrollButton.Bottom:
                         _videoGrid.ScrollToBottom();
                         break;
                 }

@@ -8,8 +8,7 @@ using System.Windows.Forms;
 namespace Torrimex.Obdatra.Common.UI
 {
     /// <summary>
-    /// The buttons of NavScrollButtons. The panes name the same six buttons in several ways; the names of
-    /// one button share its value (Top = 0, PageUp = 1, Up = 2, PageDown = 3, Down = 4, Bottom = 5).
+    /// The buttons of NavScrollButtons.
     /// </summary>
     public enum NavScrollButton
     {
@@ -18,21 +17,7 @@ namespace Torrimex.Obdatra.Common.UI
         Up = 2,
         PageDown = 3,
         Down = 4,
-        Bottom = 5,
-
-        ScrollToTop = Top,
-        ScrollPageUp = PageUp,
-        ScrollUp = Up,
-        ScrollPageDown = PageDown,
-        ScrollDown = Down,
-        ScrollToBottom = Bottom,
-
-        Jump = Top,
-        UpPage = PageUp,
-        UpRow = Up,
-        DownPage = PageDown,
-        DownRow = Down,
-        EndLine = Bottom
+        Bottom = 5
     }
 
     /// <summary>

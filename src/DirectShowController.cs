@@ -357,7 +357,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             {
                 // DirectShow media time is in 100-nanosecond units, so 1 s = 10,000,000 units and
                 // 5 s = 50,000,000.
-                long milliseconds = seconds * 10000000L; //for some reason when using stream files time is in 100 nano seconds
+                long offsetTicks = seconds * 10000000L; //for some reason when using stream files time is in 100 nano seconds
                 //so need to use 10 millisecs rather than 1 millisecond
                 long curPositionTicks = 0;
                 long stopPositionTicks = 0;
@@ -374,7 +374,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
                         }
                         // Sound stays muted while skipping. It comes back only with a zero-speed
                         // call or when the end of the clip is reached.
-                        stopPositionTicks = curPositionTicks + milliseconds;
+                        stopPositionTicks = curPositionTicks + offsetTicks;
 
                         // A skip that reaches or passes the duration wraps to the start, pauses,
                         // unmutes and raises MediaFileFinished.
@@ -441,13 +441,13 @@ namespace Torrimex.Obdatra.Applications.Entertainment
             }
             else
             {
-                long milliseconds = seconds * 10000000L; //for some reason when using stream files time is in 100 nano seconds
+                long offsetTicks = seconds * 10000000L; //for some reason when using stream files time is in 100 nano seconds
                 //so need to use 10 millisecs rather than 1 millisecond
                 long curPositionTicks = 0;
                 hr = mediaSeek.GetCurrentPosition(out curPositionTicks);
                 if (hr >= 0)
                 {
-                    long stopPositionTicks = curPositionTicks - milliseconds;
+                    long stopPositionTicks = curPositionTicks - offsetTicks;
                     // A rewind to 0 or earlier lands on the start, unmutes and is reported as the
                     // clip finishing, just like fast forward past the end.
                     if (stopPositionTicks > 0)
@@ -730,7 +730,7 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 
                 if (videoWin != null)
                 {
-                    videoWin.put_Visible(0);
+                    videoWin.put_Visible((int)OABool.False);
                     videoWin.put_Owner(IntPtr.Zero);
                     videoWin = null;
                 }

@@ -197,8 +197,8 @@ namespace Torrimex.Obdatra.Applications.Entertainment
     public class ErrorMessageEventArgs
     {
         /// <summary>
-        /// Kept only if the constructor is passed null? No: the constructor always overwrites this
-        /// default, so it shows only if the value is reset elsewhere.
+        /// The constructor always overwrites this default, so it shows only if the value is reset
+        /// elsewhere.
         /// </summary>
         private string _messageToUser = "Unspecified Error Occured.";
         public string MessageToUser

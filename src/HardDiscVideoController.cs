@@ -165,11 +165,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 			// The shared state data set is locked while it is read.
 			lock (state)
 			{
-				EntertainmentState.StateRow newRow = state.State.FindByStateName(stateName);
+				EntertainmentState.StateRow stateRow = state.State.FindByStateName(stateName);
 
-				if (newRow != null)
+				if (stateRow != null)
 				{
-					return newRow.StateValue;
+					return stateRow.StateValue;
 				}
 				else
 				{
@@ -409,11 +409,11 @@ namespace Torrimex.Obdatra.Applications.Entertainment
 				if (vRow.PortableDrive)
 				{
 					// A missing bit rate is passed as 0.
-					_pane.DoPlayVideo(vRow.Path, vRow.IsBitRateNull()? 0 : Convert.ToInt32(vRow.BitRate));
+					_pane.DoPlayVideo(vRow.Path, vRow.IsBitRateNull()? 0 : vRow.BitRate);
 				}
 				else
 				{
-					_pane.DoPlayVideo(_VideoLibraryLocation + vRow.Path, vRow.IsBitRateNull()? 0 : Convert.ToInt32(vRow.BitRate));
+					_pane.DoPlayVideo(_VideoLibraryLocation + vRow.Path, vRow.IsBitRateNull()? 0 : vRow.BitRate);
 				}
 			}
 		}
